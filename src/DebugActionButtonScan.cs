@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Component with no members, so adding it has no effect.
+/// </summary>
+public class DebugActionButtonScan : MonoBehaviour
+{
+
+}

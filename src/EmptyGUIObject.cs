@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Empty GUI object.
+/// </summary>
+public class EmptyGUIObject : GUIObject
+{
+}

@@ -1,0 +1,49 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// Fires every child trigger only when none is still pending; null entries are skipped.
+/// </summary>
+public class InteractableTrigger : InteractibleObject
+{
+	public bool collectTriggersInRuntime;
+
+	public BaseTrigger[] triggers;
+
+	private int lastChildCount = -1;
+
+	protected void Update()
+	{
+		// Re-scans children only when the child count changes, avoiding a search every frame.
+		if (collectTriggersInRuntime && base.transform.childCount != lastChildCount)
+		{
+			lastChildCount = base.transform.childCount;
+			triggers = GetComponentsInChildren<BaseTrigger>();
+		}
+	}
+
+	public override bool OnPlayerInteraction(GameObject playerObject, Vector3 interactPos)
+	{
+		bool flag = true;
+		for (int i = 0; i < triggers.Length; i++)
+		{
+			if ((UnityEngine.Object)triggers[i] != (UnityEngine.Object)null && !triggers[i].IsTriggerDone())
+			{
+				flag = false;
+				break;
+			}
+		}
+		// All-or-nothing: one unfinished trigger blocks the whole set.
+		if (flag)
+		{
+			for (int j = 0; j < triggers.Length; j++)
+			{
+				if ((UnityEngine.Object)triggers[j] != (UnityEngine.Object)null)
+				{
+					triggers[j].Trigger();
+				}
+			}
+		}
+		return base.OnPlayerInteraction(playerObject, interactPos);
+	}
+}

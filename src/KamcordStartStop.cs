@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// No behaviour; attaching it does nothing.
+/// </summary>
+public class KamcordStartStop : MonoBehaviour
+{
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Currently has no members.
+/// </summary>
+public class WarningHUD : MonoBehaviour 
+{
+
+}
