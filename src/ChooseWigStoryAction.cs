@@ -53,7 +53,7 @@ public class ChooseWigStoryAction : StoryAction {
 			if(characterEquip != null && characterEquip.ToyCustomize != null) {
 				// Existing hats are removed before the choice, so the wig is not shown together
 				// with a hat.
-				characterEquip.ToyCustomize.UnequipItemsWithType("hat");
+				characterEquip.ToyCustomize.UnequipItemsWithType("hat", int.MaxValue);
 				characterEquip.Reload();
 			}
 		} else {

@@ -171,7 +171,7 @@ public static class CustomizeItems {
     }
 
     public static int GetTypeMaxCount(string type) {
-        var typeIndex = itemTypes.IndexOf(type);
+        var typeIndex = System.Array.IndexOf(itemTypes, type);
         if (typeIndex >= 0 && typeIndex < itemTypeMaxCount.Length) {
             return itemTypeMaxCount[typeIndex];
         }

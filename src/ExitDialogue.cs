@@ -46,6 +46,18 @@ public class ExitDialogue : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// Opens the quit confirmation from the back key; instant skips the opening animation.
+    /// </summary>
+    public void DisplayDialog(bool instant)
+    {
+        if (!window.isOpen)
+        {
+            wasShownThisFrame = true;
+            window.SetOpen(true, !instant);
+        }
+    }
+
     public void Hide()
     {
         window.SetOpen(false);

@@ -134,7 +134,7 @@ public class FarmMenu : MonoBehaviour
 
         // Enum.Parse throws when the button data names no ToyType; unlike OnGUIHit there is no
         // catch here.
-        selectedToyType = (Toys.ToyType)System.Enum.Parse(typeof(Toys.ToyType), ev.data.ToUpper());
+        selectedToyType = (Toys.ToyType)System.Enum.Parse(typeof(Toys.ToyType), ev.data.ToUpper(), true);
         StartPlaying();
     }
 
@@ -148,7 +148,7 @@ public class FarmMenu : MonoBehaviour
         if (farmPlayer != null) //If the character was scanned in
         {
             string toyName = farmPlayer.avatar.current.name.ToUpper();
-            toyType = (Toys.ToyType)System.Enum.Parse(typeof(Toys.ToyType), toyName);
+            toyType = (Toys.ToyType)System.Enum.Parse(typeof(Toys.ToyType), toyName, true);
         }
         else //If it was the character that was stored in the PREFAB
         {
@@ -157,7 +157,7 @@ public class FarmMenu : MonoBehaviour
             // Objects whose name is not a ToyType are not toys, so the tap is ignored.
             try
             {
-                toyType = (Toys.ToyType)System.Enum.Parse(typeof(Toys.ToyType), toyName);
+                toyType = (Toys.ToyType)System.Enum.Parse(typeof(Toys.ToyType), toyName, true);
             }
             catch
             {

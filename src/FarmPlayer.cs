@@ -104,7 +104,7 @@ public class FarmPlayer : PlayerOwner {
 	}
 
 	public void SetPath(Track path, bool moveForward, Track cameraPath = null, bool sliding = false) {
-		FarmPlayerRail.CharacterAnimationMode mode = sliding ? FarmPlayerRail.CharacterAnimationMode.Sliding : FarmPlayerRail.CharacterAnimationMode.Running;
+		FarmPlayerRail.CharacterAnimationMode mode = sliding ? FarmPlayerRail.CharacterAnimationMode.SLIDING : FarmPlayerRail.CharacterAnimationMode.WALKING;
 		stateMachine.SetNewState(new FarmPlayerRail(path, moveForward, mode, cameraPath));
 	}
 

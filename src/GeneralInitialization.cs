@@ -19,7 +19,7 @@ public class GeneralInitialization : MonoBehaviour
   public LayerMask GroundMask = -1;  
 
   private bool loaded = false;
-    [SerializeField] private ExitMenu exitMenu = null;
+    [SerializeField] private ExitDialogue exitMenu = null;
 
   void Awake()
   {

@@ -39,7 +39,7 @@ public class GlobalCustomSound : MonoBehaviour
   /// <param name="point">An offset from the perspective center - if no camera, play position</param>
   /// <param name="volume">The volume to play the clip at</param>
   /// <param name="groupName">The grouping to play the sound in</param>
-  public static void Play2DClip(AudioClip ac, Vector3 point, float volume = 1.0f, string groupName = "global")
+  public static void Play2DClip(AudioClip ac, Vector3 point = default, float volume = 1.0f, string groupName = "global")
   {
     // A pan level of 0 makes the sound fully 2D, so the position does not change how it is heard.
     PlayClipAtPoint(ac, point, volume, 10.0f, 250.0f, 93, 0.0f, groupName);

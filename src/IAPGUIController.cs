@@ -44,7 +44,7 @@ public class IAPGUIController : MonoBehaviour
     parentLock.DisplayParentPrompt(challenge, new ParentLockWindow.SuccessfulCallback(this.ParentLockSuccess));
   }
 
-  void OnPurchaseResult(string productID, RalvonexIAP.PurchaseResult result)
+  public void OnPurchaseResult(string productID, RalvonexIAP.PurchaseResult result)
   {
     this.PurchaseProductWindow.HideBuyPrompt();
   }

@@ -324,11 +324,11 @@ public class JumpBehaviour : MonoBehaviour
         splinePoints[3] = ((!desi.HasValue) ? destinationPosition.position : desi.Value);
     }
 
-    private void UpdateJumpCurve(Vector3[] points, Vector3 from, Vector3 to, float height, JumpCurves curveType)
+    public static void UpdateJumpCurve(Vector3[] points, Vector3 from, Vector3 to, float height, JumpCurves curveType)
     {
-        // Uses the field jumpCurve, not curveType. Example SmoothCurve from (0,0,0) to (4,0,0) at
+        // Example SmoothCurve from (0,0,0) to (4,0,0) at
         // height 3: middle points at (1,3,0) and (3,3,0).
-        switch (jumpCurve)
+        switch (curveType)
         {
             case JumpCurves.LateHigh:
                 points[1] = new Vector3(from.x * 0.6f + to.x * 0.4f, (from.y + to.y) * 0.5f + height * 0.7f, from.z * 0.6f + to.z * 0.4f);

@@ -192,8 +192,8 @@ public class PartyActionArea : PlayerActionArea
 		if (playerInArea)
 		{
             FarmGUIController farmGUI = FarmGUIController.instance;
-            Map map = farmGUI.Map;
-            PartyIslandHudController partyHud = farmGUI.PartyIslandHud;
+            MapGUIController map = farmGUI.Map;
+            PartyIslandHud partyHud = farmGUI.PartyIslandHud;
 
             // The party HUD hides while the parent options or the map are open and returns to its
             // last bar afterwards.

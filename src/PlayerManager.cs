@@ -159,6 +159,14 @@ public class PlayerManager : MonoBehaviour
         {
             //we must be entering the farm world because we're coming from the story player so just make this the new character
             currentActivePlayer = scInfo;
+
+            // A character that went on AI when another was scanned takes back its input and
+            // becomes the active player again.
+            FarmPlayer scannedAvatar = scInfo.characterObject.GetComponent<FarmPlayer>();
+            if (scannedAvatar != null)
+            {
+                scannedAvatar.DisableAI();
+            }
         } 
 
         if (currentActivePlayer != null)

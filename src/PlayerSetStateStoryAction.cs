@@ -46,7 +46,7 @@ public class PlayerSetStateStoryAction : StoryAction
 					playerCharacter.stateMachine.SetNewState(new FarmPlayerEmpty());
 				break;
 				case States.Idle:
-					playerCharacter.stateMachine.SetNewState(new FarmPlayerIdle());
+					playerCharacter.stateMachine.SetNewState(new FarmPlayerIdle((Transform)null));
 				break;
 			}
 		}

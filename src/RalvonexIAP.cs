@@ -37,6 +37,7 @@ public class RalvonexIAP : MonoBehaviour
 	
 	void Awake()
 	{
+		instance = this;
 	}
 	
 	void Initialize()

@@ -791,7 +791,7 @@ public class StoryActionArea : PlayerActionArea
           Analytics.AnalyticsEventData eventData = Analytics.AnalyticsAPI.GetEvent();
           eventData.Add("event", "Complete");
           eventData.Add("key", this.areaID.key);
-          Analytics.AnalyticsAPI.SendEvent(this.AnalyticsActionAreaId, eventData);
+          Analytics.AnalyticsAPI.SendEvent(AnalyticsActionAreaId, eventData);
         }
       }
 

@@ -64,7 +64,7 @@ public class TextOutline : MonoBehaviour
 	{
 		// Order runs clockwise from up; diagonals are not normalised, so corners sit further out
 		// by about 1.41 times the width.
-		return i % 8 switch
+		return (i % 8) switch
 		{
 			0 => new Vector3(0f, 1f, 0f), 
 			1 => new Vector3(1f, 1f, 0f), 

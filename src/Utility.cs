@@ -345,7 +345,7 @@ public static class Utility
         return min + RandomFloat() * (max - min);
     }
 
-    public static T Random<T>(T[] list)
+    public static T Random<T>(this T[] list)
     {
         if (list == null || list.Length <= 0)
         {
@@ -362,7 +362,7 @@ public static class Utility
         return list[index];
     }
 
-    public static T Random<T>(T[] list, ref int notIndex)
+    public static T Random<T>(this T[] list, ref int notIndex)
     {
         if (list.Length <= 0)
         {
@@ -377,13 +377,13 @@ public static class Utility
 
         // Picks from Length-1 slots and skips over notIndex, so the result never repeats the
         // previous pick. notIndex is updated to the new pick. A null list throws here.
-        int idx = UnityEngine.Random.Range(0, list.Length - 1);
-        if (idx >= notIndex) ++idx;
+        int idx = UnityEngine.Random.Range(0, notIndex < 0 ? list.Length : list.Length - 1);
+        if (notIndex >= 0 && idx >= notIndex) ++idx;
         notIndex = idx;
         return list[idx];
     }
 
-    public static T Random<T>(List<T> list)
+    public static T Random<T>(this List<T> list)
     {
         if (list == null || list.Count <= 0)
         {

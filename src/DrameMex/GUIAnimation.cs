@@ -29,7 +29,8 @@ public enum TouchFlag
     BeginDrag = 1 << 2,
     Drag = 1 << 3,
     EndDrag = 1 << 4,
-    Cancel = 1 << 5
+    Cancel = 1 << 5,
+    Miss = 1 << 6
 }
 
 public enum GUIAnimSide
