@@ -1,8 +1,10 @@
 // Stand-in for the in-process message bus (namespace CalmCentral): users register with a listener, listen to
 // named channels, and a message sent on a channel (by id or by name, with arguments) reaches every listener of
 // that channel except its sender. Devices and tests send with a null sender, e.g.
-// Communicator.Send(null, "NFC", "ReadersChanged").
+// Communicator.Send(null, "NFC", "ReadersChanged"). Channels of an earlier engine run are dropped when the
+// engine restarts (EngineHost.Generation).
 using System.Collections.Generic;
+using UnityEngine;
 
 namespace CalmCentral
 {
@@ -40,6 +42,16 @@ namespace CalmCentral
 	public static class Communicator
 	{
 		static readonly Dictionary<string, ComChannel> channels = new Dictionary<string, ComChannel>();
+		static int generation;
+
+		static void Fresh()
+		{
+			if (generation != EngineHost.Generation)
+			{
+				generation = EngineHost.Generation;
+				channels.Clear();
+			}
+		}
 
 		// A new user for every call (names need not be unique); null when there is no name or listener.
 		public static ComUser RegisterUser(string name, IComChannelListener listener)
@@ -53,6 +65,7 @@ namespace CalmCentral
 
 		public static void ListenToChannel(ComUser user, string channelName)
 		{
+			Fresh();
 			if (user == null || channelName == null)
 			{
 				return;
@@ -68,6 +81,7 @@ namespace CalmCentral
 		// Stops the user listening to every channel.
 		public static void UnregisterUser(ComUser user)
 		{
+			Fresh();
 			foreach (ComChannel channel in channels.Values)
 			{
 				channel.users.Remove(user);
@@ -76,6 +90,7 @@ namespace CalmCentral
 
 		public static void Send(ComUser sender, string channelName, int messageID, params object[] args)
 		{
+			Fresh();
 			ComChannel channel;
 			if (channelName != null && channels.TryGetValue(channelName, out channel))
 			{
@@ -91,6 +106,7 @@ namespace CalmCentral
 
 		public static void Send(ComUser sender, string channelName, string messageName, params object[] args)
 		{
+			Fresh();
 			ComChannel channel;
 			if (channelName != null && channels.TryGetValue(channelName, out channel))
 			{

@@ -3,6 +3,8 @@
 // one file per cell, so a later run reads what an earlier one synchronised. Uploads stay in memory (and are
 // read back from there) until a synchronisation writes them; a synchronisation started on one frame finishes
 // on a later frame. The StorageHelper object drives it each frame; any Storage call also moves it on.
+// A restart of the engine (EngineHost.Generation) or another data folder starts afresh: uploads that were not
+// synchronised are lost, as they would be when the app is closed.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -12,6 +14,7 @@ using UnityEngine;
 public static class Storage
 {
 	static string folder;
+	static int generation;
 	static readonly Dictionary<string, byte[]> pending = new Dictionary<string, byte[]>();
 	static bool synchronizing;
 	static int syncStartFrame;
@@ -53,6 +56,7 @@ public static class Storage
 	{
 		Pump();
 		syncQueued = true;
+		Pump();
 	}
 
 	public static bool Upload(string key, string data)
@@ -133,10 +137,11 @@ public static class Storage
 	internal static void Pump()
 	{
 		string current = Application.persistentDataPath + "/storage";
-		if (current != folder)
+		if (current != folder || generation != EngineHost.Generation)
 		{
-			// Another data folder is another store: nothing of the previous one carries over.
+			// A new engine run or another data folder: nothing held in memory carries over.
 			folder = current;
+			generation = EngineHost.Generation;
 			pending.Clear();
 			synchronizing = false;
 			syncQueued = false;
@@ -176,16 +181,18 @@ namespace CalmStore
 	public class StorageHelper : MonoBehaviour
 	{
 		static StorageHelper instance;
+		static int instanceGeneration;
 
 		public static void CreateHelper()
 		{
-			if (instance != null)
+			if (instance != null && instanceGeneration == EngineHost.Generation)
 			{
 				return;
 			}
 
 			GameObject go = new GameObject("StorageHelper");
 			instance = go.AddComponent<StorageHelper>();
+			instanceGeneration = EngineHost.Generation;
 			DontDestroyOnLoad(go);
 		}
 

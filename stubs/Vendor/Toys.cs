@@ -1,6 +1,7 @@
 // Stand-in for the NFC toy library (namespace Toys): the toy catalogue enum, the read-event bus that delivers
 // scanned toys to receivers, and the online toy-code database updater. The NFC reader itself is replaced by
 // ToyEventManager.SimulateScan(ToyType), which a test or the start program calls when a toy is "placed".
+// State held in memory starts afresh when the engine restarts (EngineHost.Generation).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -142,9 +143,21 @@ namespace Toys
 	public static class ToyEventManager
 	{
 		static readonly List<IToyEventReceiver> receivers = new List<IToyEventReceiver>();
+		static int generation;
+
+		// Receivers of an earlier engine run are dropped.
+		static void Fresh()
+		{
+			if (generation != EngineHost.Generation)
+			{
+				generation = EngineHost.Generation;
+				receivers.Clear();
+			}
+		}
 
 		public static void SubscribeReadEvents(IToyEventReceiver receiver)
 		{
+			Fresh();
 			if (receiver != null && !receivers.Contains(receiver))
 			{
 				receivers.Add(receiver);
@@ -153,6 +166,7 @@ namespace Toys
 
 		public static void UnsubscribeReadEvents(IToyEventReceiver receiver)
 		{
+			Fresh();
 			receivers.Remove(receiver);
 		}
 
@@ -160,6 +174,7 @@ namespace Toys
 		// event is delivered are skipped; receivers that subscribe meanwhile get the next scan.
 		public static void SimulateScan(ToyType type)
 		{
+			Fresh();
 			ToyEventData data = new ToyEventData(type);
 			IToyEventReceiver[] current = receivers.ToArray();
 			for (int i = 0; i < current.Length; i++)
@@ -194,6 +209,7 @@ namespace Toys
 		static Task<byte[]> databaseTask;
 		static string pendingVersion;
 		static string pendingFolder;
+		static int generation;
 
 		public static string IndexUrl { get; set; }
 		public static bool IsCheckingForUpdates { get; private set; }
@@ -202,9 +218,25 @@ namespace Toys
 		// Null when there is no error; otherwise a message saying what failed.
 		public static string DownloadError { get; private set; }
 
+		// A check of an earlier engine run is forgotten.
+		static void Fresh()
+		{
+			if (generation != EngineHost.Generation)
+			{
+				generation = EngineHost.Generation;
+				indexTask = null;
+				databaseTask = null;
+				IsCheckingForUpdates = false;
+				IsDownloading = false;
+				SuccessfulDownload = false;
+				DownloadError = null;
+			}
+		}
+
 		// Starts fetching the index; false (nothing started) when the device has no internet connection.
 		public static bool CheckForUpdates()
 		{
+			Fresh();
 			if (Application.internetReachability == NetworkReachability.NotReachable)
 			{
 				return false;
@@ -225,6 +257,7 @@ namespace Toys
 
 		public static void UpdateStatus()
 		{
+			Fresh();
 			if (IsCheckingForUpdates && indexTask != null && indexTask.IsCompleted)
 			{
 				Task<byte[]> task = indexTask;
