@@ -4,7 +4,10 @@ using UnityEngine;
 
 public delegate void ListItemClickDelegate();
 
-public delegate void ListItemIndexClickDelegate(int index, ListGUI.ListItem item);
+/// <summary>
+/// Gives the index of the clicked item together with the item.
+/// </summary>
+public delegate void ListItemIndexClickDelegate(int itemIndex, ListGUI.ListItem item);
 
 /// <summary>
 /// Paged grid of item slots. Pages are 1-based; page N shows items (N-1)*ItemsPerPage up to

@@ -20,19 +20,8 @@ namespace UnityEngine
 	{
 		static readonly Dictionary<string, Object> s_registered = new Dictionary<string, Object>();
 
-		// The Resources folder: beside the program, or the nearest one above it.
-		internal static string Folder
-		{
-			get
-			{
-				for (var dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
-				{
-					var candidate = Path.Combine(dir.FullName, "Resources");
-					if (Directory.Exists(candidate)) return candidate;
-				}
-				return Path.Combine(AppContext.BaseDirectory, "Resources");
-			}
-		}
+		// The Resources folder, copied beside the program by the build.
+		internal static string Folder { get { return Path.Combine(AppContext.BaseDirectory, "Resources"); } }
 
 		internal static void Reset() { s_registered.Clear(); }
 		internal static void Register(string path, Object asset) { s_registered[path] = asset; }

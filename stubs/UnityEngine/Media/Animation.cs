@@ -1,5 +1,5 @@
 // Stand-in for Unity's animation types: Animator with AnimatorStateInfo, RuntimeAnimatorController, Avatar (made by
-// AvatarBuilder), the legacy Animation, AnimationClip, AnimationEvent and WrapMode. No poses are computed. An
+// AvatarBuilder), the legacy Animation, AnimationClip and AnimationEvent. No poses are computed. An
 // Animator keeps its parameters and, per layer, the state it was sent to by Play/CrossFade; state time runs at
 // speed / state length (the length of the controller's clip of that name, else 1 s), a cross-fade lasts its
 // duration, and triggers are used up by the Animator's update in the frame they were set. As in Unity, an Animator
@@ -10,8 +10,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
-
 	public class AnimationClip : Object
 	{
 		// Stand-in: set directly, since no curves are kept to measure it from.
@@ -47,9 +45,7 @@ namespace UnityEngine
 		internal float m_NormalizedTime, m_Length;
 
 		public int fullPathHash { get { return m_FullPath; } }
-		public int shortNameHash { get { return m_Name; } }
 		public float normalizedTime { get { return m_NormalizedTime; } }
-		public float length { get { return m_Length; } }
 
 		// name may be the state's own name or its "Layer.State" path.
 		public bool IsName(string name)

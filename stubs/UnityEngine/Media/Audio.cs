@@ -12,15 +12,14 @@ namespace UnityEngine
 	{
 		AudioClip() { }
 
-		public int samples { get; private set; }
-		public int channels { get; private set; }
-		public int frequency { get; private set; }
+		int samples, frequency;
+
 		public float length { get { return frequency > 0 ? (float)samples / frequency : 0f; } }
 
 		// lengthSamples is per channel, as in Unity; the clip holds no sample data.
 		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
 		{
-			return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency };
+			return new AudioClip { name = name, samples = lengthSamples, frequency = frequency };
 		}
 	}
 
@@ -45,13 +44,6 @@ namespace UnityEngine
 		public float volume { get { return m_volume; } set { m_volume = Math.Max(0f, Math.Min(1f, value)); } }
 		public float spatialBlend { get { return m_spatialBlend; } set { m_spatialBlend = Math.Max(0f, Math.Min(1f, value)); } }
 		public int priority { get { return m_priority; } set { m_priority = Math.Max(0, Math.Min(256, value)); } }
-
-		// Position in the clip, in seconds.
-		public float time
-		{
-			get { return m_time; }
-			set { m_time = clip == null ? 0f : Math.Max(0f, Math.Min(clip.length, value)); }
-		}
 
 		public bool isPlaying { get { return m_playing || m_oneShots.Count > 0; } }
 

@@ -202,8 +202,8 @@ namespace UnityEngine
 		public void SetColor(string name, Color value) { m_colors[name] = value; }
 		public Color GetColor(string name) { Color v; return m_colors.TryGetValue(name, out v) ? v : new Color(0f, 0f, 0f, 0f); }
 		public void SetVector(string name, Vector4 value) { m_vectors[name] = value; }
-		public void SetTexture(string name, Texture value) { m_textures[name] = value; }
-		public Texture GetTexture(string name) { Texture v; return m_textures.TryGetValue(name, out v) ? v : null; }
+		void SetTexture(string name, Texture value) { m_textures[name] = value; }
+		Texture GetTexture(string name) { Texture v; return m_textures.TryGetValue(name, out v) ? v : null; }
 	}
 
 	public sealed class Shader : Object
@@ -280,14 +280,14 @@ namespace UnityEngine
 	{
 		Sprite() { }
 
-		public Texture2D texture { get; private set; }
-		public Rect rect { get; private set; }
+		Texture2D texture;
+		Rect rect;
 		// Pivot in pixels from the rect's lower-left corner.
-		public Vector2 pivot { get; private set; }
-		public float pixelsPerUnit { get; private set; }
+		Vector2 pivot;
+		float pixelsPerUnit;
 
 		// Box in the sprite's own space, in world units, around the pivot.
-		public Bounds bounds
+		internal Bounds bounds
 		{
 			get
 			{

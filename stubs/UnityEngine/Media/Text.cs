@@ -36,7 +36,7 @@ namespace UnityEngine
 		public Font() { }
 		public Font(string name) { this.name = name; }
 
-		public int fontSize { get { return 16; } }
+		internal int fontSize { get { return 16; } }
 
 		// Every glyph is always available, so nothing needs to be put into a texture first.
 		public void RequestCharactersInTexture(string characters, int size = 0, FontStyle style = FontStyle.Normal) { }

@@ -4,7 +4,7 @@
 // autoBraking) towards the destination at most at `speed`, stops once within stoppingDistance,
 // drops the path when it reaches the destination point itself, and turns its transform towards
 // the movement at angularSpeed when updateRotation. With updatePosition off it moves only its
-// own simulated position; turning it back on moves the transform there.
+// own simulated position; turning it back on (while enabled) moves the transform there.
 using System;
 
 namespace UnityEngine.AI
@@ -59,7 +59,7 @@ namespace UnityEngine.AI
 			get { return updatePositionFlag; }
 			set
 			{
-				if (value && !updatePositionFlag)
+				if (value && !updatePositionFlag && isActiveAndEnabled)
 					transform.position = simulatedPosition;
 				updatePositionFlag = value;
 			}

@@ -100,12 +100,14 @@ namespace UnityEngine
 
 			List<Collider> live = new List<Collider>();
 			List<Bounds> boxes = new List<Bounds>();
+			List<Rigidbody> bodies = new List<Rigidbody>();
 			foreach (Collider collider in Object.FindObjectsOfType<Collider>())
 			{
 				if (collider.IsLive)
 				{
 					live.Add(collider);
 					boxes.Add(collider.WorldBounds());
+					bodies.Add(collider.attachedRigidbody);
 				}
 			}
 
@@ -114,12 +116,12 @@ namespace UnityEngine
 			{
 				for (int j = i + 1; j < live.Count; j++)
 				{
+					Rigidbody ra = bodies[i], rb = bodies[j];
+					if ((object)ra == null && (object)rb == null)
+						continue;
+					if ((object)ra == (object)rb)
+						continue;
 					Collider a = live[i], b = live[j];
-					Rigidbody ra = a.attachedRigidbody, rb = b.attachedRigidbody;
-					if (ra == null && rb == null)
-						continue;
-					if (ra != null && (object)ra == (object)rb)
-						continue;
 					bool trigger = a.isTrigger || b.isTrigger;
 					// Collision messages need a body that is not kinematic; trigger messages any body.
 					if (!trigger && !((ra != null && !ra.isKinematic) || (rb != null && !rb.isKinematic)))
