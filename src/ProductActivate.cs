@@ -213,7 +213,7 @@ public class ProductActivate : RalvonexNFC
     {
         string licenseString = String.Empty;
 
-        string filePath = Environment.ExpandEnvironmentVariables(WindowsActivatePath);
+        string filePath = GetDirectoryWindows();
         DirectoryInfo dirInfo = new DirectoryInfo(filePath);
         if (!dirInfo.Exists)
         {
