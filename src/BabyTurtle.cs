@@ -27,7 +27,7 @@ public class BabyTurtle : MonoBehaviour {
 		}
 
 
-		Vector3 targetVector = transform.position - movementTarget;
+		Vector3 targetVector = movementTarget - transform.position;
 		transform.Translate((targetVector.normalized * currentVelocity) * Time.deltaTime, Space.World);
 
 		//Set turtle on ground always

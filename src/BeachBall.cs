@@ -105,7 +105,7 @@ public class BeachBall : InteractibleObject {
 		isStarting = true;
 		startTime = 0f;
 		floatingObj.enabled = false;
-		Mathf.SmoothDamp(velocity, -pushDownVelocity, ref velocity, smoothTime);
+		velocity = -pushDownVelocity;
 		wasInWater = false;
 	}
 

@@ -11,10 +11,12 @@ public class ClickSplashInteractable : InteractibleObject {
 	private float aliveTimer;
 	
 	void Start() {
+		base.Start();
 		aliveTimer = 0f;
 	}
 	
 	void Update() {
+		base.Update();
 		aliveTimer += Time.deltaTime;
 		if (despawning) {
 			despawnTimer -= Time.deltaTime;

@@ -37,9 +37,9 @@ public class FadeScreenStoryAction : SimpleStoryAction {
 	}
 	
 	protected void Update () {
-		// With waitForFade off no fade is started here, and the action finishes as soon as the
-		// base does.
-		if (ActionActive && waitForFade && !fadingDone) {
+		// With waitForFade off the fades still run here after execution, while the action already
+		// counts as done.
+		if (ActionWasExecuted && !fadingDone) {
 			if (fadeType == FadeTypes.FadeOutAndIn) {
 				if (fadingStep == 0) {
 					// The step advances only when FadeOut returns true. Otherwise it is tried

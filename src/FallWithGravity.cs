@@ -33,13 +33,11 @@ public class FallWithGravity : MonoBehaviour
 	
 	private void Start()
 	{
-		// Runs before objectDirection is set, so directionDot uses the default forward, not the
-		// object's facing.
-		GetGroundInformation();
-		
 		objectDirection = transform.forward;
 		objectDirection.y = 0.0f;
 		objectDirection.Normalize();
+		
+		GetGroundInformation();
 		
 		objectOriginalRotation = transform.rotation;
 	}

@@ -512,14 +512,17 @@ public class FarmCamera : MonoBehaviour
 
             int smallerIndex = 0;
             int secondSmaller = 0;
-            // Only replaces on a strictly smaller distance, so secondSmaller holds the previous
-            // minimum, not always the second nearest; with one node both stay 0.
+            // Finds the nearest node and the second nearest one; with one node both stay 0.
             for (int i = 0; i < distances.Length; i++)
             {
                 if (distances[i] < distances[smallerIndex])
                 {
                     secondSmaller = smallerIndex;
                     smallerIndex = i;
+                }
+                else if (i != smallerIndex && (secondSmaller == smallerIndex || distances[i] < distances[secondSmaller]))
+                {
+                    secondSmaller = i;
                 }
             }
 

@@ -173,7 +173,7 @@ public class FarmPlayer : PlayerOwner {
 		// to the closest point.
 		if (stateMachine.state is FarmPlayerWalkTrail) {
 			var walkState = stateMachine.state as FarmPlayerWalkTrail;
-			index = WalkTrailIndex;
+			index = walkState.CurrentIndex;
 			s = walkState.CurrentS;
 			pos = transform.position;
 		} else {

@@ -92,10 +92,10 @@ public class FarmPlayerFeed : PlayerState {
 			} else {
 				timer -= dt;
 				if (timer > 0f) {
-					// t goes from 0 to 1 over the 1 s flight and is scaled by 4 to cover the
-					// spline built from the four points.
+					// t goes from 0 to 1 over the 1 s flight and is scaled to the spline's range,
+					// 0..3 for the four points.
 					float t = 1f - Mathf.Clamp01(timer / FoodInterpolateTime);
-					Vector3 position = dropFoodSpline.GetPosition(t * 4f);
+					Vector3 position = dropFoodSpline.GetPosition(t * (dropFoodSpline.Path.Length - 1));
 					foodObj.transform.position = position;
 				} else {
 					foodObj.transform.position = placePosition;

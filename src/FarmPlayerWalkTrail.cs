@@ -315,12 +315,11 @@ public class FarmPlayerWalkTrail : PlayerState
 			if (currentIndex > 0)
 			{
 				currentIndex--;
-				// Uses the previous track's length, since UpdateTracks runs after this assignment.
+				UpdateTracks();
 				if (currentPath != null)
 					currentPosition = currentPath.splinePathLength;
 				else
 					currentPosition = 0;
-				UpdateTracks();
 			}
 		}
 	}

@@ -24,6 +24,7 @@ public class FishBubble : InteractibleObject
   // Use this for initialization
   protected void Start ()
     {
+        base.Start();
         this.aliveTimer = 0.0f;
         // VelocityChange sets the launch speed regardless of mass.
         this.GetComponent<Rigidbody>().AddForce(this.transform.forward * this.initialForwardVelocity, ForceMode.VelocityChange);
@@ -32,6 +33,7 @@ public class FishBubble : InteractibleObject
   // Update is called once per frame
   protected void Update ()
   {
+    base.Update();
     // Pop can be reached on several frames before destruction takes effect, so the sound and
     // effect may repeat in the same frame.
     this.aliveTimer += Time.deltaTime;

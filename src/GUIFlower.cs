@@ -78,7 +78,7 @@ public class GUIFlower : MonoBehaviour
     }
     else
     {
-      for(int i = 0; i < startIndex - count; i++)
+      for(int i = 0; i <= startIndex - count; i++)
       {
         if(this.leaves[i].activeSelf)
         {

@@ -88,14 +88,12 @@ public class GlobalCustomSound : MonoBehaviour
         gameObject.transform.rotation = rotation;
 
         // Final volume is the requested volume times the group volume, so 0.5 in a group at 0.8
-        // plays at 0.4.
-        float groupVolume = SoundGroup.GetGroupVolume(groupName);
-
+        // plays at 0.4; the SoundGroup added below applies the group volume.
         AudioSource audioSource = gameObject.AddComponent<AudioSource>();
         // Must run before the settings below, which overwrite its volume, distances, spread and
         // spatial blend.
         ConfigureAudioSource(audioSource);
-        audioSource.volume = volume * groupVolume;
+        audioSource.volume = volume;
         audioSource.minDistance = minDistance;
         audioSource.maxDistance = maxDistance;
         audioSource.clip = ac;

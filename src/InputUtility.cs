@@ -300,7 +300,7 @@ public static class InputUtility
 				}
 				if (text2.Length > 0)
 				{
-					if (i > 0)
+					if (stringBuilder.Length > 0)
 					{
 						stringBuilder.Append(' ');
 					}
@@ -309,7 +309,7 @@ public static class InputUtility
 			}
 			else
 			{
-				if (i > 0)
+				if (stringBuilder.Length > 0)
 				{
 					stringBuilder.Append(' ');
 				}
@@ -345,8 +345,17 @@ public static class InputUtility
 				List<int> list2 = new List<int>();
 				for (int i = 0; i < list.Count; i++)
 				{
+					// Matches already dropped take no further part.
+					if (list2.Contains(i))
+					{
+						continue;
+					}
 					for (int j = i + 1; j < list.Count; j++)
 					{
+						if (list2.Contains(j))
+						{
+							continue;
+						}
 						if ((list[j].startIndex >= list[i].startIndex && list[j].startIndex < list[i].endIndex) || (list[i].endIndex > list[j].startIndex && list[i].endIndex <= list[j].endIndex))
 						{
 							if (!list2.Contains(j))

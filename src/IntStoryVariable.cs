@@ -150,7 +150,7 @@ public class IntStoryVariable : StoryVariable {
 				if (this.randomizeMaximum < this.randomizeMinimum) {
 					this.randomizeMaximum = this.randomizeMinimum;
 
-					Debug.LogWarning( "The randomize maximum value is higher than the randomize minimum value.", obj );
+					Debug.LogWarning( "The randomize maximum value is lower than the randomize minimum value.", obj );
 				}
 			}
 

@@ -14,6 +14,7 @@ public class InteractableTrigger : InteractibleObject
 
 	protected void Update()
 	{
+		base.Update();
 		// Re-scans children only when the child count changes, avoiding a search every frame.
 		if (collectTriggersInRuntime && base.transform.childCount != lastChildCount)
 		{

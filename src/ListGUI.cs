@@ -26,8 +26,8 @@ public abstract class ListGUI : SwipeControl
     private SpriteRenderer[] icons;
     private SpriteRenderer[] focusedIcons;
     private TextMesh[] textMeshes;
-    private MeshRenderer[] renderers;
-    private MeshRenderer[] secondRenderers;
+    private Renderer[] renderers;
+    private Renderer[] secondRenderers;
     private GameObject[] selectedBackgrounds;
     private GameObject[] checkedObjects;
 
@@ -125,7 +125,7 @@ public abstract class ListGUI : SwipeControl
             throw new ArgumentOutOfRangeException("itemsPerRow", "Items per row cannot be zero or negative.");
 
         if (this.itemsPerColumn <= 0)
-            throw new ArgumentOutOfRangeException("itemsPerRow", "Items per row cannot be zero or negative.");
+            throw new ArgumentOutOfRangeException("itemsPerColumn", "Items per column cannot be zero or negative.");
 
         // Builds the slots and marks the list initialized; edits made before this only touch the
         // item collection and are drawn here.
@@ -412,8 +412,8 @@ public abstract class ListGUI : SwipeControl
         icons = new SpriteRenderer[this.ItemsPerPage];
         focusedIcons = new SpriteRenderer[this.ItemsPerPage];
         textMeshes = new TextMesh[this.ItemsPerPage];
-        renderers = new MeshRenderer[this.ItemsPerPage];
-        secondRenderers = new MeshRenderer[this.ItemsPerPage];
+        renderers = new Renderer[this.ItemsPerPage];
+        secondRenderers = new Renderer[this.ItemsPerPage];
         selectedBackgrounds = new GameObject[this.ItemsPerPage];
         checkedObjects = new GameObject[this.ItemsPerPage];
 
@@ -505,7 +505,7 @@ public abstract class ListGUI : SwipeControl
                             // When the slot has both icon sprites, the grey shader target becomes
                             // the icon's own renderer instead of the slot's.
                             if (focusedIcons[i] != null)
-                                renderers[i] = icons[i].GetComponent<MeshRenderer>();
+                                renderers[i] = icons[i].GetComponent<Renderer>();
                         }
                         else if (this.notFoundSprite != null)
                         {
@@ -524,7 +524,7 @@ public abstract class ListGUI : SwipeControl
                         {
                             focusedIcons[i].sprite = item.focusedSprite;
                             if (icons[i] != null)
-                                secondRenderers[i] = focusedIcons[i].GetComponent<MeshRenderer>();
+                                secondRenderers[i] = focusedIcons[i].GetComponent<Renderer>();
                         }
                         else if (item.sprite != null)
                         {

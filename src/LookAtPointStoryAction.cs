@@ -80,8 +80,9 @@ public class LookAtPointStoryAction : StoryAction {
 				}
 				
 				if (dotProductControlled) {
+					// |dot| nears 1 as the agent lines up (q and -q are the same rotation).
 					float dotProd = Quaternion.Dot(storyAgent.transform.rotation, targetRotation);
-					doneDot = dotProd < dotProductTreshold;
+					doneDot = Mathf.Abs(dotProd) > 1f - dotProductTreshold;
 				}
 			}
 			

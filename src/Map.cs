@@ -452,7 +452,7 @@ public class Map : MonoBehaviour
 
                         Debug.Log("[Map] Loading group [" + loadGroupName + "] for teleportation.", this);
 
-                        waitingForSceneLoading = false;
+                        waitingForSceneLoading = true;
                         runtimeSceneMgr.UpdateAndLoadGroups(() =>
                         {
                             waitingForSceneLoading = false;

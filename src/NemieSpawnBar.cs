@@ -151,8 +151,7 @@ public class NemieSpawnBar : GUIWindow {
 	{		
 		if(touchScroll.ReachedMax && touchScroll.IsDragRight)
 		{
-			// Assumes four letters per page rather than lettersPerPage.
-			currentVisibleIndex = letters.Length - 4;
+			currentVisibleIndex = letters.Length - lettersPerPage;
 			desiredLetterPosition = GetCurrentIndexPosition();
 			SetLetterButtonState();
 		}

@@ -13,7 +13,7 @@ public class NotWhenActionsRunStoryCondition : StoryCondition
 		for (int i = 0; i < actions.Length; ++i)
 		{
 			if (actions[i] == null)
-				Debug.LogWarning("BeforeActionsStoryCondition has action at index " + i + " set to null!", this);
+				Debug.LogWarning("NotWhenActionsRunStoryCondition has action at index " + i + " set to null!", this);
 		}
 	}
 

@@ -40,6 +40,8 @@ public class ObjectTracker : MonoBehaviour
                     Debug.Log("Found replacement [" + objectName + "] in the queue.", queuedTrackers[i]);
 
                     trackers[registerName] = queuedTrackers[i];    
+                    queuedTrackers[i].registerName = registerName;
+                    queuedTrackers[i].inQueue = false;
                     queuedTrackers.RemoveAt(i);
 
                     removedReplacement = true;

@@ -443,7 +443,7 @@ public class PartyActionArea : PlayerActionArea
 				{
 					skipArea = false;
 				}
-				else if (area.isTransition)
+				else if (area != null && area.isTransition)
 				{
 					skipArea = false;
 				}

@@ -252,6 +252,7 @@ public class PartyAnimalHappyState : PartyAnimalState
     {
         this.isLookingAround = true;
         lookingAroundTimer = 1f;
+        lookTarget = null;
 
         float rand = UnityEngine.Random.value;
 

@@ -63,9 +63,12 @@ public class PartyAnimalPromptState : PartyAnimalState
 	{
 		// A player leaving in the middle of a prompt counts as a failure, and the bars are hidden
 		// for good.
-		if (animal != null)
-			animal.SetState (failStateID);
-		FarmGUIController.instance.PartyIslandHud.HideAll();
+		if (StateIsActive)
+		{
+			if (animal != null)
+				animal.SetState (failStateID);
+			FarmGUIController.instance.PartyIslandHud.HideAll();
+		}
 		
 		base.OnPlayerLeave ();
 	}
@@ -150,7 +153,7 @@ public class PartyAnimalPromptState : PartyAnimalState
 		}
 		
 		List<char> choices = new List<char>();
-		for (int i = 65; i < 90; ++i)
+		for (int i = 65; i <= 90; ++i)
 		{
 			// Filter out the chosen letter and Q
 			if (i != randomLetter && i != 'Q')

@@ -11,7 +11,9 @@ public class PatchManager : MonoBehaviour
 {
     public const int AppVersion = 45;
 
-    private const string PatchURL = "https://release.patches.example/storytime/";
+    private const string DefaultPatchURL = "https://release.patches.example/storytime/";
+    // The patch server; a run or test points it at a server on this machine.
+    public static string PatchURL = DefaultPatchURL;
     public const string UpdateURL = "https://play.google.com/store/apps/details?id=com.example.storytime";
 
     const float MaxRetryDelay = 30f; // Max delay before downloading again

@@ -460,8 +460,10 @@ public abstract class PlayerActionArea : MonoBehaviour
 
         // Drops this area's and its previous area's groups before the next area adds its own.
         UpdateRequiredGroups(false);
+        RemoveNfcListener();
         
         Map.CurrentArea = NextArea;
+        NextArea.AddNfcListener();
         NextArea.OnEnterArea(true, fastForward);
         NextArea.WarnAboutTouch();
         
@@ -533,8 +535,10 @@ public abstract class PlayerActionArea : MonoBehaviour
             isAreaDone = (this as StoryActionArea).AreaDone;
         }
         GlobalFarmManagers.instance.map.SetLastArea(this, Map.LeaveType.MovePrevious, isAreaDone);
+        RemoveNfcListener();
         
         Map.CurrentArea = PreviousArea;
+        PreviousArea.AddNfcListener();
         PreviousArea.OnEnterArea(false, fastForward);
         PreviousArea.WarnAboutTouch();
         

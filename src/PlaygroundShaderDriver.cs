@@ -19,7 +19,7 @@ public class PlaygroundShaderDriver : MonoBehaviour
 
     void Update()
     {
-        float dt = Time.deltaTime * Time.timeScale;
+        float dt = Time.deltaTime;
 
         // Ensure there isn't a wrapping error
         windPhase = Mathf.Repeat(windPhase + dt * windFrequency, 1.0f);

@@ -110,8 +110,9 @@ public class RuntimeSceneManager : MonoBehaviour
     Camera desiredCamera;
     Camera currentCamera;
 
-    SortedList<float, string> groupCameraDistances = new SortedList<float, string>();
-    SortedList<float, string> groupPlayerDistances = new SortedList<float, string>();
+    // The comparer never reports two distances equal, so groups at the same distance both get a rank.
+    SortedList<float, string> groupCameraDistances = new SortedList<float, string>(Comparer<float>.Create((a, b) => a < b ? -1 : 1));
+    SortedList<float, string> groupPlayerDistances = new SortedList<float, string>(Comparer<float>.Create((a, b) => a < b ? -1 : 1));
 
     bool groupsLoadingUnloading = false;
 
@@ -205,8 +206,6 @@ public class RuntimeSceneManager : MonoBehaviour
             {
                 GroupInfo groupInfo = sceneData[i].groupInfo;
                 float distance = Vector3.Distance(groupInfo.bounds.center, currentCamera.transform.position);
-                // SortedList keys must be unique, so two groups at exactly the same distance make
-                // Add throw.
                 groupCameraDistances.Add(distance, groupInfo.groupName);
             }
             cameraFrustumPlanes = GeometryUtility.CalculateFrustumPlanes(currentCamera);
@@ -401,7 +400,7 @@ public class RuntimeSceneManager : MonoBehaviour
             {
                 loadingOperations.RemoveAt(i);
 
-                if (op.scene != null && op.scene.groupInfo != null && op.scene.groupInfo.lodObject != null)
+                if (op != null && op.scene != null && op.scene.groupInfo != null && op.scene.groupInfo.lodObject != null)
                 {
                     op.scene.groupInfo.lodObject.SetActive(false);
                 }
@@ -504,6 +503,12 @@ public class RuntimeSceneManager : MonoBehaviour
             if (loadingQueue.Count > 0 || unloadingQueue.Count > 0)
             {
                 groupsLoadingUnloading = true;
+            }
+            else if (completedLoadingCallback != null)
+            {
+                // Nothing to load or unload: the request is complete now.
+                completedLoadingCallback.Invoke();
+                completedLoadingCallback = null;
             }
         }
         else if (autoLoadScenes)

@@ -10,7 +10,7 @@ public class SoundGroupVolumeStoryAction : SimpleStoryAction
 	/// <summary>
 	/// Group names are not validated by SoundGroup, so a typo is silently ignored.
 	/// </summary>
-	public string groupName = "globals";
+	public string groupName = "global";
 	public float newVolume = 1f;
 	public bool interpolateVolume = true;
 	public float interpolationTime = 1f;
@@ -52,9 +52,8 @@ public class SoundGroupVolumeStoryAction : SimpleStoryAction
 	/// </summary>
 	public override void DeinitializeAction(bool reset = false)
 	{
-		// The stored volume is restored even if ExecuteAction never ran. In that case it is the
-		// default of 0.
-		if (resetAtDeinitialize)
+		// The stored volume is restored only when ExecuteAction ran and stored it.
+		if (resetAtDeinitialize && IsActionDone())
 		{
 			if (interpolateVolume)
 			{

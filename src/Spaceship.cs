@@ -31,6 +31,7 @@ public class Spaceship : InteractibleObject {
 
 	// Use this for initialization
 	void Start () {
+      base.Start();
       animator = gameObject.GetComponentInChildren<Animator>();
 	  animator.logWarnings = false;
 	  SetIdle();
@@ -144,6 +145,7 @@ public class Spaceship : InteractibleObject {
 	
 	// Update is called once per frame
 	void Update () {
+      base.Update();
       if (flying)
       {
         currentRocketSpeed += acceleration * Time.deltaTime;

@@ -177,7 +177,7 @@ public class SpawnStoryAction : StoryAction
       // spawnTransform.
       spawnedObj.transform.localScale = spawnScale;
 
-      var actor = spawnedObj.GetComponentInChildren<StoryAgent>();
+      var actor = spawnedObj.GetComponentInChildren<StoryAgent>(true);
 
       if (actor != null)
       {
@@ -198,7 +198,7 @@ public class SpawnStoryAction : StoryAction
   {
     if (spawnedObj != null)
     {
-      var actor = spawnedObj.GetComponentInChildren<StoryAgent>();
+      var actor = spawnedObj.GetComponentInChildren<StoryAgent>(true);
 
       if (actor != null)
       {

@@ -170,11 +170,11 @@ public abstract class StoryAction : MonoBehaviour
       {
         string loggStageName = parentActionGroup != null ? parentActionGroup.name : "<root>";
         string newStageName = group != null ? group.name : "<root>";
-        Debug.LogWarning($"A story condition is referred multiple times in the story action area! Current Group: {loggStageName} New Group: {newStageName}", this);
+        Debug.LogWarning($"A story action is referred multiple times in the story action area! Current Group: {loggStageName} New Group: {newStageName}", this);
       }
       else
       {
-        Debug.LogWarning($"A story condition is referred multiple times in the story action area! Current Stage: {parentStageIndex} New Stage: {stageIndex}", this);
+        Debug.LogWarning($"A story action is referred multiple times in the story action area! Current Stage: {parentStageIndex} New Stage: {stageIndex}", this);
       }
     }
 

@@ -58,12 +58,13 @@ public class StoryActionArea : PlayerActionArea
         return result;
       }
       // The setter marks the first value letters as complete and moves them from the unfinished
-      // list to the finished one.
+      // list to the finished one; letters already complete stay where they are.
       internal set
       {
-        this.incomplete.AddRange(this.letters);
         for (int i = 0; i < value; i++)
         {
+          if (this.letterState[i])
+            continue;
           this.letterState[i] = true;
           this.complete.Add(this.letters[i]);
           this.incomplete.Remove(this.letters[i]);
@@ -359,6 +360,11 @@ public class StoryActionArea : PlayerActionArea
           }
 
           this.animator.logWarnings = logWarnings;
+
+          // An animator switched off with its actors ignores these writes, so the reset bools
+          // replace the pose saved when the actors were switched off, to be replayed on return.
+          this.tmpAnimParams = new Dictionary<string, bool>(this.animParams);
+          this.layerStates = null;
         }
 
         if (this.spawnObjects != null)
@@ -475,6 +481,7 @@ public class StoryActionArea : PlayerActionArea
   bool isFinalizing;
   bool isLeaving;
   bool areaDone;
+  bool rewardUnlocked;
   bool savedProgress;
 
   // If true, story area will try force out the player.
@@ -691,10 +698,11 @@ public class StoryActionArea : PlayerActionArea
     }
     else
     {
-      // UnlockNextReward runs only on the first transition to done, so advancing past the last
-      // stage again does not grant a second reward.
-      if (!this.areaDone)
+      // UnlockNextReward runs only on the first transition to done after entering, so advancing
+      // past the last stage again does not grant a second reward.
+      if (!this.rewardUnlocked)
       {
+        this.rewardUnlocked = true;
         this.UnlockNextReward();
       }
       this.areaDone = true;
@@ -953,6 +961,7 @@ public class StoryActionArea : PlayerActionArea
     this.finalizeStage.Initialize(this, -1, null, false);
 
     this.areaDone = false;
+    this.rewardUnlocked = false;
     SetStoryStage(0);
 
     this.playerInArea = true;
@@ -1157,7 +1166,7 @@ public class StoryActionArea : PlayerActionArea
     var list = new List<GameObject>();
     for (int i = 0; i < this.letterSpawnObjects.Length; i++)
     {
-      if (this.letterSpawnObjects[i].Letter == letter)
+      if (char.ToLower(this.letterSpawnObjects[i].Letter) == letter)
       {
         list.Add(this.letterSpawnObjects[i].spawner);
       }
@@ -1174,7 +1183,7 @@ public class StoryActionArea : PlayerActionArea
     letter = char.ToLower(letter);
     for (int i = 0; i < this.letterSpawnObjects.Length; i++)
     {
-      if (this.letterSpawnObjects[i].Letter == letter)
+      if (char.ToLower(this.letterSpawnObjects[i].Letter) == letter)
       {
         return this.letterSpawnObjects[i].spawner;
       }

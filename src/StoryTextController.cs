@@ -31,7 +31,7 @@ public class StoryTextController : MonoBehaviour {
             instance = this;
     }
 
-    void OnDestory()
+    void OnDestroy()
     {
         if (instance == this)
             instance = null;

@@ -193,9 +193,9 @@ public class TextBox : GUIInputObject
 		inputCaret = Mathf.Clamp(inputCaret, 0, mText.Length);
 		// Crops around the caret position plus one so the text near the caret stays visible within
 		// maxVisualLength.
-		text = TextUtility.CropText(mesh.font, text, inputCaret + 1, maxVisualLength);
 		if (mesh != null)
 		{
+			text = TextUtility.CropText(mesh.font, text, inputCaret + 1, maxVisualLength);
 			mesh.text = text;
 		}
 		if (flag)
@@ -217,9 +217,9 @@ public class TextBox : GUIInputObject
 		fake = true;
 		fakeLength = len;
 		string text = string.Empty.PadLeft(len, '*');
-		text = TextUtility.CropText(mesh.font, text, maxVisualLength);
 		if (mesh != null)
 		{
+			text = TextUtility.CropText(mesh.font, text, maxVisualLength);
 			mesh.text = text;
 		}
 	}

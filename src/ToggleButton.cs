@@ -185,6 +185,11 @@ public class ToggleButton : GUIInputObject
 	/// </summary>
 	protected override void OnPressed(TouchEvent ev)
 	{
+		// Acts on the tap only, as CheckBox and TextBox do; the BeginTouch before it is ignored.
+		if (ev.flag != TouchFlag.Tap)
+		{
+			return;
+		}
 		if (group != null)
 		{
 			ToggleOn();

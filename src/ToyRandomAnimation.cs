@@ -9,7 +9,7 @@ public class ToyRandomAnimation : MonoBehaviour {
 
 
 
-	private void Start () {
+	private void OnEnable () {
 		this.animator = this.GetComponent<Animator>();
 		// A random first delay keeps several toys from animating in sync.
 		this.Invoke( "NextAnimation", Random.Range( 0.1F, 4.0F ) );

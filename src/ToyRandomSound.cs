@@ -12,13 +12,12 @@ public class ToyRandomSound : MonoBehaviour {
 
 
 
-	private void Start () {
+	private void OnEnable () {
 		this.Invoke( "PlayClip", Random.Range( this.minSoundDelay, this.maxSoundDelay ) );
 	}
 
 
 	private void OnDisable () {
-		// Start is not run again on re-enable, so after disabling the sounds stay off.
 		this.CancelInvoke( "PlayClip" );
 	}
 

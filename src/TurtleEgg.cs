@@ -35,6 +35,7 @@ public class TurtleEgg : InteractibleObject
 	
 	void Start()
 	{
+		base.Start();
 		this.aliveTimer = 0.0f;
 		this.removeTimer = 0.0f;
 		this.removeEgg = false;
@@ -46,6 +47,7 @@ public class TurtleEgg : InteractibleObject
 	/// </summary>
 	void Update ()
 	{
+		base.Update();
 		if(!this.removeEgg)
 		{
 			// Translate into the ground
@@ -91,8 +93,7 @@ public class TurtleEgg : InteractibleObject
 			if(this.babyTurtlePrefab)
 				this.SpawnBabyTurtle();
 			
-			// This calls the same method again. removeEgg is now true, so that call returns false.
-			return this.OnPlayerInteraction(playerObject, interactPos);
+			return base.OnPlayerInteraction(playerObject, interactPos);
 		}
 		
 		return false;

@@ -17,7 +17,7 @@ public class WaitActionsStoryCondition : StoryCondition
 		for (int i = 0; i < actions.Length; ++i)
 		{
 			if (actions[i] == null)
-				Debug.LogWarning("BeforeActionsStoryCondition has action at index " + i + " set to null!", this);
+				Debug.LogWarning("WaitActionsStoryCondition has action at index " + i + " set to null!", this);
 		}
 	}
 

@@ -15,6 +15,8 @@ public class WordPromptController : MonoBehaviour {
     public char[] letters;
 
     private List<WordPromptLetterController> letterControllers;
+    // Slot index of each position in the word, -1 where the letter has no slot.
+    private int[] slotIndices;
 
     public Transform IconActiveTextPosition;
     public Transform IconInactiveTextPosition;
@@ -58,7 +60,7 @@ public class WordPromptController : MonoBehaviour {
         originalScale = this.transform.localScale;
     }
 
-    void OnDestory()
+    void OnDestroy()
     {
         if (instance == this)
             instance = null;
@@ -91,15 +93,17 @@ public class WordPromptController : MonoBehaviour {
         
         DestroyOldWord();
 
-        // Letters that have no sprite are skipped, so controller indices can differ from character
-        // positions in the word.
+        // Letters that have no sprite are skipped; callers still address letters by their position
+        // in the word, which slotIndices maps to the slot.
         this.letterControllers = new List<WordPromptLetterController>(word.Length);
+        this.slotIndices = new int[word.Length];
 
 
         totalWidth = 0f;
         //create a new renderer of the letter
         for (int i = 0; i < word.Length; i++)
         {
+            slotIndices[i] = -1;
             if (GetSprite.getSprite.LetterExists(word[i]))
             {
                 //place as clone
@@ -111,8 +115,8 @@ public class WordPromptController : MonoBehaviour {
                 if (newLetter != null)
                 {
                     this.letterControllers.Add(newLetter);
-                    // The character position i is passed as the slot index, even when earlier
-                    // characters were skipped.
+                    slotIndices[i] = letterControllers.Count - 1;
+                    // The character position i is what the letter is guessed at in the word.
                     newLetter.SetLetter(word[i], i, hideGlyphs);
                     newLetter.SetCompleteOnTouch(completeOnTouch);
                     totalWidth += sprite.GetComponent<Renderer>().bounds.size.x + letterSeparation;
@@ -129,12 +133,10 @@ public class WordPromptController : MonoBehaviour {
         {
             for (int i = 0; i < letterControllers.Count; i++)
             {
-                Vector3 currentLetterLocalPosition = letterControllers[i].transform.position;
-
                 float letterSize = letterControllers[i].GetComponent<Renderer>().bounds.size.x + letterSeparation;
                 // This assumes every letter has the same width: for letter width 1 the positions
                 // are spaced by one unit and centred on zero.
-                currentLetterLocalPosition = new Vector3(currentLetterLocalPosition.x + (letterSize * .5f) + (letterSize * i) - (totalWidth * .5f), 0.0f, -5.0f);
+                Vector3 currentLetterLocalPosition = new Vector3((letterSize * .5f) + (letterSize * i) - (totalWidth * .5f), 0.0f, -5.0f);
 
                 letterControllers[i].transform.localPosition = currentLetterLocalPosition;
             }
@@ -161,8 +163,14 @@ public class WordPromptController : MonoBehaviour {
         }        
     }
 
+    private int SlotIndex(int wordPosition)
+    {
+        return (slotIndices != null && wordPosition >= 0 && wordPosition < slotIndices.Length) ? slotIndices[wordPosition] : -1;
+    }
+
     public Transform GetLetterTransform(int index)
     {
+        index = SlotIndex(index);
         if (this.letterControllers != null
          && index >= 0
          && index < letterControllers.Count)
@@ -203,7 +211,7 @@ public class WordPromptController : MonoBehaviour {
                 // The first matching letter wins, even if letter rectangles overlap.
                 if (screenRect.Contains(clickPoint))
                 {
-                    index = i;
+                    index = System.Array.IndexOf(slotIndices, i);
                     // Distance in screen pixels from the centre of the letter's rectangle.
                     distance = (screenRect.center - new Vector2(clickPoint.x, clickPoint.y)).magnitude;
 
@@ -230,6 +238,7 @@ public class WordPromptController : MonoBehaviour {
 
     public void HighlightIndex(int index)
     {
+        index = SlotIndex(index);
         if (this.letterControllers != null)
         {
             for (int i = 0; i < this.letterControllers.Count; i++)
@@ -248,6 +257,7 @@ public class WordPromptController : MonoBehaviour {
 
     public void TurnOffHighlight(int index)
     {
+        index = SlotIndex(index);
         if (this.letterControllers != null)
         {
             for (int i = 0; i < this.letterControllers.Count; i++)
@@ -267,6 +277,7 @@ public class WordPromptController : MonoBehaviour {
     /// </summary>
     public void PromptIndex(int index, float soundRepeatDelay)
     {
+        index = SlotIndex(index);
         if (this.letterControllers != null)
         {
             for (int i = 0; i < this.letterControllers.Count; i++)
@@ -310,6 +321,7 @@ public class WordPromptController : MonoBehaviour {
 
     public void SetLetterRipple(int index, bool enabled)
     {
+        index = SlotIndex(index);
         // letterControllers must already exist; unlike the other methods this one does not check
         // for null.
         if (index >= 0 && index < letterControllers.Count)
@@ -324,6 +336,7 @@ public class WordPromptController : MonoBehaviour {
 
     public void SetLetterComplete(int index)
     {
+        index = SlotIndex(index);
         if (letterControllers != null
          && index >= 0
          && index < letterControllers.Count)

@@ -26,6 +26,8 @@ namespace RenvoVex
 
             if (player.navMeshAgent != null)
             {
+                // The states before this one (AI, idle, rail, trail) leave the agent disabled.
+                player.navMeshAgent.enabled = true;
                 // Rotation is driven here through UpdateRotation, so the agent must not turn the
                 // player itself.
                 player.navMeshAgent.updateRotation = false;

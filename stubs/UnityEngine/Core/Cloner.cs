@@ -131,6 +131,35 @@ namespace UnityEngine
 			return obj;
 		}
 
+		// Gives the serialized fields that hold nothing what Unity's serializer gives them: an empty string,
+		// array or list, and a new object of a [Serializable] class (seven levels deep at most, as Unity does).
+		internal static void FillSerialized(object target, int depth)
+		{
+			if (depth > 7) return;
+			for (var t = target.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
+				foreach (var f in t.GetFields(Fields))
+				{
+					if (!IsSerialized(f, false)) continue;
+					var type = f.FieldType;
+					object value = f.GetValue(target);
+					bool serializableClass = type.IsClass && !typeof(Object).IsAssignableFrom(type) && type.IsDefined(typeof(SerializableAttribute), false);
+					if (value != null)
+					{
+						if (serializableClass) FillSerialized(value, depth + 1);
+						continue;
+					}
+					if (type == typeof(string)) value = "";
+					else if (type.IsArray && type.GetArrayRank() == 1) value = Array.CreateInstance(type.GetElementType(), 0);
+					else if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) value = Activator.CreateInstance(type);
+					else if (serializableClass && !type.IsAbstract && type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+					{
+						value = Activator.CreateInstance(type, true);
+						FillSerialized(value, depth + 1);
+					}
+					if (value != null) f.SetValue(target, value);
+				}
+		}
+
 		static object CloneAsset(Object original)
 		{
 			var copy = (Object)Activator.CreateInstance(original.GetType(), true);

@@ -21,6 +21,8 @@ namespace UnityEngine
 
 		internal static void Reset()
 		{
+			// The objects of the previous run are destroyed, as they are when the player quits.
+			foreach (var go in s_objects.Where(g => !g.m_destroyed && g.transform.m_parent == null).ToArray()) DestroyNow(go);
 			s_objects.Clear();
 			s_destroyQueue.Clear();
 			s_fixedAccumulator = 0f;
@@ -73,7 +75,9 @@ namespace UnityEngine
 		internal static void Activate(GameObject go)
 		{
 			if (!go.m_activeSelf || go.m_destroyed) return;
-			foreach (var c in go.m_components.ToArray()) AwakeAndEnable(c);
+			// The engine's own components are ready before the scripts' Awake, as in Unity.
+			foreach (var c in go.m_components.ToArray()) if (!(c is MonoBehaviour)) AwakeAndEnable(c);
+			foreach (var c in go.m_components.ToArray()) if (c is MonoBehaviour) AwakeAndEnable(c);
 			foreach (var child in go.transform.m_children.ToArray()) Activate(child.m_gameObject);
 		}
 
@@ -95,9 +99,11 @@ namespace UnityEngine
 			if (now && !wasActive) Activate(go);
 			else if (!now && wasActive)
 			{
+				// activeSelf is kept: a move under an inactive parent leaves it true.
+				bool self = go.m_activeSelf;
 				go.m_activeSelf = true;
 				Deactivate(go);
-				go.m_activeSelf = false;
+				go.m_activeSelf = self;
 			}
 		}
 

@@ -39,6 +39,20 @@ namespace UnityEngine
 			PlayerPrefs.Reset();
 			Log.Clear();
 			Application.isQuitting = false;
+			Application.platform = RuntimePlatform.Android;
+			Application.systemLanguage = SystemLanguage.English;
+			Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+			Application.targetFrameRate = -1;
+			Screen.width = 1280;
+			Screen.height = 720;
+			Screen.fullScreen = false;
+			Screen.dpi = 160f;
+			Screen.sleepTimeout = SleepTimeout.SystemSetting;
+			Cursor.visible = true;
+			SystemInfo.deviceModel = "Stand-in Device";
+			SystemInfo.deviceType = DeviceType.Handheld;
+			SystemInfo.systemMemorySize = 2048;
+			TouchScreenKeyboard.Reset();
 			DataPath = dataPath ?? DefaultDataPath();
 			SceneManager.Reset();
 		}

@@ -74,6 +74,7 @@ namespace UnityEngine
 				foreach (var t in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
 					if (t != null && GetComponent(t) == null) AddComponent(t);
 			var c = (Component)Activator.CreateInstance(componentType, true);
+			if (c is MonoBehaviour) Cloner.FillSerialized(c, 0);
 			AttachComponent(c);
 			Engine.OnComponentAdded(c);
 			return c;
@@ -122,6 +123,7 @@ namespace UnityEngine
 		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
 		public void SendMessage(string methodName, object value, SendMessageOptions options)
 		{
+			if (m_destroyed) throw new MissingReferenceException("The object of type 'GameObject' has been destroyed but you are still trying to access it.");
 			if (!MessageCache.Send(this, methodName, value) && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
@@ -168,5 +170,11 @@ namespace UnityEngine
 			return Engine.LiveObjects().Where(g => g.activeInHierarchy && g.m_tag == tag).ToArray();
 		}
 
+	}
+
+	// Thrown by a call on a GameObject that has been destroyed.
+	public class MissingReferenceException : Exception
+	{
+		public MissingReferenceException(string message) : base(message) { }
 	}
 }

@@ -137,6 +137,7 @@ namespace UnityEngine.SceneManagement
 		internal static void Build(int handle, Action build)
 		{
 			int previous = Engine.CurrentSceneHandle;
+			var before = new HashSet<GameObject>(Engine.LiveObjects());
 			Engine.CurrentSceneHandle = handle;
 			Engine.DeferAwake++;
 			try { build(); }
@@ -145,7 +146,8 @@ namespace UnityEngine.SceneManagement
 				Engine.DeferAwake--;
 				Engine.CurrentSceneHandle = previous == handle ? handle : s_activeHandle;
 			}
-			foreach (var go in new Scene(handle).GetRootGameObjects()) Engine.Activate(go);
+			// Every root the build made wakes, those it sent to DontDestroyOnLoad too.
+			foreach (var go in Engine.LiveObjects().Where(g => g.transform.parent == null && !before.Contains(g)).ToArray()) Engine.Activate(go);
 		}
 	}
 }

@@ -1,0 +1,29 @@
+using System;
+using System.Reflection;
+using UnityEngine;
+
+namespace Tests.ToyJobs
+{
+	// Scene building: children and the private fields a scene sets in the inspector.
+	static class Scene
+	{
+		const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+
+		public static GameObject Child(GameObject parent, string name)
+		{
+			var go = new GameObject(name);
+			if (parent != null) go.transform.SetParent(parent.transform, false);
+			return go;
+		}
+
+		public static void Set(object target, string name, object value)
+		{
+			for (Type t = target.GetType(); t != null; t = t.BaseType)
+			{
+				FieldInfo f = t.GetField(name, Fields);
+				if (f != null) { f.SetValue(target, value); return; }
+			}
+			throw new MissingFieldException(target.GetType().Name, name);
+		}
+	}
+}
