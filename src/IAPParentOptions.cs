@@ -1,8 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// The parent options window. With no product it shows the general options (restoring
-/// purchases); with a product id it shows that product's purchase options, whose buy button makes
+/// The parent options window. With no product it shows the general options; with a product id it shows that product's purchase options, whose buy button makes
 /// the purchase through RalvonexIAP. The result goes to IAPGUIController, which closes the buy
 /// prompt, and then to its success or failure handler.
 /// </summary>
@@ -12,7 +11,6 @@ public class IAPParentOptions : GUIWindow
 	public GameObject purchaseOptions;
 	public BadaTextMesh productNameText;
 	public Button buyButton;
-	public Button restoreButton;
 
 	string productID = string.Empty;
 
@@ -45,11 +43,6 @@ public class IAPParentOptions : GUIWindow
 			buyButton.eventReceivers = new GameObject[] { gameObject };
 			buyButton.eventMessage = "BuyButtonPressed";
 		}
-		if (restoreButton != null)
-		{
-			restoreButton.eventReceivers = new GameObject[] { gameObject };
-			restoreButton.eventMessage = "RestoreButtonPressed";
-		}
 
 		SetOpen(true);
 	}
@@ -61,20 +54,7 @@ public class IAPParentOptions : GUIWindow
 			return;
 		}
 
-		RalvonexIAP iap = RalvonexIAP.instance;
-		if (iap == null)
-		{
-			Debug.LogWarning("[IAPParentOptions] No store to buy " + productID);
-			OnPurchaseResult(productID, RalvonexIAP.PurchaseResult.Error);
-			return;
-		}
-
-		iap.BuyProduct(productID, OnPurchaseResult);
-	}
-
-	void RestoreButtonPressed(Button.Event ev)
-	{
-		RalvonexIAP.RestoreTransactions();
+		RalvonexIAP.instance.BuyProduct(productID, OnPurchaseResult);
 	}
 
 	void OnPurchaseResult(string productID, RalvonexIAP.PurchaseResult result)

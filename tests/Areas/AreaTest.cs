@@ -31,6 +31,7 @@ namespace Tests.Areas
 			SetStatic(typeof(Map), "lastAreaDone", false);
 			SetStatic(typeof(GUIWindow), "OpenWindowsStackTop", null);
 			TapSequencer.exiting = false;
+			((IDictionary)typeof(PlayerProgression).GetField("storybooks", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
 			SetStatic(typeof(SoundGroup), "hasLoadedSettings", false);
 			SetStatic(typeof(SoundGroup), "temporaryVolGroups", null);
 			SetStatic(typeof(SoundGroup), "exclusivePrio", -1);

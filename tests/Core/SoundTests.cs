@@ -9,11 +9,6 @@ namespace Tests.Core
 	{
 		public SoundTests()
 		{
-			// Sound groups are static, shared by the whole run of the game: each test is a new run.
-			var flags = BindingFlags.NonPublic | BindingFlags.Static;
-			typeof(SoundGroup).GetField("hasLoadedSettings", flags).SetValue(null, false);
-			typeof(SoundGroup).GetField("exclusivePrio", flags).SetValue(null, -1);
-			typeof(SoundGroup).GetField("exclusivePlayingCount", flags).SetValue(null, 0);
 			SoundGroup.ExclusiveIdleTime = 0.2f;
 			SoundGroup.ExclusiveOtherFadeTime = 0f;
 			SoundGroup.ExclusiveOtherResetTime = 0f;

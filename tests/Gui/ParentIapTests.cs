@@ -50,7 +50,6 @@ namespace Tests.Gui
 				options.purchaseOptions = Child("purchase", options.transform);
 				options.productNameText = Make<BadaTextMesh>("Option product", options.transform);
 				options.buyButton = NewButton("Options buy", V(0f, -200f), options.purchaseOptions.transform);
-				options.restoreButton = NewButton("Restore", V(0f, 200f), options.generalOptions.transform);
 				parents.parentOptionsButton = NewButton("Parent options button", V(500f, 300f));
 				more?.Invoke();
 			});
@@ -158,8 +157,6 @@ namespace Tests.Gui
 			Wait(0.5f);
 			Assert.True(options.isOpen && options.generalOptions.activeSelf && !options.purchaseOptions.activeSelf);
 			Assert.False(button.isShown);
-			Tap(options.restoreButton);
-			Assert.True(options.isOpen);
 
 			options.SetOpen(false);
 			Wait(0.6f);

@@ -131,8 +131,9 @@ namespace UnityEngine
 			return obj;
 		}
 
-		// Gives the serialized fields that hold nothing what Unity's serializer gives them: an empty string,
-		// array or list, and a new object of a [Serializable] class (seven levels deep at most, as Unity does).
+		// What Unity's serializer gives a script's serialized fields when it loads it: an empty string, array or
+		// list where a field holds nothing, and a new object of a [Serializable] class whose own fields (and those
+		// of the objects in its arrays and lists) get the same, seven levels deep at most, as Unity does.
 		internal static void FillSerialized(object target, int depth)
 		{
 			if (depth > 7) return;
@@ -142,22 +143,27 @@ namespace UnityEngine
 					if (!IsSerialized(f, false)) continue;
 					var type = f.FieldType;
 					object value = f.GetValue(target);
-					bool serializableClass = type.IsClass && !typeof(Object).IsAssignableFrom(type) && type.IsDefined(typeof(SerializableAttribute), false);
-					if (value != null)
+					if (value == null)
 					{
-						if (serializableClass) FillSerialized(value, depth + 1);
-						continue;
+						if (type == typeof(string)) value = "";
+						else if (type.IsArray && type.GetArrayRank() == 1) value = Array.CreateInstance(type.GetElementType(), 0);
+						else if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) value = Activator.CreateInstance(type);
+						else if (IsSerializableClass(type) && !type.IsAbstract && type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+							value = Activator.CreateInstance(type, true);
+						if (value == null) continue;
+						f.SetValue(target, value);
 					}
-					if (type == typeof(string)) value = "";
-					else if (type.IsArray && type.GetArrayRank() == 1) value = Array.CreateInstance(type.GetElementType(), 0);
-					else if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) value = Activator.CreateInstance(type);
-					else if (serializableClass && !type.IsAbstract && type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+					if (value is IList list && !(value is string))
 					{
-						value = Activator.CreateInstance(type, true);
-						FillSerialized(value, depth + 1);
+						foreach (var item in list) if (item != null && IsSerializableClass(item.GetType())) FillSerialized(item, depth + 1);
 					}
-					if (value != null) f.SetValue(target, value);
+					else if (IsSerializableClass(value.GetType())) FillSerialized(value, depth + 1);
 				}
+		}
+
+		static bool IsSerializableClass(Type type)
+		{
+			return type.IsClass && !typeof(Object).IsAssignableFrom(type) && type.IsDefined(typeof(SerializableAttribute), false) && type != typeof(string);
 		}
 
 		static object CloneAsset(Object original)

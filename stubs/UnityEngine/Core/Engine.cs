@@ -50,6 +50,7 @@ namespace UnityEngine
 			if (!c.m_awoken)
 			{
 				c.m_awoken = true;
+				if (c is MonoBehaviour) Cloner.FillSerialized(c, 0);
 				c.EngineAwake();
 				Call(c, "Awake");
 			}
