@@ -7,24 +7,20 @@ namespace Tests.Areas
 {
 	// The chain of areas the player moves along: entering and leaving, the arrows to the next and
 	// previous area, discs bound to scene objects, the start area and the paygate.
-	public class AreaChainTests : AreaTest
+	public class AreaChainTests : EngineTest
 	{
-		Farm farm;
-		StartActionArea beach;
-		PlayerTransitionArea bridge;
-		PaygateActionArea shop;
-		FarmCamera.CameraConfiguration bridgeView;
+		readonly Farm farm;
+		readonly StartActionArea beach;
+		readonly PlayerTransitionArea bridge;
+		readonly PaygateActionArea shop;
+		readonly FarmCamera.CameraConfiguration bridgeView = new FarmCamera.CameraConfiguration();
 
-		void BuildChain()
+		public AreaChainTests()
 		{
 			farm = Farm.Build(f =>
 			{
 				f.SceneGroups(new[] { "Beach", "beach", "bridge", "" }, new[] { "Bridge", "bridge", "shop", "beach" }, new[] { "Shop", "shop", "", "bridge" });
-				f.map.areas = new[]
-				{
-					new Map.Area { areaID = "start-id", areaKey = "start", areaName = "Beach" },
-					new Map.Area { areaID = "bridge-id", areaKey = "bridge", areaName = "Bridge" },
-				};
+				f.map.areas = new[] { new Map.Area { areaID = "start-id", areaName = "Beach" }, new Map.Area { areaID = "bridge-id", areaName = "Bridge" } };
 			});
 			beach = farm.Area<StartActionArea>("Beach", "start-id", "start");
 			beach.playerMoveTransform = Go("BeachSpot", null, new Vector3(2f, 0f, 0f)).transform;
@@ -34,19 +30,23 @@ namespace Tests.Areas
 			bridge = farm.Area<PlayerTransitionArea>("Bridge", "bridge-id", "bridge");
 			bridge.Camera = farm.camera;
 			bridge.overrideCameraSettings = true;
-			bridgeView = bridge.cameraSettings = new FarmCamera.CameraConfiguration { CameraFOV = 50f };
+			bridge.cameraSettings = bridgeView;
 			shop = farm.Area<PaygateActionArea>("Shop", "shop-id", "shop");
 			shop.productID = "island-pack";
 			Farm.Chain(beach, bridge, shop);
+			EngineHost.Step();
+		}
+
+		void EnterBeach()
+		{
+			beach.EnterArea(false);
+			Assert.True(EngineHost.StepUntil(() => !beach.IsBusy, 10f));
 		}
 
 		[Fact]
 		public void EnteredAreaIsCurrentWithItsCameraAndSceneGroupsAndLeavingClearsThem()
 		{
-			BuildChain();
-			EngineHost.Step();
 			var defaultView = farm.camera.CurrentCameraSettings;
-
 			bridge.EnterArea(true);
 			Assert.Same(bridge, Map.CurrentArea);
 			Assert.Same(bridgeView, farm.camera.CurrentCameraSettings);
@@ -74,9 +74,8 @@ namespace Tests.Areas
 		[Fact]
 		public void ArrowsMoveToTheNextAndPreviousAreasWithTheirCamerasAndGroups()
 		{
-			BuildChain();
-			beach.EnterArea(false);
-			Assert.True(EngineHost.StepUntil(() => !beach.IsBusy && Farm.Loaded("beach") && Farm.Loaded("bridge"), 10f));
+			EnterBeach();
+			Assert.True(EngineHost.StepUntil(() => Farm.Loaded("beach") && Farm.Loaded("bridge"), 3f));
 
 			beach.EnterNextArea(false);
 			EngineHost.Step();
@@ -99,17 +98,12 @@ namespace Tests.Areas
 		[Fact]
 		public void NextAreaIsRefusedWhileTheNextStoryIsNotOwned()
 		{
-			BuildChain();
-			var castleGo = Go("Castle");
-			castleGo.SetActive(false);
-			var castle = castleGo.AddComponent<StoryActionArea>();
-			castle.areaID = new ActionAreaID();
+			var castle = Hidden<StoryActionArea>("Castle", null);
+			castle.areaID = new ActionAreaID { key = "castle" };
 			Set(castle.areaID, "id", "castle-id");
-			Set(castle.areaID, "key", "castle");
 			Farm.Chain(beach, bridge, castle);
 			farm.db.products = new[] { new ActionAreaDatabase.ProductGroup { productID = "castle-pack", areaIDs = new[] { "castle-id" } } };
-			beach.EnterArea(false);
-			Assert.True(EngineHost.StepUntil(() => !beach.IsBusy, 10f));
+			EnterBeach();
 
 			beach.EnterNextArea(false);
 			EngineHost.Step(3);
@@ -125,53 +119,42 @@ namespace Tests.Areas
 		[Fact]
 		public void DiscBoundToASceneObjectPokesItOnlyWhileItsAreaIsCurrent()
 		{
-			BuildChain();
-			var bellGo = Go("Bell", null, new Vector3(10f, 0f, 0f));
-			var bell = bellGo.AddComponent<InteractibleObject>();
-			bell.interactionRenderers = new Renderer[0];
+			var bell = Make<InteractibleObject>("Bell");
 			bell.interactionSound = Clip("ding");
 			bridge.nfcInteractables.Add(new PlayerActionArea.NFCInteractables { interactables = new[] { bell }, nfcDisk = Toys.ToyType.Button });
-			int Dings() { return Object.FindObjectsOfType<AudioSource>().Count(a => a.clip == bell.interactionSound); }
-			beach.EnterArea(false);
-			Assert.True(EngineHost.StepUntil(() => !beach.IsBusy, 10f));
+			int Dings(Toys.ToyType disc)
+			{
+				Toys.ToyEventManager.SimulateScan(disc);
+				return All<AudioSource>().Count(a => a.clip == bell.interactionSound);
+			}
+			EnterBeach();
+			Assert.Equal(0, Dings(Toys.ToyType.Button));
 
-			Toys.ToyEventManager.SimulateScan(Toys.ToyType.Button);
-			Assert.Equal(0, Dings());
-
-			// Reached by the arrow, the area's disc pokes the bell...
+			// Reached by the arrow, the area's disc pokes the bell, and no longer once the player
+			// has moved back.
 			beach.EnterNextArea(false);
 			EngineHost.Step();
 			Assert.Same(bridge, Map.CurrentArea);
-			Toys.ToyEventManager.SimulateScan(Toys.ToyType.MeowMeow);
-			Assert.Equal(0, Dings());
-			Toys.ToyEventManager.SimulateScan(Toys.ToyType.Button);
-			Assert.Equal(1, Dings());
-
-			// ...and no longer once the player has moved back.
+			Assert.Equal(0, Dings(Toys.ToyType.MeowMeow));
+			Assert.Equal(1, Dings(Toys.ToyType.Button));
 			bridge.EnterPreviousArea(false);
 			EngineHost.Step(2);
 			Assert.Same(beach, Map.CurrentArea);
-			Toys.ToyEventManager.SimulateScan(Toys.ToyType.Button);
-			Assert.Equal(1, Dings());
+			Assert.Equal(1, Dings(Toys.ToyType.Button));
 
 			// Entered and left directly, the same holds.
 			beach.LeaveArea(false, false);
 			bridge.EnterArea(true);
-			Toys.ToyEventManager.SimulateScan(Toys.ToyType.Button);
-			Assert.Equal(2, Dings());
+			Assert.Equal(2, Dings(Toys.ToyType.Button));
 			bridge.LeaveArea(false, false);
-			Toys.ToyEventManager.SimulateScan(Toys.ToyType.Button);
-			Assert.Equal(2, Dings());
+			Assert.Equal(2, Dings(Toys.ToyType.Button));
 		}
 
 		[Fact]
 		public void StartAreaWalksThePlayerInShowsTheStartControlsAndPreparesWhatIsAhead()
 		{
-			BuildChain();
-			var reward = Prefab("Turtle");
 			var party = farm.Area<PartyActionArea>("Party");
-			party.animalGroups = new PartyAnimalGroup[0];
-			party.unlockableRewards = new[] { new PartyActionArea.UnlockableReward { id = "turtle", prefab = reward, spawnPoints = new[] { Go("Nest", null, new Vector3(50f, 0f, 0f)).transform } } };
+			party.unlockableRewards = new[] { new PartyActionArea.UnlockableReward { id = "turtle", prefab = Prefab("Turtle"), spawnPoints = new[] { Go("Nest").transform } } };
 			farm.unlockables.unlockableItems.Add(new Unlockables.Unlockable { nameID = "turtle", unlockedCount = 1, maxCount = 3 });
 			Farm.Chain(beach, bridge, party);
 			EngineHost.Step();
@@ -190,21 +173,16 @@ namespace Tests.Areas
 			Assert.True((farm.player.transform.position - beach.playerMoveTransform.position).magnitude < 0.6f);
 			EngineHost.StepSeconds(1f);
 			Assert.True(Vector3.Dot(farm.player.transform.forward, Vector3.forward) > 0.98f);
-			Assert.True(farm.parents.parentOptionsButton.isShown);
-			Assert.True(farm.arrows.startButton.isShown);
-			Assert.True(farm.arrows.pulsateRightArrow);
+			Assert.True(farm.parents.parentOptionsButton.isShown && farm.arrows.startButton.isShown && farm.arrows.pulsateRightArrow);
 
 			beach.EnterNextArea(false);
 			EngineHost.Step(3);
-			Assert.False(farm.parents.parentOptionsButton.isShown);
-			Assert.False(farm.arrows.startButton.isShown);
-			Assert.False(farm.arrows.pulsateRightArrow);
+			Assert.False(farm.parents.parentOptionsButton.isShown || farm.arrows.startButton.isShown || farm.arrows.pulsateRightArrow);
 		}
 
 		[Fact]
 		public void PaygateAsksForItsProductHoldsThePlayerAndLetsThemOnOnceItIsBought()
 		{
-			BuildChain();
 			var dock = farm.Area<PlayerTransitionArea>("Dock", "dock-id", "dock");
 			dock.Camera = farm.camera;
 			Farm.Chain(beach, bridge, shop, dock);
@@ -219,6 +197,7 @@ namespace Tests.Areas
 			EngineHost.StepSeconds(1f);
 			Assert.Same(shop, Map.CurrentArea);
 
+			// Moving on without the product asks again and stays.
 			farm.buyPrompt.HideBuyPrompt();
 			EngineHost.Step();
 			shop.EnterNextArea(false);

@@ -6,14 +6,9 @@ using static Tests.Areas.Parts;
 namespace Tests.Areas
 {
 	// The world's ambient pieces: water, floating things, wildlife, emitters, spawners, fades and lights.
-	public class EnvironmentTests : AreaTest
+	public class EnvironmentTests : EngineTest
 	{
-		static BoxCollider Ground(float top = 0f)
-		{
-			var ground = Make<BoxCollider>("Ground", null, new Vector3(0f, top - 0.5f, 0f));
-			ground.size = new Vector3(100f, 1f, 100f);
-			return ground;
-		}
+		static void Ground(float top) { Make<BoxCollider>("Ground", null, new Vector3(0f, top - 0.5f, 0f)).size = new Vector3(100f, 1f, 100f); }
 
 		[Fact]
 		public void TouchEffectSpawnsAtTheTouchAndTheOceanRipplesThere()
@@ -21,25 +16,21 @@ namespace Tests.Areas
 			var farm = Farm.Build();
 			var ocean = Make<MeshRenderer>("Ocean");
 			ocean.sharedMaterial = Mat("water");
-			var go = Go("Shallows", null, new Vector3(0f, 5f, 0f));
-			go.SetActive(false);
-			var touch = go.AddComponent<InteractEffect>();
-			touch.interactionRenderers = new Renderer[0];
-			touch.spawnEffect = Prefab("Droplets");
-			touch.spawnClips = new[] { Clip("plip") };
-			go.AddComponent<OceanSplash>().oceanRenderer = ocean;
-			Solid(touch, 2f);
-			go.SetActive(true);
-			EngineHost.Step();
+			var touch = Made<InteractEffect>("Shallows", new Vector3(0f, 5f, 0f), o =>
+			{
+				o.spawnEffect = Prefab("Droplets");
+				o.spawnClips = new[] { Clip("plip") };
+				o.gameObject.AddComponent<OceanSplash>().oceanRenderer = ocean;
+				Solid(o, 2f);
+			});
 
 			farm.Tap(touch);
-			var drops = Object.FindObjectsOfType<Transform>().Single(t => t.name == "Droplets(Clone)");
-			Assert.Equal(-1f, drops.position.z, 2);
+			var drops = Spawned("Droplets").position;
+			Assert.Equal(-1f, drops.z, 2);
 			Assert.True(Heard(touch.spawnClips[0]));
 			EngineHost.StepSeconds(0.5f);
 			Vector4 splash = Vec(ocean.material, "_SplashParams");
-			Assert.Equal(drops.position.x, splash.x, 2);
-			Assert.Equal(drops.position.z, splash.y, 2);
+			Assert.Equal(new Vector2(drops.x, drops.z), new Vector2(splash.x, splash.y));
 			Assert.InRange(splash.z, 0.9f, 1.2f);
 			Assert.Equal(6f, splash.w);
 			EngineHost.StepSeconds(10f);
@@ -76,17 +67,15 @@ namespace Tests.Areas
 			leaf.size = 0.25f;
 			leaf.speed = Mathf.PI;
 
-			float top = float.MinValue, bottom = float.MaxValue;
-			for (int i = 0; i < 60; i++)
+			var heights = Enumerable.Range(0, 60).Select(i =>
 			{
 				EngineHost.Step();
-				top = Mathf.Max(top, buoy.transform.position.y);
-				bottom = Mathf.Min(bottom, buoy.transform.position.y);
 				Assert.InRange(leaf.transform.position.y, 1.749f, 2.251f);
-			}
-			Assert.InRange(top, 0.45f, 0.5f);
-			Assert.InRange(bottom, -0.5f, -0.45f);
-			Assert.InRange(Vector3.Distance(new Vector3(3f, 0f, 3f), buoy.transform.position), 0f, 1.5f);
+				return buoy.transform.position.y;
+			}).ToArray();
+			Assert.InRange(heights.Max(), 0.45f, 0.5f);
+			Assert.InRange(heights.Min(), -0.5f, -0.45f);
+			Assert.True(Vector3.Distance(new Vector3(3f, 0f, 3f), buoy.transform.position) < 1.5f);
 
 			// The leaf bobs around a new rest point once its base is moved.
 			leaf.transform.localPosition = new Vector3(0f, 10f, 0f);
@@ -98,7 +87,7 @@ namespace Tests.Areas
 		[Fact]
 		public void BirdPoopSplashesWhereItLandsAndIsGone()
 		{
-			Ground();
+			Ground(0f);
 			var splat = Clip("splat");
 			var poop = Make<SphereCollider>("Poop", null, new Vector3(2f, 3f, 0f));
 			poop.radius = 0.1f;
@@ -109,9 +98,8 @@ namespace Tests.Areas
 
 			Assert.True(EngineHost.StepUntil(() => poop == null, 3f));
 			Assert.True(Heard(splat));
-			var mark = Object.FindObjectsOfType<Transform>().Single(t => t.name == "Splat(Clone)");
-			Assert.InRange(mark.position.y, -0.2f, 0.3f);
-			Assert.Equal(2f, mark.position.x, 3);
+			Assert.InRange(Spawned("Splat").position.y, -0.2f, 0.3f);
+			Assert.Equal(2f, Spawned("Splat").position.x, 3);
 		}
 
 		[Fact]
@@ -119,34 +107,27 @@ namespace Tests.Areas
 		{
 			var farm = Farm.Build();
 			var pop = Clip("pop");
-			var bubbleFx = Prefab("PopFx");
-			FishBubble Bubble(string name, Vector3 at)
+			FishBubble Bubble(Vector3 at, float speed)
 			{
-				var go = Go(name, null, at);
-				go.SetActive(false);
-				go.AddComponent<Rigidbody>().useGravity = false;
-				go.AddComponent<SphereCollider>().radius = 1f;
-				var b = go.AddComponent<FishBubble>();
-				b.interactionRenderers = new Renderer[0];
-				b.popSound = pop;
-				b.popParticleEffect = bubbleFx;
-				b.initialForwardVelocity = 0.5f;
-				b.automaticallyPopTime = 2f;
-				go.SetActive(true);
-				return b;
+				return Made<FishBubble>("Bubble", at, b =>
+				{
+					b.gameObject.AddComponent<Rigidbody>().useGravity = false;
+					b.gameObject.AddComponent<SphereCollider>().radius = 1f;
+					b.popSound = pop;
+					b.popParticleEffect = Prefab("PopFx");
+					b.initialForwardVelocity = speed;
+					b.automaticallyPopTime = 2f;
+				});
 			}
-			var near = Bubble("NearBubble", new Vector3(0f, 5f, 0f));
-			var far = Bubble("FarBubble", new Vector3(20f, 5f, 20f));
-			far.initialForwardVelocity = 10f;
+			var near = Bubble(new Vector3(0f, 5f, 0f), 0.5f);
+			var far = Bubble(new Vector3(20f, 5f, 20f), 10f);
 			EngineHost.Step(2);
 			Assert.True(far.GetComponent<Rigidbody>().velocity.z > 9f);
 
 			farm.Tap(near);
-			Assert.True(near == null);
+			Assert.True(near == null && far != null);
 			Assert.True(Heard(pop));
 			Assert.Equal(1, Count("PopFx"));
-			Assert.True(far != null);
-
 			Assert.True(EngineHost.StepUntil(() => far == null, 2f));
 			Assert.Equal(2, Count("PopFx"));
 		}
@@ -171,16 +152,12 @@ namespace Tests.Areas
 		public void BalloonIsPulledToItsPointAndSwingsBackHome()
 		{
 			var farm = Farm.Build();
-			var go = Go("Balloon", null, new Vector3(0f, 5f, 0f));
-			go.SetActive(false);
-			var balloon = go.AddComponent<BalloonInteractible>();
-			balloon.interactionRenderers = new Renderer[0];
-			balloon.interactionTarget = Go("Up", null, new Vector3(0f, 8f, 0f)).transform;
-			balloon.timeForMoving = 0.2f;
-			Solid(balloon, 2f);
-			go.SetActive(true);
-			EngineHost.Step();
-
+			var balloon = Made<BalloonInteractible>("Balloon", new Vector3(0f, 5f, 0f), o =>
+			{
+				o.interactionTarget = Go("Up", null, new Vector3(0f, 8f, 0f)).transform;
+				o.timeForMoving = 0.2f;
+				Solid(o, 2f);
+			});
 			farm.Tap(balloon);
 			Assert.True(EngineHost.StepUntil(() => balloon.transform.position.y > 7.85f, 3f));
 			Assert.True(EngineHost.StepUntil(() => balloon.transform.position == new Vector3(0f, 5f, 0f), 5f));
@@ -190,59 +167,52 @@ namespace Tests.Areas
 		public void EmitterLeavesGrowingPiecesOnTheGroundAlongItsWayAndRemovesThemAll()
 		{
 			Ground(0.5f);
-			var flower = Prefab("Flower", f => f.AddComponent<SpawnGrow>().growTime = 0.5f);
-			var trail = Go("Trail");
+			var trail = Go("Trail").transform;
 			var emitter = Make<ObjectEmitter>("Emitter", null, new Vector3(0f, 2f, 0f));
-			emitter.objectBase = trail.transform;
+			emitter.objectBase = trail;
 			emitter.hitLayers = -1;
-			emitter.prefabs = new[] { flower };
+			emitter.prefabs = new[] { Prefab("Flower", f => f.AddComponent<SpawnGrow>().growTime = 0.5f) };
 			EngineHost.Step();
 
 			emitter.transform.position = new Vector3(3.5f, 2f, 0f);
 			EngineHost.Step(2);
-			Assert.Equal(3, trail.transform.childCount);
-			var pieces = Enumerable.Range(0, 3).Select(i => trail.transform.GetChild(i)).ToArray();
+			var pieces = trail.Cast<Transform>().ToArray();
 			Assert.Equal(new[] { 1f, 2f, 3f }, pieces.Select(p => System.MathF.Round(p.position.x, 3)));
 			Assert.All(pieces, p => Assert.Equal(0.5f, p.position.y, 3));
 			Assert.All(pieces, p => Assert.True(p.localScale.x < 0.2f));
 
 			emitter.transform.position = new Vector3(4.6f, 2f, 0f);
 			EngineHost.StepSeconds(0.6f);
-			Assert.Equal(4, trail.transform.childCount);
+			Assert.Equal(4, trail.childCount);
 			Assert.All(pieces, p => Assert.Equal(1f, p.localScale.x, 3));
 
 			emitter.RemoveAll();
 			EngineHost.Step();
 			Assert.All(pieces, p => Assert.True(p.localScale.x < 1f));
 			EngineHost.StepSeconds(0.2f);
-			Assert.Equal(0, trail.transform.childCount);
+			Assert.Equal(0, trail.childCount);
 		}
 
 		[Fact]
 		public void SpawnerPlacesItsPrefabFadedOutAndResetPutsItsEffectsBack()
 		{
-			var renderer = (Renderer)null;
-			var prefab = Prefab("Chest", go =>
+			var spawner = Made<SpawnObject>("ChestSpot", new Vector3(5f, 0f, 0f), s =>
 			{
-				go.transform.localPosition = new Vector3(9f, 9f, 9f);
-				var fx = new GameObject("Glitter").AddComponent<ParticleSystem>();
-				fx.transform.parent = go.transform;
-				var calm = new GameObject("Dust").AddComponent<ParticleSystem>();
-				calm.transform.parent = go.transform;
-				var main = calm.main;
-				main.playOnAwake = false;
-				var fade = go.AddComponent<ColorFadeInOut>();
-				renderer = go.AddComponent<MeshRenderer>();
-				renderer.sharedMaterial = Mat("chest");
-				fade.renderers = new[] { renderer };
-				fade.fadeTime = 0.5f;
-				fade.start = new Color(0f, 0f, 0f, 0f);
-				fade.end = Color.white;
+				s.prefab = Prefab("Chest", go =>
+				{
+					new GameObject("Glitter").AddComponent<ParticleSystem>().transform.parent = go.transform;
+					var dust = new GameObject("Dust").AddComponent<ParticleSystem>();
+					dust.transform.parent = go.transform;
+					var main = dust.main;
+					main.playOnAwake = false;
+					var fade = go.AddComponent<ColorFadeInOut>();
+					fade.renderers = new Renderer[] { go.AddComponent<MeshRenderer>() };
+					fade.renderers[0].sharedMaterial = Mat("chest");
+					fade.fadeTime = 0.5f;
+				});
+				s.localPosition = new Vector3(0f, 1f, 0f);
+				s.localRotation = new Vector3(0f, 90f, 0f);
 			});
-			var spawner = Make<SpawnObject>("ChestSpot", null, new Vector3(5f, 0f, 0f));
-			spawner.prefab = prefab;
-			spawner.localPosition = new Vector3(0f, 1f, 0f);
-			spawner.localRotation = new Vector3(0f, 90f, 0f);
 			EngineHost.Step();
 
 			var chest = spawner.transform.GetChild(0);
@@ -252,15 +222,13 @@ namespace Tests.Areas
 			EngineHost.StepSeconds(0.6f);
 			Assert.True(fader.isFadedOut);
 
-			var glitter = chest.Find("Glitter").GetComponent<ParticleSystem>();
-			var dust = chest.Find("Dust").GetComponent<ParticleSystem>();
+			ParticleSystem glitter = chest.Find("Glitter").GetComponent<ParticleSystem>(), dust = chest.Find("Dust").GetComponent<ParticleSystem>();
 			glitter.Stop();
 			dust.Play();
 			fader.FadeIn();
 			EngineHost.StepSeconds(0.6f);
 			spawner.ResetObject();
-			Assert.True(glitter.isPlaying);
-			Assert.False(dust.isPlaying);
+			Assert.True(glitter.isPlaying && !dust.isPlaying);
 			EngineHost.StepSeconds(0.6f);
 			Assert.True(fader.isFadedOut);
 		}
@@ -272,9 +240,8 @@ namespace Tests.Areas
 			lamp.sharedMaterial = Mat("lamp");
 			var fade = lamp.gameObject.AddComponent<ColorFadeInOut>();
 			fade.renderers = new Renderer[] { lamp };
-			fade.fadeTime = 1f;
 			fade.start = Color.black;
-			fade.end = Color.white;
+			fade.fadeTime = 1f;
 			Assert.True(fade.IsFadedIn);
 
 			fade.FadeOut();
@@ -283,7 +250,6 @@ namespace Tests.Areas
 			EngineHost.StepSeconds(0.6f);
 			Assert.True(fade.isFadedOut);
 			Assert.Equal(Color.black, lamp.material.GetColor("_Color"));
-
 			fade.FadeIn();
 			EngineHost.StepSeconds(1.1f);
 			Assert.Equal(Color.white, lamp.material.GetColor("_Color"));
@@ -292,18 +258,15 @@ namespace Tests.Areas
 		[Fact]
 		public void ParticleObjectIsRemovedOnceNoneOfItsParticlesPlay()
 		{
-			var fx = Go("Firework");
-			fx.SetActive(false);
-			foreach (float length in new[] { 0.5f, 1f })
+			var fx = Made<ParticleDespawn>("Firework", Vector3.zero, d =>
 			{
-				var ps = Make<ParticleSystem>("Burst" + length, fx.transform);
-				var main = ps.main;
-				main.loop = false;
-				main.duration = length;
-			}
-			fx.AddComponent<ParticleDespawn>();
-			fx.SetActive(true);
-
+				foreach (float length in new[] { 0.5f, 1f })
+				{
+					var main = Make<ParticleSystem>("Burst", d.transform).main;
+					main.loop = false;
+					main.duration = length;
+				}
+			});
 			EngineHost.StepSeconds(0.8f);
 			Assert.True(fx != null);
 			EngineHost.StepSeconds(0.3f);
@@ -318,7 +281,6 @@ namespace Tests.Areas
 			var morning = Make<SunLightSource>("Morning", null, new Vector3(1f, 10f, 0f));
 			morning.transform.rotation = Quaternion.Euler(30f, 0f, 0f);
 			var evening = Make<SunLightSource>("Evening", null, new Vector3(-1f, 10f, 0f));
-			evening.transform.rotation = Quaternion.Euler(10f, 180f, 0f);
 			EngineHost.Step();
 			Assert.Equal(evening.transform.position, light.transform.position);
 
@@ -340,7 +302,7 @@ namespace Tests.Areas
 
 			EngineHost.Step(30);
 			Vector4 wind = Shader.GetGlobalVector("_Wind");
-			Assert.Equal(new Vector3(1f, 0f, 0.5f), new Vector3(wind.x, wind.y, wind.z));
+			Assert.Equal(new Vector4(1f, 0f, 0.5f, wind.w), wind);
 			Assert.Equal(0.125f * 2f * Mathf.PI, wind.w, 3);
 			Assert.Equal(new Vector4(0.1f, 0.2f, 0.3f, 0f), Shader.GetGlobalVector("_Wind2"));
 			Assert.Equal(0.025f, Shader.GetGlobalFloat("_SnowPeriod1"), 4);

@@ -6,43 +6,29 @@ using static Tests.Areas.Parts;
 namespace Tests.Areas
 {
 	// The world map: what it shows, teleporting to an owned area, refusing a locked one.
-	public class MapTests : AreaTest
+	public class MapTests : EngineTest
 	{
 		readonly Farm farm;
 		readonly StartActionArea beach;
 		readonly PlayerTransitionArea meadow, forest;
 		readonly Button[] buttons;
-		readonly Color locked = new Color(0.7f, 0.7f, 0.7f, 0.7f);
 
 		public MapTests()
 		{
+			string[] keys = { "start", "meadow", "forest", "castle" }, ids = { "book-start", "meadow-id", "forest-id", "castle-id" }, needs = { "", "book-start", "book-start", "forest-id" };
 			Button[] b = null;
 			farm = Farm.Build(f =>
 			{
-				b = new[] { "start", "meadow", "forest", "castle" }.Select(key =>
+				f.mapGui.teleportButtons = b = keys.Select(key =>
 				{
-					var button = NewButton("Map-" + key, f.mapWindow.transform, key);
+					var button = NewButton("Map-" + key, f.mapGui.window.transform, key);
 					button.gameObject.AddComponent<SpriteRenderer>();
 					button.stateInactive = Go("inactive", button.transform);
-					button.eventReceivers = new[] { f.mapGui.gameObject };
-					button.eventMessage = "OnMapAreaPress";
+					Listen(button, f.mapGui, "OnMapAreaPress");
 					return button;
 				}).ToArray();
-				f.mapGui.teleportButtons = b;
-				f.map.areas = new[]
-				{
-					new Map.Area { areaID = "book-start", areaKey = "start", storybookKey = "book", areaName = "Beach" },
-					new Map.Area { areaID = "meadow-id", areaKey = "meadow", storybookKey = "book", areaName = "Meadow" },
-					new Map.Area { areaID = "forest-id", areaKey = "forest", storybookKey = "book", areaName = "Forest" },
-					new Map.Area { areaID = "castle-id", areaKey = "castle", storybookKey = "book", areaName = "Castle" },
-				};
-				f.db.areas = new[]
-				{
-					new ActionAreaDatabase.ActionArea { id = "book-start" },
-					new ActionAreaDatabase.ActionArea { id = "meadow-id", requireAreaID = "book-start" },
-					new ActionAreaDatabase.ActionArea { id = "forest-id", requireAreaID = "book-start" },
-					new ActionAreaDatabase.ActionArea { id = "castle-id", requireAreaID = "forest-id" },
-				};
+				f.map.areas = keys.Select((k, i) => new Map.Area { areaID = ids[i], areaKey = k, storybookKey = "book", areaName = k }).ToArray();
+				f.db.areas = ids.Select((id, i) => new ActionAreaDatabase.ActionArea { id = id, requireAreaID = needs[i] }).ToArray();
 				f.db.products = new[] { new ActionAreaDatabase.ProductGroup { productID = "forest-pack", areaIDs = new[] { "forest-id", "castle-id" } } };
 			});
 			buttons = b;
@@ -56,55 +42,46 @@ namespace Tests.Areas
 			farm.map.areas[2].teleportArea = forest;
 			beach.EnterArea(false);
 			EngineHost.StepUntil(() => !beach.IsBusy, 10f);
+			farm.mapGui.Show();
+			EngineHost.Step();
 		}
 
-		static Color Tint(Button b) { return b.GetComponent<SpriteRenderer>().color; }
+		Color Tint(int i) { return buttons[i].GetComponent<SpriteRenderer>().color; }
+		bool Barred(int i) { return buttons[i].stateInactive.activeSelf; }
 
 		[Fact]
 		public void MapShowsTheAreasThatCanBeSeenAndMarksThoseThatCannotBeEntered()
 		{
-			farm.mapGui.Show();
-			EngineHost.Step();
-			Assert.True(farm.mapGui.IsOpen);
-
 			// The player stands at the start: the marker takes its place.
+			Assert.True(farm.mapGui.IsOpen);
 			Assert.True(farm.mapGui.playerMarker.isShown);
 			Assert.Equal(buttons[0].transform.localPosition, farm.mapGui.playerMarker.transform.localPosition);
 			Assert.False(buttons[0].isShown);
 
-			// The meadow is seen and free; the forest is seen but not owned.
-			Assert.Equal(Color.white, Tint(buttons[1]));
-			Assert.False(buttons[1].stateInactive.activeSelf);
-			Assert.Equal(Color.white, Tint(buttons[2]));
-			Assert.True(buttons[2].stateInactive.activeSelf);
-
-			// The castle waits for the forest's story; until it is owned it offers its purchase.
-			Assert.Equal(locked, Tint(buttons[3]));
+			// The meadow is seen and free, the forest seen but not owned, the castle waits for the
+			// forest's story and until it is owned offers its purchase.
+			Assert.Equal(new[] { Color.white, Color.white, new Color(0.7f, 0.7f, 0.7f, 0.7f) }, new[] { Tint(1), Tint(2), Tint(3) });
+			Assert.Equal(new[] { false, true }, new[] { Barred(1), Barred(2) });
 			Assert.True(buttons[3].enabled);
 			farm.db.UpdateProduct("forest-pack", true, false);
 			farm.mapGui.ReloadVisuals();
-			Assert.False(buttons[3].enabled);
-			Assert.False(buttons[2].stateInactive.activeSelf);
+			Assert.False(buttons[3].enabled || Barred(2));
 
 			PlayerProgression.SetStoryCompleted("book", "forest-id");
 			farm.mapGui.ReloadVisuals();
-			Assert.Equal(Color.white, Tint(buttons[3]));
+			Assert.Equal(Color.white, Tint(3));
 			Assert.True(buttons[3].enabled);
 		}
 
 		[Fact]
 		public void TeleportToAnOwnedAreaFadesOutMovesThePlayerAndFadesBackIn()
 		{
-			farm.mapGui.Show();
-			EngineHost.Step();
-			var fadeRenderer = farm.fade.GetComponent<SpriteRenderer>();
-
+			var fade = farm.fade.GetComponent<SpriteRenderer>();
 			buttons[1].SimulateClick();
 			Assert.True(farm.map.IsTeleporting);
 			Assert.False(farm.mapGui.IsOpen);
 			EngineHost.Step(2);
-			Assert.True(ScreenFade.IsFadingOut);
-			Assert.True(fadeRenderer.enabled);
+			Assert.True(ScreenFade.IsFadingOut && fade.enabled);
 			Assert.Same(beach, Map.CurrentArea);
 
 			Assert.True(EngineHost.StepUntil(() => Map.CurrentArea == meadow, 2f));
@@ -113,19 +90,14 @@ namespace Tests.Areas
 			Assert.True(Logged("Leaving action area: Beach"));
 			Assert.True(Logged("[Analytics] ActionArea event=Teleport key=meadow"));
 			Assert.IsType<FarmPlayerIdle>(farm.player.stateMachine.state);
-
 			Assert.True(EngineHost.StepUntil(() => !farm.map.IsTeleporting, 2f));
-			Assert.True(EngineHost.StepUntil(() => !fadeRenderer.enabled, 2f));
-			Assert.False(ScreenFade.IsBusy);
+			Assert.True(EngineHost.StepUntil(() => !fade.enabled && !ScreenFade.IsBusy, 2f));
 			NoExceptions();
 		}
 
 		[Fact]
 		public void LockedAreaIsRefusedAndOffersItsProductUntilItIsBought()
 		{
-			farm.mapGui.Show();
-			EngineHost.Step();
-
 			Assert.False(farm.map.Teleport(farm.map.areas[2]));
 			Assert.True(Logged("Failed to teleport to: forest-id"));
 
@@ -135,11 +107,11 @@ namespace Tests.Areas
 			Assert.False(farm.map.IsTeleporting);
 			Assert.Same(beach, Map.CurrentArea);
 
+			// The store's result path records the purchase; the map then lets the player in.
 			farm.db.UpdateProduct("forest-pack", true, true);
 			farm.buyPrompt.HideBuyPrompt();
 			EngineHost.Step(2);
-			Assert.False(buttons[2].stateInactive.activeSelf);
-
+			Assert.False(Barred(2));
 			buttons[2].SimulateClick();
 			Assert.True(EngineHost.StepUntil(() => Map.CurrentArea == forest, 3f));
 		}

@@ -7,7 +7,7 @@ namespace Tests.Areas
 {
 	// The pieces around the letter creatures: the despawn jet, the body offset, sound and particle
 	// feedback, special interactions, the reset volume and the party spawn bar.
-	public class NemieHelperTests : AreaTest
+	public class NemieHelperTests : EngineTest
 	{
 		static Track Path(string name, Vector3 from, Vector3 to)
 		{
@@ -21,14 +21,12 @@ namespace Tests.Areas
 		{
 			Make<Camera>("Main").tag = "MainCamera";
 			var a = NewNemie('A', new Vector3(0f, 0f, 0f), go => NewAnimator(go).SetBool("WalkOnGround", true));
-			var jumper = a.gameObject.AddComponent<JumpBehaviour>();
-			jumper.jumpTime = 0.5f;
+			a.gameObject.AddComponent<JumpBehaviour>().jumpTime = 0.5f;
 			var b = NewNemie('B', new Vector3(2f, 0f, 0f));
 			EngineHost.StepSeconds(0.5f);
 
-			var jetGo = Go("Jet");
-			jetGo.SetActive(false);
-			var jet = jetGo.AddComponent<NemieDespawnJet>();
+			var jet = Hidden<NemieDespawnJet>("Jet", null);
+			var jetGo = jet.gameObject;
 			jet.pickUpTime = 1f;
 			jet.enterTrack = Path("In", new Vector3(0f, 10f, -20f), new Vector3(0f, 3f, 0f));
 			jet.exitTrack = Path("Out", new Vector3(0f, 3f, 0f), new Vector3(0f, 10f, 20f));
@@ -48,27 +46,21 @@ namespace Tests.Areas
 			Assert.True(jetGo.activeSelf);
 			Assert.Equal(new Vector3(0f, 10f, -20f), jetGo.transform.position);
 			EngineHost.Step();
-			Assert.True(controller.forwardParticleSystem[0].isPlaying);
-			Assert.False(controller.hoverParticleSystem[0].isPlaying);
+			Assert.True(controller.forwardParticleSystem[0].isPlaying && !controller.hoverParticleSystem[0].isPlaying);
 
 			Assert.True(EngineHost.StepUntil(() => jet.CurrentState == NemieDespawnJet.State.PickUp, 5f));
 			EngineHost.Step();
-			Assert.True(controller.jetAnimator.GetBool("open"));
-			Assert.True(controller.hoverParticleSystem[0].isPlaying);
-			Assert.False(controller.forwardParticleSystem[0].isPlaying);
-			Assert.All(new[] { a, b }, n => Assert.Same(controller.seat, n.transform.parent));
-			Assert.All(new[] { a, b }, n => Assert.False(n.randomMovement || n.PhysicsActive));
+			Assert.True(controller.jetAnimator.GetBool("open") && controller.hoverParticleSystem[0].isPlaying && !controller.forwardParticleSystem[0].isPlaying);
+			Assert.All(new[] { a, b }, n => Assert.True(n.transform.parent == controller.seat && !n.randomMovement && !n.PhysicsActive));
 			Assert.False(a.GetComponent<Animator>().GetBool("WalkOnGround"));
 			EngineHost.StepSeconds(0.6f);
 			Assert.True((a.transform.position - (controller.seat.position + Vector3.up * 0.7f)).magnitude < 0.01f);
 
 			Assert.True(EngineHost.StepUntil(() => jet.CurrentState == NemieDespawnJet.State.Exiting, 2f));
-			Assert.True(controller.forwardParticleSystem[0].isPlaying);
-			Assert.False(controller.jetAnimator.GetBool("open"));
+			Assert.True(controller.forwardParticleSystem[0].isPlaying && !controller.jetAnimator.GetBool("open"));
 			Assert.True(EngineHost.StepUntil(() => jet.CurrentState == NemieDespawnJet.State.Idle, 5f));
 			EngineHost.Step();
-			Assert.True(a == null && b == null);
-			Assert.False(jetGo.activeSelf);
+			Assert.True(a == null && b == null && !jetGo.activeSelf);
 		}
 
 		[Fact]
@@ -133,8 +125,7 @@ namespace Tests.Areas
 			var audio = nemie.GetComponent<AudioSource>();
 			var trail = nemie.GetComponentInChildren<NemieParticleController>().dragParticleEffect;
 			EngineHost.Step();
-			Assert.True(audio.isPlaying && audio.clip == spawn);
-			Assert.False(trail.isPlaying);
+			Assert.True(audio.isPlaying && audio.clip == spawn && !trail.isPlaying);
 
 			// Once the spawn sound is over, the idle loop fades out and stops.
 			EngineHost.StepSeconds(1.1f);
@@ -146,14 +137,11 @@ namespace Tests.Areas
 			EngineHost.StepSeconds(1.5f);
 
 			nemie.DoInteract(true);
-			Assert.True(Heard(scan));
-			Assert.True(trail.isPlaying);
+			Assert.True(Heard(scan) && trail.isPlaying);
 
 			nemie.SimulateCaught(0);
 			EngineHost.Step(2);
-			Assert.True(audio.isPlaying && audio.clip == loop && audio.loop);
-			Assert.Equal(1f, audio.volume);
-			Assert.True(trail.isPlaying);
+			Assert.True(audio.isPlaying && audio.clip == loop && audio.loop && audio.volume == 1f && trail.isPlaying);
 			Assert.True(EngineHost.StepUntil(() => Heard(done), 3f));
 			Assert.True(trail.isPlaying);
 			EngineHost.StepSeconds(0.6f);
@@ -169,12 +157,10 @@ namespace Tests.Areas
 			{
 				NewAnimator(go);
 				var special = Make<NemieSpecialInteraction>("Special", go.transform);
-				dance = special.gameObject.AddComponent<NemieBehaviour>();
-				dance.animatorTrigger = "dance";
-				sulk = special.gameObject.AddComponent<NemieBehaviour>();
-				sulk.animatorTrigger = "sulk";
-				spin = special.gameObject.AddComponent<NemieBehaviour>();
-				spin.animatorTrigger = "spin";
+				NemieBehaviour Act(string trigger) { var act = special.gameObject.AddComponent<NemieBehaviour>(); act.animatorTrigger = trigger; return act; }
+				dance = Act("dance");
+				sulk = Act("sulk");
+				spin = Act("spin");
 				special.interactionEntries = new[]
 				{
 					new NemieSpecialInteraction.BehaviourEntry { nemieInteractionLetters = "C", canDoAlone = true, onlyWithDefines = new[] { "grumpy" }, availableBehaviours = new[] { sulk } },
@@ -186,22 +172,18 @@ namespace Tests.Areas
 			EngineHost.StepSeconds(0.5f);
 
 			a.DoInteract(false);
-			Assert.True(animator.GetBool("spin"));
-			Assert.False(animator.GetBool("dance") || animator.GetBool("sulk"));
-			Assert.False(a.IsBouncing);
+			Assert.True(animator.GetBool("spin") && !animator.GetBool("dance") && !animator.GetBool("sulk") && !a.IsBouncing);
 			EngineHost.Step();
 
 			var b = NewNemie('B', new Vector3(3f, 0f, 0f), go => NewAnimator(go));
 			EngineHost.StepSeconds(0.5f);
 			a.DoInteract(false);
-			Assert.True(animator.GetBool("dance"));
-			Assert.True(b.GetComponent<Animator>().GetBool("dance"));
+			Assert.True(animator.GetBool("dance") && b.GetComponent<Animator>().GetBool("dance"));
 			EngineHost.Step();
 
 			a.defines = new[] { "grumpy" };
 			a.DoInteract(false);
-			Assert.True(animator.GetBool("sulk"));
-			Assert.False(b.GetComponent<Animator>().GetBool("sulk"));
+			Assert.True(animator.GetBool("sulk") && !b.GetComponent<Animator>().GetBool("sulk"));
 		}
 
 		[Fact]
@@ -223,10 +205,53 @@ namespace Tests.Areas
 			EngineHost.StepSeconds(0.35f);
 			Assert.Equal(held, nemie.transform.position.y, 3);
 			EngineHost.StepSeconds(0.3f);
-			Assert.True(nemie.transform.position.y < held - 0.1f);
-			Assert.True(nemie.IsBouncing);
+			Assert.True(nemie.transform.position.y < held - 0.1f && nemie.IsBouncing);
 			Assert.True(EngineHost.StepUntil(() => !nemie.IsBouncing, 1f));
 			Assert.Equal(0f, nemie.transform.position.y, 3);
+		}
+	
+		[Fact]
+		public void SpawnBarShowsAPageOfLettersSpawnsATappedOneAndScrollsToTheLastPage()
+		{
+			var p = PartyIsland.Build(0);
+			var bar = p.farm.spawnBar;
+			bar.lettersPerPage = 3;
+			bar.letters = "ABCDEF".Select((c, i) =>
+			{
+				var letter = Make<PartyIslandLetter>("Letter" + c, bar.letterContainer.transform, new Vector3(120f * i, 0f, 0f));
+				letter.letterButton = NewButton("Button" + c, letter.transform, c.ToString());
+				Solid(letter.letterButton, 100f);
+				Listen(letter.letterButton, bar, "LetterButtonPressed");
+				letter.activeObject = Go("on", letter.transform);
+				letter.inactiveObject = Go("off", letter.transform);
+				return letter;
+			}).ToArray();
+			bar.touchScroll.min = -540f;
+			bar.touchScroll.max = -180f;
+			var scrollRight = NewButton("ScrollRight", bar.transform);
+			Listen(scrollRight, bar, "ScrollRightButton");
+			string Shown() { return new string(bar.letters.Where(l => l.letterButton.GetComponent<Collider>().enabled).Select(l => l.letterButton.buttonData[0]).ToArray()); }
+			p.Arrive();
+			EngineHost.Step();
+			Assert.Equal("ABC", Shown());
+
+			bar.letters[1].letterButton.SimulateClick();
+			Assert.Equal("B", All<Nemie>().Single().nemieCharacter);
+			scrollRight.SimulateClick();
+			Assert.Equal("BCD", Shown());
+			Assert.True(bar.letters[1].activeObject.activeSelf && !bar.letters[1].inactiveObject.activeSelf && !bar.letters[2].activeObject.activeSelf);
+			EngineHost.StepSeconds(1f);
+			Assert.Equal(-300f, bar.letterContainer.transform.localPosition.x, 1);
+
+			// Dragged right past its end, the bar wraps to its last full page.
+			for (int i = 0; i < 3; i++) scrollRight.SimulateClick();
+			Assert.Equal("ABC", Shown());
+			EngineHost.StepSeconds(1f);
+			EngineHost.Drag(new Vector2(640f, 60f), new Vector2(1040f, 60f), 10);
+			EngineHost.Step(12);
+			Assert.Equal("DEF", Shown());
+			EngineHost.StepSeconds(4f);
+			Assert.Equal(-540f, bar.letterContainer.transform.localPosition.x, 1);
 		}
 	}
 }

@@ -5,7 +5,7 @@ using static Tests.Areas.Parts;
 namespace Tests.Areas
 {
 	// The triggers a tapped trigger object fires, and the volume trigger effect.
-	public class TriggerTests : AreaTest
+	public class TriggerTests : EngineTest
 	{
 		readonly Farm farm;
 		readonly InteractableTrigger lever;
@@ -13,35 +13,27 @@ namespace Tests.Areas
 		public TriggerTests()
 		{
 			farm = Farm.Build();
-			var go = Go("Lever", null, new Vector3(0f, 5f, 0f));
-			go.SetActive(false);
-			lever = go.AddComponent<InteractableTrigger>();
-			lever.interactionRenderers = new Renderer[0];
+			lever = Hidden<InteractableTrigger>("Lever", null);
+			lever.transform.position = new Vector3(0f, 5f, 0f);
 			lever.collectTriggersInRuntime = true;
 			Solid(lever, 2f);
 		}
 
-		T Trigger<T>(string name) where T : BaseTrigger
-		{
-			return Make<T>(name, lever.transform, lever.transform.position);
-		}
+		T Trigger<T>() where T : BaseTrigger { return Make<T>(typeof(T).Name, lever.transform, lever.transform.position); }
 
-		void Ready()
+		void TapLever()
 		{
-			lever.gameObject.SetActive(true);
-			EngineHost.Step();
+			if (!lever.gameObject.activeSelf) lever.gameObject.SetActive(true);
+			farm.Tap(lever);
 		}
 
 		[Fact]
 		public void DespawnTriggerRemovesTheStorySpawnedObject()
 		{
-			var despawn = Trigger<TriggerDespawnObject>("Despawn");
-			despawn.spawnID = "crate";
+			Trigger<TriggerDespawnObject>().spawnID = "crate";
 			var crate = Go("Crate");
 			StoryActionArea.ObjectSpawned("crate", crate);
-			Ready();
-
-			farm.Tap(lever);
+			TapLever();
 			Assert.True(crate == null);
 			Assert.False(StoryActionArea.IsObjectSpawned("crate"));
 		}
@@ -49,111 +41,99 @@ namespace Tests.Areas
 		[Fact]
 		public void FollowTrackTriggerSendsItsFollowerDownTheTrackAndIsDoneAtTheEnd()
 		{
-			var follow = Trigger<TriggerFollowTrack>("Follow");
+			var follow = Trigger<TriggerFollowTrack>();
 			var track = Make<Track>("Slide");
 			track.path = new[] { Go("A", track.transform, new Vector3(10f, 0f, 0f)).transform, Go("B", track.transform, new Vector3(14f, 0f, 0f)).transform };
-			follow.trackFollower = Make<TrackFollower>("Cart", null, new Vector3(10f, 0f, 0f));
-			follow.trackFollower.track = track;
-			follow.trackFollower.speed = 2f;
-			follow.trackFollower.enabled = false;
-			Ready();
+			var cart = follow.trackFollower = Make<TrackFollower>("Cart", null, new Vector3(10f, 0f, 0f));
+			cart.track = track;
+			cart.speed = 2f;
+			cart.enabled = false;
 			EngineHost.Step(5);
-			Assert.Equal(new Vector3(10f, 0f, 0f), follow.trackFollower.transform.position);
+			Assert.Equal(new Vector3(10f, 0f, 0f), cart.transform.position);
 
-			farm.Tap(lever);
-			Assert.True(follow.trackFollower.enabled);
-			Assert.False(follow.IsTriggerDone());
+			TapLever();
+			Assert.True(cart.enabled && !follow.IsTriggerDone());
 			Assert.True(EngineHost.StepUntil(() => follow.IsTriggerDone(), 10f));
-			Assert.True((follow.trackFollower.transform.position - new Vector3(14f, 0f, 0f)).magnitude < 0.01f);
+			Assert.True((cart.transform.position - new Vector3(14f, 0f, 0f)).magnitude < 0.01f);
 		}
 
 		[Fact]
 		public void BlendTriggerChangesTheBlendWithinItsRangeAndSoundsSuccessOrFailure()
 		{
-			var blend = Trigger<TriggerModifyBlend>("Blend");
+			var blend = Trigger<TriggerModifyBlend>();
 			var pig = Make<MeshRenderer>("Pig", null, new Vector3(20f, 0f, 0f));
 			pig.sharedMaterial = Mat("pig");
 			pig.sharedMaterial.SetFloat("_BlendValue", 0.6f);
 			blend.blendObject = pig.gameObject;
-			blend.blendOperator = TriggerModifyBlend.BlendOp.Add;
 			blend.blendValue = 0.3f;
 			blend.requireMaxValue = 0.8f;
 			blend.successClip = Clip("scrub");
 			blend.failureClip = Clip("nope");
-			Ready();
 
-			farm.Tap(lever);
+			TapLever();
 			Assert.Equal(0.9f, pig.material.GetFloat("_BlendValue"), 3);
 			Assert.True(Heard(blend.successClip));
-
-			farm.Tap(lever);
+			TapLever();
 			Assert.Equal(0.9f, pig.material.GetFloat("_BlendValue"), 3);
 			Assert.True(Heard(blend.failureClip));
 
 			blend.blendOperator = TriggerModifyBlend.BlendOp.Subtract;
 			blend.requireMaxValue = 1f;
 			blend.blendValue = 2f;
-			farm.Tap(lever);
+			TapLever();
 			Assert.Equal(0f, pig.material.GetFloat("_BlendValue"));
 		}
 
 		[Fact]
 		public void SpikeTriggerPushesItsSpikesOutHoldsThemAndPullsThemBackIn()
 		{
-			var spikes = Trigger<TriggerMoveSpike>("Spikes");
+			var spikes = Trigger<TriggerMoveSpike>();
 			var bed = Go("SpikeBed", null, new Vector3(0f, 0f, 30f));
 			bed.transform.rotation = Quaternion.Euler(0f, 0f, 90f);
-			var spike = Go("Spike", bed.transform, new Vector3(0f, 0f, 30f));
-			spike.transform.localRotation = Quaternion.identity;
-			spikes.moveTransforms = new[] { spike.transform };
+			var spike = Go("Spike", bed.transform, new Vector3(0f, 0f, 30f)).transform;
+			spike.localRotation = Quaternion.identity;
+			spikes.moveTransforms = new[] { spike };
 			spikes.moveLength = 2f;
 			spikes.moveTime = 0.5f;
 			spikes.stayOutTime = 1f;
 			spikes.moveOutCurve = spikes.moveInCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
-			Ready();
 
-			farm.Tap(lever);
-			EngineHost.StepSeconds(0.6f);
 			// Out along the spike's own up, which the bed turns to the world's left.
-			Assert.True((spike.transform.position - new Vector3(-2f, 0f, 30f)).magnitude < 0.01f);
+			TapLever();
+			EngineHost.StepSeconds(0.6f);
+			Assert.True((spike.position - new Vector3(-2f, 0f, 30f)).magnitude < 0.01f);
 			Assert.False(spikes.IsTriggerDone());
 			EngineHost.StepSeconds(0.8f);
-			Assert.True((spike.transform.position - new Vector3(-2f, 0f, 30f)).magnitude < 0.01f);
+			Assert.True((spike.position - new Vector3(-2f, 0f, 30f)).magnitude < 0.01f);
 			Assert.True(EngineHost.StepUntil(() => spikes.IsTriggerDone(), 2f));
-			Assert.Equal(new Vector3(0f, 0f, 30f), spike.transform.position);
+			Assert.Equal(new Vector3(0f, 0f, 30f), spike.position);
 		}
 
 		[Fact]
 		public void AnimationTriggerSetsItsBoolForItsWaitTimeThenClearsIt()
 		{
-			var play = Trigger<TriggerPlayAnimation>("Play");
+			var play = Trigger<TriggerPlayAnimation>();
 			play.animator = NewAnimator(Go("Windmill"));
 			play.animatorBoolName = "spin";
 			play.waitTime = 1f;
-			Ready();
 
-			farm.Tap(lever);
-			Assert.True(play.animator.GetBool("spin"));
-			Assert.False(play.IsTriggerDone());
+			TapLever();
+			Assert.True(play.animator.GetBool("spin") && !play.IsTriggerDone());
 			EngineHost.StepSeconds(1f);
-			Assert.False(play.animator.GetBool("spin"));
-			Assert.True(play.IsTriggerDone());
+			Assert.True(!play.animator.GetBool("spin") && play.IsTriggerDone());
 		}
 
 		[Fact]
 		public void ParticleTriggerPlaysItsParticlesAndIsDoneWhenTheyStop()
 		{
-			var play = Trigger<TriggerPlayParticles>("Confetti");
-			play.particles = Make<ParticleSystem>("ConfettiFx", play.transform);
-			Ready();
+			var play = Trigger<TriggerPlayParticles>();
+			play.particles = Make<ParticleSystem>("Confetti", play.transform);
 			var main = play.particles.main;
-			main.loop = false;
+			main.loop = main.playOnAwake = false;
 			main.duration = 1f;
-			play.particles.Stop();
 
-			farm.Tap(lever);
-			Assert.True(play.particles.isPlaying);
-			Assert.False(play.IsTriggerDone());
+			TapLever();
+			Assert.True(play.particles.isPlaying && !play.IsTriggerDone());
 			Assert.True(EngineHost.StepUntil(() => play.IsTriggerDone(), 1.5f));
 		}
 
@@ -164,21 +144,20 @@ namespace Tests.Areas
 			flag.RotateMin = new Vector3(0f, -40f, 0f);
 			flag.RotateMax = new Vector3(0f, 40f, 0f);
 			flag.frequency = Mathf.PI;
-			var hidden = Make<RotateTriggerEffect>("HiddenFlag");
-			hidden.disableOnExit = true;
+			var hidden = Made<RotateTriggerEffect>("HiddenFlag", Vector3.zero, f => f.disableOnExit = true);
+			float Yaw() { return Mathf.DeltaAngle(0f, flag.transform.eulerAngles.y); }
 			EngineHost.Step();
 			Assert.False(hidden.gameObject.activeSelf);
-			Assert.Equal(0f, Mathf.DeltaAngle(0f, flag.transform.eulerAngles.y), 3);
+			Assert.Equal(0f, Yaw(), 3);
 
 			flag.OnEnter();
 			EngineHost.StepSeconds(0.5f);
-			Assert.Equal(40f, Mathf.DeltaAngle(0f, flag.transform.eulerAngles.y), 0);
+			Assert.Equal(40f, Yaw(), 0);
 			EngineHost.StepSeconds(1f);
-			Assert.Equal(-40f, Mathf.DeltaAngle(0f, flag.transform.eulerAngles.y), 0);
-
+			Assert.Equal(-40f, Yaw(), 0);
 			flag.OnExit();
 			EngineHost.Step();
-			Assert.Equal(0f, Mathf.DeltaAngle(0f, flag.transform.eulerAngles.y), 3);
+			Assert.Equal(0f, Yaw(), 3);
 		}
 	}
 }
