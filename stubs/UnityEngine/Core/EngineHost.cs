@@ -28,7 +28,8 @@ namespace UnityEngine
 			return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "game-data");
 		}
 
-		/// Starts the engine afresh: no objects, no scenes, time at zero; data (prefs, saves) kept in dataPath.
+		/// Starts the engine afresh: no objects, no scenes, time at zero, Random seeded so runs repeat; data (prefs,
+		/// saves) kept in dataPath.
 		public static void Reset(string dataPath = null)
 		{
 			Generation++;
@@ -53,6 +54,7 @@ namespace UnityEngine
 			SystemInfo.deviceType = DeviceType.Handheld;
 			SystemInfo.systemMemorySize = 2048;
 			TouchScreenKeyboard.Reset();
+			Random.InitState(1);
 			DataPath = dataPath ?? DefaultDataPath();
 			SceneManager.Reset();
 		}
