@@ -107,5 +107,21 @@ namespace Tests.Core
 				Localization.LanguageLoaded -= onLoaded;
 			}
 		}
+
+		[Fact]
+		public void EveryTextTheScriptsLookUpIsInEnglishAndGerman()
+		{
+			var keys = new System.Collections.Generic.List<string> { "SPLASH_UPDATES", "SPLASH_DOWNLOADING", "SPLASH_LOADING", "ERROR_ERROR",
+				"ERROR_NO_EXTERNAL_STORAGE", "ERROR_FAILED_LOAD_CACHE", "ERROR_FULL_SDCARD", "ERROR_UNAVAILABLE_SDCARD", "ERROR_ROAMING",
+				"PARENT_LOCK_CHALLENGE_01", "PARENT_LOCK_CHALLENGE_02", "PARENT_LOCK_CHALLENGE_03", "PARENT_LOCK_CHALLENGE_04", "Day", "Month", "Year" };
+			foreach (string field in new[] { "localizedMonthNames", "localizedMonthNamesShort" })
+				keys.AddRange((string[])typeof(DroplistMonth).GetField(field, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null));
+			foreach (string language in new[] { "en", "de" })
+			{
+				Assert.True(LocalizationHelper.SetLanguage(language));
+				foreach (string key in keys)
+					Assert.False(Localization.LT(key).StartsWith("{"), language + " lacks " + key);
+			}
+		}
 	}
 }
