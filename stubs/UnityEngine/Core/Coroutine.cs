@@ -13,15 +13,7 @@ namespace UnityEngine
 		public WaitForSeconds(float seconds) { this.seconds = seconds; }
 	}
 
-	public class WaitForSecondsRealtime : CustomYieldInstruction
-	{
-		readonly float m_until;
-		public WaitForSecondsRealtime(float time) { m_until = Time.realtimeSinceStartup + time; }
-		public override bool keepWaiting { get { return Time.realtimeSinceStartup < m_until; } }
-	}
-
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
-	public sealed class WaitForFixedUpdate : YieldInstruction { }
 
 	public abstract class CustomYieldInstruction : IEnumerator
 	{
@@ -31,23 +23,9 @@ namespace UnityEngine
 		public void Reset() { }
 	}
 
-	public sealed class WaitUntil : CustomYieldInstruction
-	{
-		readonly Func<bool> m_predicate;
-		public WaitUntil(Func<bool> predicate) { m_predicate = predicate; }
-		public override bool keepWaiting { get { return !m_predicate(); } }
-	}
-
-	public sealed class WaitWhile : CustomYieldInstruction
-	{
-		readonly Func<bool> m_predicate;
-		public WaitWhile(Func<bool> predicate) { m_predicate = predicate; }
-		public override bool keepWaiting { get { return m_predicate(); } }
-	}
-
 	public sealed class Coroutine : YieldInstruction
 	{
-		internal enum Wait { None, NextFrame, Seconds, EndOfFrame, FixedUpdate, Coroutine, Async }
+		internal enum Wait { None, NextFrame, Seconds, EndOfFrame, Coroutine, Async }
 
 		internal readonly MonoBehaviour owner;
 		internal readonly IEnumerator root;
@@ -83,7 +61,6 @@ namespace UnityEngine
 				case Wait.NextFrame: return phase == Wait.NextFrame && Time.frameCount > m_waitFrame;
 				case Wait.Seconds: return phase == Wait.NextFrame && Time.frameCount > m_waitFrame && Time.time >= m_waitUntil;
 				case Wait.EndOfFrame: return phase == Wait.EndOfFrame;
-				case Wait.FixedUpdate: return phase == Wait.FixedUpdate;
 				case Wait.Coroutine: return phase == Wait.NextFrame && m_waitCoroutine.finished;
 				case Wait.Async: return phase == Wait.NextFrame && m_waitAsync.isDone;
 			}
@@ -111,7 +88,6 @@ namespace UnityEngine
 				if (current == null || current is int || current is float || current is bool) { wait = Wait.NextFrame; return; }
 				if (current is WaitForSeconds ws) { wait = Wait.Seconds; m_waitUntil = Time.time + ws.seconds; return; }
 				if (current is WaitForEndOfFrame) { wait = Wait.EndOfFrame; return; }
-				if (current is WaitForFixedUpdate) { wait = Wait.FixedUpdate; return; }
 				if (current is Coroutine c) { if (c.finished) continue; wait = Wait.Coroutine; m_waitCoroutine = c; return; }
 				if (current is AsyncOperation op) { if (op.isDone) continue; wait = Wait.Async; m_waitAsync = op; return; }
 				if (current is IEnumerator nested) { m_stack.Push(nested); continue; }

@@ -246,7 +246,6 @@ namespace UnityEngine
 				Time.inFixedTimeStep = true;
 				CallAll("FixedUpdate", c => c.m_started);
 				Physics.Simulate(Time.fixedDeltaTime);
-				RunCoroutines(Coroutine.Wait.FixedUpdate);
 				Time.inFixedTimeStep = false;
 			}
 

@@ -9,8 +9,6 @@ namespace UnityEngine
 		internal readonly List<Coroutine> m_coroutines = new List<Coroutine>();
 		internal readonly List<Engine.InvokeEntry> m_invokes = new List<Engine.InvokeEntry>();
 
-		public bool useGUILayout { get; set; } = true;
-
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{
 			if (routine == null) throw new System.NullReferenceException("routine is null");

@@ -9,7 +9,6 @@ namespace UnityEngine
 	{
 		public bool isDone { get; internal set; }
 		public float progress { get { return isDone ? 1f : 0f; } }
-		public bool allowSceneActivation { get; set; } = true;
 		public int priority { get; set; }
 	}
 }
@@ -26,12 +25,6 @@ namespace UnityEngine.SceneManagement
 		public string name { get { return SceneManager.Info(m_handle)?.name; } }
 		public int buildIndex { get { return SceneManager.Info(m_handle)?.buildIndex ?? -1; } }
 		public bool isLoaded { get { return SceneManager.Info(m_handle) != null; } }
-		public bool IsValid() { return isLoaded; }
-		public GameObject[] GetRootGameObjects()
-		{
-			int h = m_handle;
-			return Engine.LiveObjects().Where(g => g.m_sceneHandle == h && g.transform.parent == null).ToArray();
-		}
 		public static bool operator ==(Scene a, Scene b) { return a.m_handle == b.m_handle; }
 		public static bool operator !=(Scene a, Scene b) { return a.m_handle != b.m_handle; }
 		public override bool Equals(object o) { return o is Scene s && s.m_handle == m_handle; }
@@ -50,10 +43,6 @@ namespace UnityEngine.SceneManagement
 		static readonly List<Load> s_pending = new List<Load>();
 		static int s_nextHandle = 2;
 		static int s_activeHandle;
-		internal static float levelLoadTime;
-
-		public static int sceneCount { get { return s_loaded.Count; } }
-		public static int sceneCountInBuildSettings { get { return s_registered.Count; } }
 
 		internal static SceneInfo Info(int handle)
 		{
@@ -67,7 +56,6 @@ namespace UnityEngine.SceneManagement
 			s_loaded.Clear();
 			s_pending.Clear();
 			s_nextHandle = 2;
-			levelLoadTime = 0f;
 			s_activeHandle = NewScene("Untitled", -1);
 			Engine.CurrentSceneHandle = s_activeHandle;
 		}
@@ -86,7 +74,6 @@ namespace UnityEngine.SceneManagement
 		}
 
 		public static Scene GetActiveScene() { return new Scene(s_activeHandle); }
-		public static bool SetActiveScene(Scene scene) { if (!scene.isLoaded) return false; s_activeHandle = scene.handle; Engine.CurrentSceneHandle = s_activeHandle; return true; }
 		public static Scene GetSceneByName(string name) { var s = s_loaded.FirstOrDefault(i => i.name == name); return new Scene(s?.handle ?? 0); }
 
 		static Registered Find(string name) { return s_registered.FirstOrDefault(r => r.name == name || r.name.EndsWith("/" + name)); }
@@ -124,7 +111,6 @@ namespace UnityEngine.SceneManagement
 				{
 					foreach (var s in s_loaded.ToArray()) Engine.DestroyScene(s.handle);
 					s_loaded.Clear();
-					levelLoadTime = Time.time;
 				}
 				int handle = NewScene(load.scene.name, load.scene.buildIndex);
 				if (load.mode == LoadSceneMode.Single) s_activeHandle = handle;

@@ -34,23 +34,6 @@ namespace UnityEngine
 			set { m_Distance = value; }
 		}
 
-		public void SetNormalAndPosition(Vector3 inNormal, Vector3 inPoint)
-		{
-			m_Normal = Vector3.Normalize(inNormal);
-			m_Distance = -Vector3.Dot(m_Normal, inPoint);
-		}
-
-		// Signed distance: positive on the side the normal points to.
-		public float GetDistanceToPoint(Vector3 point)
-		{
-			return Vector3.Dot(m_Normal, point) + m_Distance;
-		}
-
-		public bool GetSide(Vector3 point)
-		{
-			return Vector3.Dot(m_Normal, point) + m_Distance > 0f;
-		}
-
 		// Distance along the ray to the plane. False when the ray is parallel or the plane is behind the origin
 		// (enter is then 0 or the negative distance).
 		public bool Raycast(Ray ray, out float enter)

@@ -47,13 +47,6 @@ namespace UnityEngine
 		public int fullPathHash { get { return m_FullPath; } }
 		public float normalizedTime { get { return m_NormalizedTime; } }
 
-		// name may be the state's own name or its "Layer.State" path.
-		public bool IsName(string name)
-		{
-			int h = Animator.Hash(name);
-			return h != 0 && (h == m_Name || h == m_FullPath);
-		}
-
 		// Stand-in states carry no tag, so only the empty tag matches.
 		public bool IsTag(string tag) { return Animator.Hash(tag) == m_Tag; }
 	}

@@ -245,12 +245,6 @@ namespace UnityEngine
 			m_pixels = new Color[width * height];
 		}
 
-		public void SetPixel(int x, int y, Color color)
-		{
-			if (x < 0 || y < 0 || x >= width || y >= height) return;
-			m_pixels[y * width + x] = color;
-		}
-
 		// Bilinear sample at normalized coordinates, pixel centres at (i + 0.5) / size, clamped at the edges.
 		public Color GetPixelBilinear(float u, float v)
 		{

@@ -1,5 +1,5 @@
 // Stand-in for Unity's Collision: what OnCollisionEnter/OnCollisionExit receive, seen from the
-// receiving object (collider, rigidbody, gameObject and transform are the other side's).
+// receiving object (collider and gameObject are the other side's).
 namespace UnityEngine
 {
 	public class Collision
@@ -14,19 +14,6 @@ namespace UnityEngine
 		}
 
 		public Collider collider { get { return m_Collider; } }
-
-		public Rigidbody rigidbody { get { return m_Collider != null ? m_Collider.attachedRigidbody : null; } }
-
-		public Transform transform
-		{
-			get
-			{
-				Rigidbody body = rigidbody;
-				if (body != null)
-					return body.transform;
-				return m_Collider != null ? m_Collider.transform : null;
-			}
-		}
 
 		public GameObject gameObject { get { return m_Collider != null ? m_Collider.gameObject : null; } }
 
