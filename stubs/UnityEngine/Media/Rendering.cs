@@ -274,7 +274,6 @@ namespace UnityEngine
 	{
 		Sprite() { }
 
-		Texture2D texture;
 		Rect rect;
 		// Pivot in pixels from the rect's lower-left corner.
 		Vector2 pivot;
@@ -296,7 +295,6 @@ namespace UnityEngine
 		{
 			return new Sprite
 			{
-				texture = texture,
 				rect = rect,
 				pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height),
 				pixelsPerUnit = pixelsPerUnit,
