@@ -8,7 +8,7 @@ namespace Tests.Story
 	// Base of the story tests: the farm scene a story area lives in (global managers, farm camera, the area
 	// controls, farm GUI with its unlock popup, choices HUD and counting number, the word prompt and story text
 	// GUI, the screen fade and the active player character), and story areas built as the scene holds them.
-	public abstract class StoryTest : EngineTest
+	public abstract class StoryTest : FarmSceneTest
 	{
 		protected GlobalFarmManagers managers;
 		protected Map map;
@@ -43,35 +43,6 @@ namespace Tests.Story
 			EngineHost.Step(3);
 		}
 
-		protected static Sprite MakeSprite()
-		{
-			return Sprite.Create(new Texture2D(100, 100), new Rect(0, 0, 100f, 100f), new Vector2(0.5f, 0.5f));
-		}
-
-		protected static AudioClip MakeClip(string name, float seconds)
-		{
-			return AudioClip.Create(name, Mathf.RoundToInt(seconds * 1000), 1, 1000, false);
-		}
-
-		protected static Animator MakeAnimator(GameObject go)
-		{
-			var animator = go.AddComponent<Animator>();
-			animator.runtimeAnimatorController = new RuntimeAnimatorController();
-			return animator;
-		}
-
-		protected static Button MakeButton(GameObject parent, string name, GameObject receiver, string message, string data = "")
-		{
-			var go = Scene.Child(parent, name);
-			var state = Scene.Child(go, "Normal");
-			var button = go.AddComponent<Button>();
-			button.stateNormal = state;
-			button.eventReceivers = receiver != null ? new[] { receiver } : new GameObject[0];
-			button.eventMessage = message;
-			button.buttonData = data;
-			return button;
-		}
-
 		void BuildFarm()
 		{
 			new GameObject("GeneralInitialization").AddComponent<GeneralInitialization>();
@@ -99,26 +70,16 @@ namespace Tests.Story
 					return c;
 				}))).ToArray();
 
-			var cameraGo = new GameObject("FarmCamera");
-			var mainCamera = Scene.Child(cameraGo, "Main Camera");
-			mainCamera.tag = "MainCamera";
-			mainCamera.AddComponent<Camera>();
-			farmCamera = cameraGo.AddComponent<FarmCamera>();
-			farmCamera.CameraControlNodes = new[] { Scene.Child(null, "CameraNodeA").transform, Scene.Child(null, "CameraNodeB").transform };
-			farmCamera.CameraControlNodes[1].position = new Vector3(10f, 0f, 0f);
+			farmCamera = MakeFarmCamera(out _);
 			managers.farmCamera = farmCamera;
 			playerManager.FarmCamera = farmCamera;
 
 			var gui = new GameObject("GUI");
-			var overlay = Scene.Child(gui, "GUICamera");
-			var guiCamera = overlay.AddComponent<Camera>();
-			guiCamera.cullingMask = 1 << LayerMask.NameToLayer("Overlay");
-			guiCamera.orthographic = true;
-			overlay.AddComponent<GUICamera>();
-
-			BuildAreaControls(gui);
+			var guiCamera = MakeGuiCamera(gui);
+			areaControls = MakeAreaControls(gui);
 			BuildFarmGui(gui, guiCamera);
-			BuildWordPrompt(gui);
+			wordPrompt = MakeWordPrompt(gui, true, out letterArt);
+			wordPrompt.transform.position = new Vector3(3f, -2f, 0f);
 			BuildStoryText(gui);
 
 			var fade = Scene.Child(gui, "ScreenFade");
@@ -138,26 +99,6 @@ namespace Tests.Story
 			Scene.Child(model, "Bip01 Face");
 			managersGo.AddComponent<CustomizeItemRegister>().registerPrefabs = new[] { "CustomItem-PartyHat", "CustomItem-CurlyWig", "CustomItem-Sunglasses" }
 				.Select(n => EngineHost.CreatePrefab(() => new GameObject(n))).ToArray();
-		}
-
-		void BuildAreaControls(GameObject gui)
-		{
-			var go = Scene.Child(gui, "AreaControls");
-			areaControls = go.AddComponent<AreaControlsGUIController>();
-			areaControls.leftArrow = MakeButton(go, "LeftArrow", go, "PreviousAreaButton");
-			areaControls.rightArrow = MakeButton(go, "RightArrow", go, "NextAreaButton");
-			areaControls.resetButton = MakeButton(go, "ResetButton", go, "ResetStoryButton");
-			areaControls.startButton = MakeButton(go, "StartButton", go, "StartGameButton");
-			areaControls.startButton.gameObject.SetActive(false);
-			areaControls.resetButton.gameObject.SetActive(false);
-
-			// The map GUI sits closed in the scene.
-			var mapGo = Scene.Child(go, "Map");
-			mapGo.SetActive(false);
-			var mapGui = mapGo.AddComponent<MapGUIController>();
-			mapGui.window = Scene.Child(mapGo, "Window").AddComponent<GUIWindow>();
-			mapGui.window.gameObject.SetActive(false);
-			areaControls.mapGUI = mapGui;
 		}
 
 		void BuildFarmGui(GameObject gui, Camera guiCamera)
@@ -194,38 +135,6 @@ namespace Tests.Story
 			countingNumber = numberGo.AddComponent<CountingHudNumber>();
 			countingNumber.numberSprites = new[] { MakeSprite(), MakeSprite(), MakeSprite(), MakeSprite() };
 			farmGui.CountingNumber = countingNumber;
-		}
-
-		void BuildWordPrompt(GameObject gui)
-		{
-			var artGo = Scene.Child(gui, "LetterArt");
-			letterArt = artGo.AddComponent<GetSprite>();
-			letterArt.letters = "ABCDEFGHIJKLMNOPQRSTUVWXYZ".Select(c => new GetSprite.Letter
-			{
-				ID = c.ToString(), spriteFull = MakeSprite(), spriteEmpty = MakeSprite(), spriteLetter = MakeSprite(),
-				letterSound = MakeClip("letter-" + c, 0.5f), showLetterGlyphWhenNotComplete = true,
-			}).ToArray();
-
-			var slot = EngineHost.CreatePrefab(() =>
-			{
-				var s = new GameObject("LetterSlot");
-				var letter = s.AddComponent<WordPromptLetterController>();
-				letter.spriteRenderer = s.AddComponent<SpriteRenderer>();
-				letter.spriteRenderer.sprite = MakeSprite();
-				letter.letterRenderer = Scene.Child(s, "Glyph").AddComponent<SpriteRenderer>();
-				letter.hitbox = s.AddComponent<BoxCollider>();
-				letter.letterAudioSource = s.AddComponent<AudioSource>();
-				letter.promptEffect = Scene.Child(s, "Prompt").AddComponent<ParticleSystem>();
-				letter.completionEffectLetter = Scene.Child(s, "LetterDone").AddComponent<ParticleSystem>();
-				letter.completionEffectWord = Scene.Child(s, "WordDone").AddComponent<ParticleSystem>();
-				return s;
-			});
-
-			var go = Scene.Child(gui, "WordPrompt");
-			go.transform.position = new Vector3(3f, -2f, 0f);
-			wordPrompt = go.AddComponent<WordPromptController>();
-			wordPrompt.rendererObject = slot;
-			wordPrompt.letterSeparation = 0.5f;
 		}
 
 		void BuildStoryText(GameObject gui)
@@ -297,7 +206,7 @@ namespace Tests.Story
 				a.area.storyStages = Enumerable.Range(0, stageCount).Select(i => new StoryActionArea.StoryStage()).ToArray();
 				a.area.areaID.key = key;
 				a.area.areaID.storyBook = storyBook;
-				Scene.SetField(a.area.areaID, "id", "com.test." + key);
+				Scene.Set(a.area.areaID, "id", "com.test." + key);
 				// "StoryActions" may sit at any depth below the area.
 				a.storyActions = Scene.Child(Scene.Child(go, "Story"), "StoryActions");
 				a.stages = Enumerable.Range(0, stageCount).Select(i => Scene.Child(a.storyActions, "Stage" + i + (i == 0 ? " intro" : ""))).ToArray();

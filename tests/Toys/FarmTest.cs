@@ -7,7 +7,7 @@ namespace Tests.ToyJobs
 	// Base of the toy tests that need the farm scene: the global managers (map, player manager, toy action
 	// buttons), the farm camera, the start area and the farm GUI (area controls, parent layer, choices HUD,
 	// notification and the character menu with its tap layer). Built by BuildFarm, with extra objects.
-	public abstract class FarmTest : EngineTest
+	public abstract class FarmTest : FarmSceneTest
 	{
 		protected GlobalFarmManagers managers;
 		protected Map map;
@@ -24,38 +24,6 @@ namespace Tests.ToyJobs
 		protected GameObject gui;
 		protected GetSprite letterArt;
 		protected WordPromptController wordPrompt;
-
-		protected static Sprite MakeSprite(string name = "sprite")
-		{
-			var sprite = Sprite.Create(new Texture2D(100, 100), new Rect(0, 0, 100, 100), new Vector2(0.5f, 0.5f));
-			sprite.name = name;
-			return sprite;
-		}
-
-		protected static AudioClip MakeClip(string name, float seconds = 1f)
-		{
-			return AudioClip.Create(name, Mathf.RoundToInt(seconds * 1000), 1, 1000, false);
-		}
-
-		protected static Animator MakeAnimator(GameObject go)
-		{
-			var animator = go.AddComponent<Animator>();
-			animator.runtimeAnimatorController = new RuntimeAnimatorController();
-			return animator;
-		}
-
-		protected static Button MakeButton(GameObject parent, string name, GameObject receiver, string message, string data = "")
-		{
-			var go = Scene.Child(parent, name);
-			var state = Scene.Child(go, "Normal");
-			state.AddComponent<SpriteRenderer>();
-			var button = go.AddComponent<Button>();
-			button.stateNormal = state;
-			button.eventReceivers = receiver != null ? new[] { receiver } : new GameObject[0];
-			button.eventMessage = message;
-			button.buttonData = data;
-			return button;
-		}
 
 		// The player prefab: a FarmPlayer (with its avatar, tap layer and nav agent) the toys are put on.
 		protected static GameObject PlayerPrefab()
@@ -94,14 +62,8 @@ namespace Tests.ToyJobs
 				managers.playerManager = playerManager;
 				managers.actionButtonNFC = actionButtons;
 
-				var cameraGo = new GameObject("FarmCamera");
-				var cameraChild = Scene.Child(cameraGo, "Main Camera");
-				cameraChild.tag = "MainCamera";
-				mainCamera = cameraChild.AddComponent<Camera>();
-				cameraGo.transform.position = new Vector3(0f, 5f, -10f);
-				farmCamera = cameraGo.AddComponent<FarmCamera>();
-				farmCamera.CameraControlNodes = new[] { Scene.Child(null, "CameraNodeA").transform, Scene.Child(null, "CameraNodeB").transform };
-				farmCamera.CameraControlNodes[1].position = new Vector3(10f, 0f, 0f);
+				farmCamera = MakeFarmCamera(out mainCamera);
+				farmCamera.transform.position = new Vector3(0f, 5f, -10f);
 				managers.farmCamera = farmCamera;
 				playerManager.FarmCamera = farmCamera;
 
@@ -123,26 +85,8 @@ namespace Tests.ToyJobs
 		void BuildGui()
 		{
 			gui = new GameObject("GUI");
-			var overlay = Scene.Child(gui, "GUICamera");
-			var guiCamera = overlay.AddComponent<Camera>();
-			guiCamera.cullingMask = 1 << LayerMask.NameToLayer("Overlay");
-			guiCamera.orthographic = true;
-			overlay.AddComponent<GUICamera>();
-
-			var controls = Scene.Child(gui, "AreaControls");
-			areaControls = controls.AddComponent<AreaControlsGUIController>();
-			areaControls.leftArrow = MakeButton(controls, "LeftArrow", controls, "PreviousAreaButton");
-			areaControls.rightArrow = MakeButton(controls, "RightArrow", controls, "NextAreaButton");
-			areaControls.resetButton = MakeButton(controls, "ResetButton", controls, "ResetStoryButton");
-			areaControls.startButton = MakeButton(controls, "StartButton", controls, "StartGameButton");
-			areaControls.startButton.gameObject.SetActive(false);
-			areaControls.resetButton.gameObject.SetActive(false);
-			var mapGo = Scene.Child(controls, "Map");
-			mapGo.SetActive(false);
-			var mapGui = mapGo.AddComponent<MapGUIController>();
-			mapGui.window = Scene.Child(mapGo, "Window").AddComponent<GUIWindow>();
-			mapGui.window.gameObject.SetActive(false);
-			areaControls.mapGUI = mapGui;
+			var guiCamera = MakeGuiCamera(gui);
+			areaControls = MakeAreaControls(gui);
 
 			var farmGo = Scene.Child(gui, "FarmGUI");
 			farmGui = farmGo.AddComponent<FarmGUIController>();
@@ -167,30 +111,7 @@ namespace Tests.ToyJobs
 			farmGui.UnlockPopup.unlockablePopup = popup.AddComponent<UnlockPopupWindow>();
 			popup.SetActive(false);
 
-			// The word prompt and the letter art it draws from.
-			letterArt = Scene.Child(gui, "LetterArt").AddComponent<GetSprite>();
-			letterArt.letters = "ABCDEFGHIJKLMNOPQRSTUVWXYZ".Select(c => new GetSprite.Letter
-			{
-				ID = c.ToString(), spriteFull = MakeSprite(), spriteEmpty = MakeSprite(), spriteLetter = MakeSprite(),
-				showLetterGlyphWhenNotComplete = true,
-			}).ToArray();
-			var slot = EngineHost.CreatePrefab(() =>
-			{
-				var s = new GameObject("LetterSlot");
-				var letter = s.AddComponent<WordPromptLetterController>();
-				letter.spriteRenderer = s.AddComponent<SpriteRenderer>();
-				letter.spriteRenderer.sprite = MakeSprite();
-				letter.letterRenderer = Scene.Child(s, "Glyph").AddComponent<SpriteRenderer>();
-				letter.hitbox = s.AddComponent<BoxCollider>();
-				letter.letterAudioSource = s.AddComponent<AudioSource>();
-				letter.promptEffect = Scene.Child(s, "Prompt").AddComponent<ParticleSystem>();
-				letter.completionEffectLetter = Scene.Child(s, "LetterDone").AddComponent<ParticleSystem>();
-				letter.completionEffectWord = Scene.Child(s, "WordDone").AddComponent<ParticleSystem>();
-				return s;
-			});
-			wordPrompt = Scene.Child(gui, "WordPrompt").AddComponent<WordPromptController>();
-			wordPrompt.rendererObject = slot;
-			wordPrompt.letterSeparation = 0.5f;
+			wordPrompt = MakeWordPrompt(gui, false, out letterArt);
 
 			var noteGo = Scene.Child(gui, "Notification");
 			notification = noteGo.AddComponent<NotificationController>();
