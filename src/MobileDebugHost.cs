@@ -6,7 +6,7 @@ public class MobileDebugHost : MonoBehaviour {
 
 	DrameMexServer server;
 
-	public string listenIP = "127.0.0.1";
+	public string listenIP = "0.0.0.0";
 	public int listenPort = 19821;
 
 	void OnEnable()

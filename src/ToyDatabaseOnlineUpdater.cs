@@ -7,7 +7,7 @@ using UnityEngine;
 /// </summary>
 public class ToyDatabaseOnlineUpdater : MonoBehaviour {
 
-	public string indexUrl = "https://s3-us-west-2.amazonaws.com/example-toy/index.json";
+	[SerializeField] private string indexUrl = "https://s3-us-west-2.amazonaws.com/example-toy/index.json";
 
 
 

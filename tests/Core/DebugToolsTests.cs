@@ -49,6 +49,7 @@ namespace Tests.Core
 				new GameObject("Player").transform.position = new Vector3(5f, 0f, 0f);
 
 				host = new GameObject("DebugHost").AddComponent<MobileDebugHost>();
+				host.listenIP = "127.0.0.1";
 				host.listenPort = port;
 			});
 			return host;

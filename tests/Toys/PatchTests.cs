@@ -147,7 +147,7 @@ namespace Tests.ToyJobs
 			Action scene = () => EngineHost.BuildScene(() =>
 			{
 				updater = new GameObject("ToyDatabaseOnlineUpdater").AddComponent<ToyDatabaseOnlineUpdater>();
-				updater.indexUrl = server.Url + "toys/index.json";
+				Scene.Set(updater, "indexUrl", server.Url + "toys/index.json");
 			});
 
 			scene();
@@ -172,7 +172,7 @@ namespace Tests.ToyJobs
 			EngineHost.BuildScene(() =>
 			{
 				updater = new GameObject("ToyDatabaseOnlineUpdater").AddComponent<ToyDatabaseOnlineUpdater>();
-				updater.indexUrl = server.Url + "toys/missing.json";
+				Scene.Set(updater, "indexUrl", server.Url + "toys/missing.json");
 			});
 			Assert.True(Wait(() => updater == null));
 			Assert.Contains(EngineHost.Log, l => l.type == LogType.Error && l.message.StartsWith("Failed to download toy code database update: "));
@@ -182,7 +182,7 @@ namespace Tests.ToyJobs
 			EngineHost.BuildScene(() =>
 			{
 				updater = new GameObject("ToyDatabaseOnlineUpdater").AddComponent<ToyDatabaseOnlineUpdater>();
-				updater.indexUrl = server.Url + "toys/index.json";
+				Scene.Set(updater, "indexUrl", server.Url + "toys/index.json");
 			});
 			EngineHost.Step(2);
 			Assert.True(Logged("Unable to start checking for toy code database updates because an internet connection is not available."));
