@@ -154,16 +154,15 @@ namespace Tests.Core
 				// Nothing changed: nothing is written.
 				Assert.False(PlayerPrefs.HasKey("NarrativeVoice"));
 
-				// The parent moves the volume slider.
-				GameSettings.NarrativeVoiceVolume = 0.4f;
-				GUI.changed = true;
-				EngineHost.Step();
-				GUI.changed = false;
+				// The parent taps 40% along the volume slider (the panel's second row), then the voice toggle above it.
+				EngineHost.Tap(new Vector2(40f, Screen.height - 30f));
+				EngineHost.Tap(new Vector2(10f, Screen.height - 10f));
+				EngineHost.Step(4);
 
 				Restart();
 				GameSettings.Reload();
-				Assert.True(GameSettings.UseNarrativeVoice);
-				Assert.Equal(0.4f, GameSettings.NarrativeVoiceVolume);
+				Assert.False(GameSettings.UseNarrativeVoice);
+				Assert.Equal(0.4f, GameSettings.NarrativeVoiceVolume, 3);
 			}
 			finally
 			{

@@ -490,7 +490,8 @@ namespace Tests.Player
 			Assert.True(unitAnimator.GetBool("run"));
 			Assert.Equal(0.75f, unitAnimator.speed, 2);
 
-			test.runningSpeed = 1f;
+			// A tap a tenth along the 200-pixel speed slider in the screen's top-left corner: 1 of 0 to 10.
+			EngineHost.Tap(new Vector2(20f, Screen.height - 10f));
 			EngineHost.StepSeconds(6f);
 			Assert.True(playerAnimator.GetBool("walk"));
 			Assert.True(unitAnimator.GetBool("walk"));

@@ -10,7 +10,6 @@ namespace Tests.ToyJobs
 	{
 		void IDisposable.Dispose()
 		{
-			GUI.changed = false;
 			GameSettings.UseNarrativeVoice = true;
 			GameSettings.NarrativeVoiceVolume = 1f;
 			Dispose();
@@ -27,11 +26,10 @@ namespace Tests.ToyJobs
 		public void Settings_ChangedInTheDebugPanel_AreReloadedOnTheNextRun()
 		{
 			EngineHost.BuildScene(() => new GameObject("DebugSettings").AddComponent<DebugSettingsGUI>());
-			GameSettings.UseNarrativeVoice = false;
 			GameSettings.NarrativeVoiceVolume = 0.25f;
-			GUI.changed = true;
-			EngineHost.Step();
-			GUI.changed = false;
+			// A tap on the panel's voice toggle, its first row.
+			EngineHost.Tap(new Vector2(10f, Screen.height - 10f));
+			EngineHost.Step(2);
 
 			Restart();
 			GameSettings.UseNarrativeVoice = true;

@@ -214,13 +214,13 @@ namespace UnityEngine
 			catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
 		}
 
-		static void CallAll(string message, Func<Component, bool> filter)
+		static void CallAll(string message, Func<Component, bool> filter, Action before = null)
 		{
 			foreach (var go in s_objects.ToArray())
 			{
 				if (go.m_destroyed || go.m_isPrefab || !go.activeInHierarchy) continue;
 				foreach (var c in go.m_components.ToArray())
-					if (c is MonoBehaviour mb && !mb.m_destroyed && mb.enabled && mb.m_enableCalled && filter(mb)) Call(mb, message);
+					if (c is MonoBehaviour mb && !mb.m_destroyed && mb.enabled && mb.m_enableCalled && filter(mb)) { before?.Invoke(); Call(mb, message); }
 			}
 		}
 
@@ -259,7 +259,7 @@ namespace UnityEngine
 					if (!c.m_destroyed && c.m_awoken && c.IsEnabledForMessages) c.EngineUpdate(Time.deltaTime);
 			}
 			CallAll("LateUpdate", c => c.m_started);
-			CallAll("OnGUI", c => c.m_started);
+			CallAll("OnGUI", c => c.m_started, GUILayout.BeginOnGUI);
 			RunCoroutines(Coroutine.Wait.EndOfFrame);
 			ProcessDestroys();
 		}
