@@ -34,10 +34,17 @@ public abstract class EngineTest : IDisposable
 	static List<(FieldInfo, object)> TakeStatics()
 	{
 		var list = new List<(FieldInfo, object)>();
-		foreach (Type t in typeof(GlobalFarmManagers).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters))
+		Assembly game = typeof(GlobalFarmManagers).Assembly;
+		// A closed generic base (GlobalMonoBehaviour<RuntimeQualityManager>) holds statics of its own.
+		foreach (Type t in game.GetTypes().SelectMany(WithBases).Distinct().Where(t => t.Assembly == game && !t.ContainsGenericParameters))
 			foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				if (!f.IsLiteral) list.Add((f, Copy(f.GetValue(null))));
 		return list;
+	}
+
+	static IEnumerable<Type> WithBases(Type type)
+	{
+		for (; type != null; type = type.BaseType) yield return type;
 	}
 
 	// A shallow copy of a collection, array or plain object, so later changes to the original don't reach it.

@@ -77,6 +77,9 @@ namespace Tests.Areas
 		public void TeleportToAnOwnedAreaFadesOutMovesThePlayerAndFadesBackIn()
 		{
 			var fade = farm.fade.GetComponent<SpriteRenderer>();
+			// Held sitting by a cinematic: the teleport stands the player up and hands it back to idle.
+			farm.player.stateMachine.SetNewState(new FarmPlayerEmpty());
+			farm.player.animationController.Sit();
 			buttons[1].SimulateClick();
 			Assert.True(farm.map.IsTeleporting);
 			Assert.False(farm.mapGui.IsOpen);
@@ -89,8 +92,9 @@ namespace Tests.Areas
 			Assert.Equal(Map.LeaveType.Teleport, Map.LastAreaLeave);
 			Assert.True(Logged("Leaving action area: Beach"));
 			Assert.True(Logged("[Analytics] ActionArea event=Teleport key=meadow"));
-			Assert.IsType<FarmPlayerIdle>(farm.player.stateMachine.state);
+			Assert.False(farm.player.animationController.sitting);
 			Assert.True(EngineHost.StepUntil(() => !farm.map.IsTeleporting, 2f));
+			Assert.IsType<FarmPlayerIdle>(farm.player.stateMachine.state);
 			Assert.True(EngineHost.StepUntil(() => !fade.enabled && !ScreenFade.IsBusy, 2f));
 			NoExceptions();
 		}

@@ -23,13 +23,8 @@ namespace Tests.Core
 		GroupListener listener;
 		GameObject midLod, farLod, rocket;
 
-		public SceneStreamingTests()
-		{
-			// This device's quality level gives a streaming budget of 1500.
-			new QualityManager().SetDeviceLevel(DeviceQualityLookup.QualityLevel.High);
-		}
-
-		// Three areas along the z axis, 600 each: the budget holds two. Near has the ground; Near and Mid areas follow each other.
+		// Three areas along the z axis, 600 each: the budget holds two (the stand-in device's 2048 MB rate High: 1500).
+		// Near has the ground; Near and Mid areas follow each other.
 		void BuildWorld()
 		{
 			Register("Near", 1, root =>

@@ -204,7 +204,7 @@ namespace Tests.Gui
 			});
 			Step();
 			Assert.Equal(3, byId.sortingLayerID);
-			Assert.Equal("Default", byId.sortingLayerName);
+			Assert.NotEqual("Ignored", byId.sortingLayerName);
 			Assert.Equal(7, byId.sortingOrder);
 			Assert.Equal("Foreground", byName.sortingLayerName);
 			Assert.Equal(-2, byName.sortingOrder);

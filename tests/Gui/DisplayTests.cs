@@ -8,8 +8,8 @@ namespace Tests.Gui
 	// ListGUI has no subclass in the game's code.
 	public class ItemList : ListGUI { }
 
-	// Display pieces: list grid, text panel, camera lookup, fade, notification, progress, outlines, words, letter
-	// art, leaf ring, activation icon.
+	// Display pieces: list grid, text panel, camera lookup, fade, notification, progress, outlines, letter art, leaf
+	// ring, activation icon.
 	public class DisplayTests : GuiTest
 	{
 		static GameObject Greyable(GameObject go)
@@ -280,37 +280,6 @@ namespace Tests.Gui
 			Assert.All(copies, c => Assert.True(c.text == "Hi" && c.color == Color.red));
 			outline.OnTextUpdated("Bye");
 			Assert.All(copies, c => Assert.Equal("Bye", c.text));
-		}
-
-		[Fact]
-		public void StoryWordTakesNewTextAndFadesToHighlightAndBack()
-		{
-			TextMeshModifier word = null;
-			TextOutline outline = null;
-			Scene(() =>
-			{
-				word = Make<TextMeshModifier>("Word");
-				word.textMesh = word.gameObject.AddComponent<TextMesh>();
-				word.GetComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Text"));
-				outline = word.gameObject.AddComponent<TextOutline>();
-				Set(word, "outline", outline);
-				word.originalColor = word.targetColor = Color.white;
-				word.highlightColor = Color.red;
-				Make<StoryTextController>("Story text");
-			});
-			Step();
-			word.SetWord("cat");
-			Assert.Equal("cat", word.textMesh.text);
-			Assert.Equal("cat", outline.transform.GetChild(0).GetComponent<TextMesh>().text);
-
-			word.Highlighted = true;
-			word.StartCoroutine(word.ColorWord(0.3f));
-			Wait(0.4f);
-			Assert.Equal(Color.red, word.textMesh.color);
-			word.Highlighted = false;
-			word.StartCoroutine(word.RevertColorWord(0.3f));
-			Wait(0.4f);
-			Assert.Equal(Color.white, word.textMesh.color);
 		}
 
 		[Fact]

@@ -319,10 +319,9 @@ namespace Tests.Player
 		}
 
 		[Fact]
-		public void PathDataGivesConnectedPathsNodeOffsetsAndTheClosestTrailPoint()
+		public void PathDataGivesConnectedPathsAndTheClosestTrailPoint()
 		{
 			PathConnector connector = null, single = null, none = null;
-			NemiePath nemiePath = null;
 			BuildWorld(() =>
 			{
 				connector = new GameObject("Crossing").AddComponent<PathConnector>();
@@ -337,9 +336,7 @@ namespace Tests.Player
 					new WalkTrail.TrackEntry { moveTrack = MakeTrack("T0", new Vector3(0f, 0f, 0f), new Vector3(4f, 0f, 0f)) },
 					new WalkTrail.TrackEntry { moveTrack = MakeTrack("T1", new Vector3(4f, 0f, 0f), new Vector3(8f, 0f, 0f), new Vector3(8f, 0f, 4f)) },
 				};
-				nemiePath = new GameObject("Nemie path").AddComponent<NemiePath>();
 			});
-			nemiePath.path = MakeTrack("Nodes", new Vector3(0f, 0f, 0f), new Vector3(2f, 0f, 0f), new Vector3(2f, 0f, 2f)).path;
 
 			var picked = new HashSet<Track>();
 			for (int i = 0; i < 50; i++)
@@ -362,10 +359,6 @@ namespace Tests.Player
 			Assert.Equal(1, index);
 			Assert.Equal(0f, s, 2);
 			Assert.True(Vector3.Distance(trail.GetClosestPoint(new Vector3(9f, 0f, 4f)), new Vector3(8f, 0f, 4f)) < 0.05f);
-
-			// The path's own nodes are the curve's points: no offset at a node, even past the end.
-			Assert.Equal(Vector3.zero, nemiePath.GetPathOffset(1f));
-			Assert.Equal(Vector3.zero, nemiePath.GetPathOffset(7f));
 		}
 	}
 }

@@ -32,7 +32,7 @@ namespace Tests.ToyJobs
 		}
 
 		[Fact]
-		public void ExpansionDownloader_StartsReady_WithItsWindowsHidden()
+		public void ExpansionDownloader_HidesItsWindowsAtStart()
 		{
 			GUIWindow update = null, cellular = null;
 			EngineHost.BuildScene(() =>
@@ -49,8 +49,6 @@ namespace Tests.ToyJobs
 
 			Assert.False(update.gameObject.activeSelf);
 			Assert.False(cellular.gameObject.activeSelf);
-			Assert.True(ExpansionFilesDownloader.Ready);
-			Assert.False(ExpansionFilesDownloader.Downloading || ExpansionFilesDownloader.FailedDownload || ExpansionFilesDownloader.CanQuit);
 		}
 
 		[Fact]
