@@ -8,6 +8,7 @@ public class InternetWarningWindow : GUIWindow
 
         promptActive = isShown;
         flagButtons = GetComponentsInChildren<Button>();
+        UpdateFlagState();
     }
 
     private void UpdateFlagState()

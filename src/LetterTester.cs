@@ -34,7 +34,7 @@ public class LetterTester : MonoBehaviour
 		// Written by CheckCollision through out, and used only when it reports a hit.
 		int index = 0;
 		
-		if ( Input.GetMouseButtonDown (0) && WordPromptController.instance.CheckCollision(Input.mousePosition, out index)  )
+		if ( Input.GetMouseButtonDown (0) && WordPromptController.instance.CheckCollision(GUICamera.Find("Overlay").camera.ScreenToWorldPoint(Input.mousePosition), out index)  )
 		{
 			WordPromptController.instance.SetLetterComplete(index);
 		}

@@ -422,7 +422,7 @@ public class Map : MonoBehaviour
                 List<string> required = new List<string>();
                 // Safe teleporting keeps the source area's scene group in the required list, so it
                 // stays loaded while the target loads.
-                if (area.safeTeleporting)
+                if (area.safeTeleporting && currentArea != null)
                 {
                     Area fromArea = GetAreaByActionArea(currentArea);
                     if (fromArea != null)

@@ -194,7 +194,7 @@ public class PartyAnimalFeedingState : PartyAnimalState
         // When rotateToPlayer is off this stays at the current rotation and the equality test
         // below is skipped.
         Quaternion targetRot = this.transform.rotation;
-        if (rotateToPlayer)
+        if (rotateToPlayer && IsPlayerHere)
         {
             Vector3 currentPlayerPos = CurrentPlayer.transform.position;
             Vector3 playerVec = currentPlayerPos - this.animal.transform.position;
@@ -236,7 +236,7 @@ public class PartyAnimalFeedingState : PartyAnimalState
 
                     // Elapsed time is exactly zero only on the first frame of a throw, so the
                     // emote plays once per throw.
-                    if (foodThrowing.throwElapsedTime == 0.0f)
+                    if (foodThrowing.throwElapsedTime == 0.0f && IsPlayerHere)
                     {
                         CurrentPlayer.animationController.PerformEmote(EmoteIDs.FeelingGreat1);
                     }

@@ -88,7 +88,12 @@ public class PartyAnimalPromptState : PartyAnimalState
 			{
 				if (IsPlayerHere)
 				{
-					CurrentPlayer.EnablePlayerControlledMovement();
+					// Back to the walk trail, as the feeding state's exit does.
+					WalkTrail lastTrail = CurrentPlayer.LastWalkTrail;
+					if (lastTrail != null)
+						CurrentPlayer.MoveToDestinationWithCallback(lastTrail.GetClosestPoint(CurrentPlayer.transform.position), () => CurrentPlayer.EnablePlayerControlledMovement(lastTrail));
+					else
+						CurrentPlayer.EnablePlayerControlledMovement();
 					FarmGUIController.instance.PartyIslandHud.ShowSpawnBar();
 				}
 				

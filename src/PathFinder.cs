@@ -209,8 +209,7 @@ public class PathFinder : MonoBehaviour {
 
 		SnapToGround(true);
 
-		if (lastAnimation != null) {
-			// Unlike Update, this does not check animator for null.
+		if (lastAnimation != null && animator != null) {
 			animator.SetBool(lastAnimation.paramBoolName, false);
 			if (!string.IsNullOrEmpty(lastAnimation.additionalParamBoolName)) {
 				animator.SetBool(lastAnimation.additionalParamBoolName, false);

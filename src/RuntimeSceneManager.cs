@@ -381,9 +381,9 @@ public class RuntimeSceneManager : MonoBehaviour
             if (!scene.loaded)
             {
                 // Marked loaded right when the load starts, so the queue check does not queue it
-                // again while it is still loading.
-                scene.loaded = true;
+                // again while it is still loading; a scene not in the build starts no load.
                 AsyncOperation asyncOp = SceneManager.LoadSceneAsync(scene.sceneName, LoadSceneMode.Additive);
+                scene.loaded = asyncOp != null;
                 loadingOperations.Add(new LoadOperation(asyncOp, scene));
                 loadingQueue.RemoveAt(i);
             }

@@ -132,6 +132,7 @@ public class TapSequencer : MonoBehaviour
 		else if (!Input.GetMouseButton(0))
 		{
 			currentHandler = null;
+			focusedCollider = null;
 		}
 	}
 

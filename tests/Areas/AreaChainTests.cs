@@ -211,5 +211,18 @@ namespace Tests.Areas
 			Assert.Same(dock, Map.CurrentArea);
 			Assert.True(Logged("[Analytics] ActionArea event=Enter key=dock"));
 		}
+
+		[Fact]
+		public void SafeTeleportWithNoCurrentAreaLoadsTheTargetGroupAndEntersIt()
+		{
+			var target = farm.map.areas[1];
+			target.safeTeleporting = true;
+			Assert.True(farm.map.TeleportNoCheck(target));
+			Assert.True(EngineHost.StepUntil(() => Farm.Loaded("bridge"), 3f));
+			// The loaded group's link fills in the map's entry.
+			target.teleportArea = bridge;
+			Assert.True(EngineHost.StepUntil(() => Map.CurrentArea == bridge && !farm.map.IsTeleporting, 3f));
+			NoExceptions();
+		}
 	}
 }

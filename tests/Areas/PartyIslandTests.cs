@@ -27,6 +27,15 @@ namespace Tests.Areas
 			return goat;
 		}
 
+		// The prompted goat fed through the joker disc.
+		static PartyIslandAnimal FeedingGoat(PartyIsland p)
+		{
+			var goat = PromptedGoat(p);
+			PartyIsland.Scan(Toy.LETTER_ALL);
+			Assert.True(EngineHost.StepUntil(() => goat.CurrentState is PartyAnimalFeedingState, 10f));
+			return goat;
+		}
+
 		[Fact]
 		public void RewardAnimalsTakeFreeSpotsInTheirGroupWithTheNextSkins()
 		{
@@ -174,7 +183,9 @@ namespace Tests.Areas
 			Assert.IsType<PartyAnimalHungryState>(goat.CurrentState);
 			Assert.True(p.farm.spawnBar.isShown && !p.farm.choicesBar.isShown);
 
-			goat.SetState("Prompt");
+			// The player walks back to the trail, and the still hungry group prompts again.
+			Assert.True(EngineHost.StepUntil(() => p.farm.player.InState<FarmPlayerWalkTrail>() && PartyGroupHungryState.IsPromptingLeft, 20f));
+			PartyIsland.Scan(Toy.ActionButtonBlue);
 			Assert.True(EngineHost.StepUntil(() => p.prompt.ActionWasExecuted && p.farm.choicesBar.isShown, 20f));
 			answer = p.prompt.Word.Letters[0];
 			buttons.First(b => b.buttonData[0] == answer).SimulateClick();
@@ -226,9 +237,7 @@ namespace Tests.Areas
 		public void FedGoatEatsTwoThrownPortionsThenTheGroupIsHappyAndThePlayerWalksBack()
 		{
 			var p = PartyIsland.Build(1);
-			var goat = PromptedGoat(p);
-			PartyIsland.Scan(Toy.LETTER_ALL);
-			Assert.True(EngineHost.StepUntil(() => goat.CurrentState is PartyAnimalFeedingState, 10f));
+			var goat = FeedingGoat(p);
 			EngineHost.Step(2);
 			Assert.Equal(GameSettings.CameraMode.SET_POINT, GameSettings.CameraSetting);
 			Assert.Equal(new Vector3(-4f, 3f, -2f), p.farm.camera.CameraControlNodes.Single().position);
@@ -264,6 +273,18 @@ namespace Tests.Areas
 			Assert.True(EngineHost.StepUntil(() => Map.CurrentArea == p.start, 5f));
 			EngineHost.Step(2);
 			Assert.IsType<PartyAnimalHappyState>(goat.CurrentState);
+		}
+
+		[Fact]
+		public void LeavingDuringFeedingLetsTheGoatEatOnWithoutThePlayer()
+		{
+			var p = PartyIsland.Build(1);
+			var goat = FeedingGoat(p);
+			// Turned away, the goat is still turning to the player when the player has gone.
+			goat.transform.rotation = Quaternion.Euler(0f, 270f, 0f);
+			p.party.EnterNextArea(true);
+			Assert.True(EngineHost.StepUntil(() => goat.GetComponent<Animator>().GetBool("eating"), 5f));
+			NoExceptions();
 		}
 
 		[Fact]

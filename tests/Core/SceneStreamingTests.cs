@@ -158,6 +158,11 @@ namespace Tests.Core
 			Assert.True(Loaded("Left", "Right"));
 			Assert.True(Logged("Scene 'Lost' couldn't be loaded"));
 			Assert.DoesNotContain(EngineHost.Log, l => l.type == LogType.Exception);
+
+			// A smaller budget leaves Lost out; a later request is answered too.
+			Inspector.Set(sceneManager, "budget", 250);
+			sceneManager.UpdateAndLoadGroups(() => answered++);
+			Assert.True(EngineHost.StepUntil(() => answered == 2, 2f));
 		}
 
 		[Fact]

@@ -128,11 +128,22 @@ namespace Tests.Gui
 		}
 
 		[Fact]
-		public void InternetWarningIgnoresTheFirstSecondThenAQuickTapHidesIt()
+		public void InternetWarningMarksTheChosenFlagIgnoresTheFirstSecondThenAQuickTapHidesIt()
 		{
-			BuildHub();
+			// Each flag shows its mark while its language is chosen.
+			GameObject Flag(string language)
+			{
+				var flag = Make<Button>(language, parentLock.internetWarningWindow.transform);
+				flag.noNormalState = true;
+				flag.buttonData = language;
+				return Child("mark", flag.transform);
+			}
+			GameObject en = null, de = null;
+			BuildHub(() => { en = Flag("en"); de = Flag("de"); });
+			LocalizationHelper.SetLanguage("de");
 			parentLock.internetWarningWindow.DisplayInternetWarning();
 			Step(3);
+			Assert.True(de.activeSelf && !en.activeSelf);
 			TapAt(V(-300f, -300f));
 			Assert.True(parentLock.internetWarningWindow.isOpen);
 			Wait(1f);

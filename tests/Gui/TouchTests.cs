@@ -67,6 +67,25 @@ namespace Tests.Gui
 		}
 
 		[Fact]
+		public void TapsStillLandAfterTheCameraHoldingAPressWasSwitchedOff()
+		{
+			Camera camera = null;
+			TouchLog target = null;
+			Scene(() =>
+			{
+				camera = GuiCamera();
+				target = Target("Thing", Vector3.zero);
+			});
+			EngineHost.Drag(Screen(Vector3.zero), Screen(Vector3.zero), 4);
+			Step(2);
+			camera.gameObject.SetActive(false);
+			Step(5);
+			camera.gameObject.SetActive(true);
+			TapAt(Vector3.zero);
+			Assert.Equal(new[] { TouchFlag.BeginTouch, TouchFlag.BeginTouch, TouchFlag.Tap }, target.flags);
+		}
+
+		[Fact]
 		public void CameraRayDragsDraggableObjectsAndCancelsWhenReleasedOff()
 		{
 			TouchLog target = null;

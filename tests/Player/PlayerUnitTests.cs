@@ -405,21 +405,27 @@ namespace Tests.Player
 		[Fact]
 		public void AnimalMoverPicksItsAnimationBySpeedAndKeepsToTheGround()
 		{
-			PathFinder goat = null;
+			PathFinder goat = null, lamb = null;
 			Animator animator = null;
-			BuildWorld(() =>
+			PathFinder Mover(string name)
 			{
-				GameObject go = new GameObject("Goat");
+				GameObject go = new GameObject(name);
 				go.transform.position = new Vector3(0f, 0.5f, 0f);
 				go.AddComponent<NavMeshAgent>();
-				goat = go.AddComponent<PathFinder>();
-				goat.animations = new[]
+				var mover = go.AddComponent<PathFinder>();
+				mover.animations = new[]
 				{
 					new PathFinder.Animation { paramBoolName = "run", additionalParamBoolName = "moving", minSpeed = 2f, baseAnimationVelocity = 4f },
 					new PathFinder.Animation { paramBoolName = "walk", additionalParamBoolName = "moving", minSpeed = 0.3f, baseAnimationVelocity = 1f },
 				};
+				return mover;
+			}
+			BuildWorld(() =>
+			{
+				goat = Mover("Goat");
+				lamb = Mover("Lamb");
 				GameObject model = new GameObject("Model");
-				model.transform.parent = go.transform;
+				model.transform.parent = goat.transform;
 				animator = model.AddComponent<Animator>();
 				animator.runtimeAnimatorController = new RuntimeAnimatorController();
 			});
@@ -450,6 +456,12 @@ namespace Tests.Player
 			Assert.False(animator.GetBool("moving"));
 			Assert.Equal(1f, animator.speed);
 			Assert.Equal(0f, goat.StillTime);
+
+			// A mover with no Animator walks and stops the same way.
+			lamb.SetDestination(new Vector3(8f, 0f, 0f));
+			EngineHost.Step(3);
+			lamb.SetAsInactive();
+			Assert.True(lamb.ShouldFindNewPath);
 			NoExceptions();
 		}
 

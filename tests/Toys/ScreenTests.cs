@@ -54,7 +54,7 @@ namespace Tests.ToyJobs
 		}
 
 		[Fact]
-		public void LetterTester_KeypadKeysShowTheTestWords_AndZeroRemovesThePrompt()
+		public void LetterTester_KeypadKeysShowTheTestWords_AClickCompletesALetter_AndZeroRemovesThePrompt()
 		{
 			BuildFarm(() => new GameObject("LetterTester").AddComponent<LetterTester>());
 			EngineHost.Step();
@@ -68,7 +68,14 @@ namespace Tests.ToyJobs
 			EngineHost.PressKey(KeyCode.Keypad3);
 			EngineHost.StepSeconds(0.5f);
 			Assert.True(Logged("MAT"));
-			Assert.Equal(3, wordPrompt.GetComponentsInChildren<WordPromptLetterController>().Length);
+			var slots = wordPrompt.GetComponentsInChildren<WordPromptLetterController>();
+			Assert.Equal(3, slots.Length);
+
+			// A click on a slot, where the overlay GUI camera shows it, completes that letter.
+			Vector3 click = GUICamera.Find("Overlay").camera.WorldToScreenPoint(slots[1].transform.position);
+			EngineHost.Tap(new Vector2(click.x, click.y));
+			EngineHost.Step(2);
+			Assert.Equal(new[] { WordPromptLetterController.SpriteState.empty, WordPromptLetterController.SpriteState.full }, slots.Take(2).Select(l => l.GetState()));
 
 			EngineHost.PressKey(KeyCode.Keypad0);
 			EngineHost.StepSeconds(0.5f);
