@@ -123,21 +123,7 @@ public class PartyAnimalFeedingState : PartyAnimalState
             }
             
             //return to original path
-            if (CurrentPlayer.LastWalkTrail != null)
-            {
-                WalkTrail lastTrail = CurrentPlayer.LastWalkTrail;
-                Vector3 closestTrailPoint = lastTrail.GetClosestPoint(CurrentPlayer.transform.position);
-                // The player walks back to the nearest trail point first, and control is handed
-                // back only when that move completes.
-                CurrentPlayer.MoveToDestinationWithCallback(closestTrailPoint, delegate
-                {
-                    CurrentPlayer.EnablePlayerControlledMovement(lastTrail);
-                });
-            }
-            else
-            {
-                CurrentPlayer.EnablePlayerControlledMovement();
-            }
+            ReturnPlayerToWalkTrail();
 
             //set the focus back on the player
             GlobalFarmManagers.instance.farmCamera.SetCameraFocus(null, 3.0f);

@@ -88,12 +88,7 @@ public class PartyAnimalPromptState : PartyAnimalState
 			{
 				if (IsPlayerHere)
 				{
-					// Back to the walk trail, as the feeding state's exit does.
-					WalkTrail lastTrail = CurrentPlayer.LastWalkTrail;
-					if (lastTrail != null)
-						CurrentPlayer.MoveToDestinationWithCallback(lastTrail.GetClosestPoint(CurrentPlayer.transform.position), () => CurrentPlayer.EnablePlayerControlledMovement(lastTrail));
-					else
-						CurrentPlayer.EnablePlayerControlledMovement();
+					ReturnPlayerToWalkTrail();
 					FarmGUIController.instance.PartyIslandHud.ShowSpawnBar();
 				}
 				

@@ -77,4 +77,24 @@ public class PartyAnimalState : MonoBehaviour
 	}
 	
 	public virtual void OnUpdateState (float dt) {}
+
+	// Back to the original walk trail, as the feeding and prompt states end.
+	protected void ReturnPlayerToWalkTrail()
+	{
+		if (CurrentPlayer.LastWalkTrail != null)
+		{
+			WalkTrail lastTrail = CurrentPlayer.LastWalkTrail;
+			Vector3 closestTrailPoint = lastTrail.GetClosestPoint(CurrentPlayer.transform.position);
+			// The player walks back to the nearest trail point first, and control is handed
+			// back only when that move completes.
+			CurrentPlayer.MoveToDestinationWithCallback(closestTrailPoint, delegate
+			{
+				CurrentPlayer.EnablePlayerControlledMovement(lastTrail);
+			});
+		}
+		else
+		{
+			CurrentPlayer.EnablePlayerControlledMovement();
+		}
+	}
 }
