@@ -11,6 +11,7 @@ public class CharacterEmote : MonoBehaviour
 
 	private Vector3 velocity;
 	private GameObject spawnedEmoteIcon;
+	private Vector3 iconTargetScale;
 
     private void SpawnEmoteIcon()
     {
@@ -46,6 +47,7 @@ public class CharacterEmote : MonoBehaviour
 			}
 
             spawnedEmoteIcon = instance;
+            iconTargetScale = instance.transform.localScale;
         }
     }
 
@@ -58,6 +60,8 @@ public class CharacterEmote : MonoBehaviour
 
 		if(spawnedEmoteIcon != null)
 		{
+			StopCoroutine("PlayAppearIcon");
+			StopCoroutine("PlayDisappearIcon");
 			StartCoroutine("PlayAppearIcon");
 		}
     }
@@ -93,7 +97,7 @@ public class CharacterEmote : MonoBehaviour
 
 	private IEnumerator PlayAppearIcon()
 	{
-		Vector3 targetScale = spawnedEmoteIcon.transform.localScale;
+		Vector3 targetScale = iconTargetScale;
 		spawnedEmoteIcon.transform.localScale = Vector3.zero;
 		spawnedEmoteIcon.SetActive(true);
 		SpriteRenderer sr = spawnedEmoteIcon.GetComponent<SpriteRenderer>();
