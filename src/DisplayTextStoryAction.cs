@@ -88,6 +88,9 @@ public class DisplayTextStoryAction : StoryAction {
 	/// </summary>
 	private string GetCurrentCharacterName(){
 		PlayerManager.SpawnedCharacterInfo currentSpawnedCharacter = GlobalFarmManagers.instance.playerManager.GetCurrentActiveCharacter ();
+		if (currentSpawnedCharacter == null) {
+			return string.Empty;
+		}
 		string lowerCase = currentSpawnedCharacter.characterType.ToString (). ToLower ();
 		if (lowerCase.Length > 0) {
 			char[] charArray = lowerCase.ToCharArray ();
@@ -149,6 +152,10 @@ public class DisplayTextStoryAction : StoryAction {
 		}
 		List<AudioClip> listClips = new List<AudioClip>(clips);
 		List<float> listTimes = new List<float>(pauseTimes);
+		// A missing pause entry means no pause before that clip.
+		while (listTimes.Count < listClips.Count) {
+			listTimes.Add(0f);
+		}
 		foreach (ParameterAudio pa in parameterClips) {
 			if (pa.paramType == ParameterType.CurrentCharacter) {
 				if (pa.typeString == currentType.ToString()){

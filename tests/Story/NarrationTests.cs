@@ -73,5 +73,21 @@ namespace Tests.Story
 			Assert.True(a.area.AreaDone);
 			Assert.False(Exceptions(), ExceptionText());
 		}
+
+		[Fact]
+		public void NarrationInsertsTheCharactersClipWhereThePauseListIsShort()
+		{
+			AudioClip hello = MakeClip("hello", 0.5f), name = MakeClip("name", 0.5f), bye = MakeClip("bye", 0.5f);
+			var a = BuildArea(1, s =>
+			{
+				var text = s.Action<DisplayTextStoryAction>(0);
+				text.narrativeVoice = new[] { hello, bye };
+				text.parameterClips = new[] { new DisplayTextStoryAction.ParameterAudio { typeString = "Tobbins", insertAtIndex = 1, audioClip = name } };
+			});
+			Enter(a);
+			EngineHost.StepSeconds(0.8f);
+			Assert.NotNull(Playing(name, "narrator"));
+			Assert.False(Exceptions(), ExceptionText());
+		}
 	}
 }
