@@ -157,7 +157,12 @@ namespace DrameMex {
 			}
 
 			if (client != null)
+			{
 				client.Close();
+				client = null;
+			}
+
+			isConnected = false;
 		}
 
 		public void ClearOutHierarchy()

@@ -106,6 +106,9 @@ namespace Tests.Core
 			Assert.True(RunUntil(() => tree.localPosition == new Vector3(-4f, 0.5f, 8f)));
 
 			client.Disconnect();
+			Assert.False(client.IsConnected);
+			Assert.True(client.Connect("127.0.0.1", port));
+			client.Disconnect();
 			editor.Close();
 			UnityEngine.Object.DestroyImmediate(host.gameObject);
 		}
