@@ -279,7 +279,7 @@ public class Droplist : GUIInputObject {
 	}
 	
 	void SelectCurrent () {
-		selectedIndex = listStartIndex;
+		selectedIndex = _selectedIndex;
 		
 		if (isFocused)
 			SetFocus (false);
@@ -348,7 +348,7 @@ public class Droplist : GUIInputObject {
 			swipeStartIndex = selectedIndex;
 		} else if (ev.drag) {
 			float dy = ev.position.y - ev.previousPosition.y;
-			// Example: a 65 pixel move in one frame gives an offset of 2. Offsets apply to the
+			// Example: a 65 pixel drag gives an offset of 2. Offsets apply to the
 			// index when the drag began.
 			int offsetIndices = Mathf.FloorToInt (dy / 30f);
 			int sindex = Mathf.Clamp (swipeStartIndex + offsetIndices, 0, items.Count - 1);
