@@ -11,8 +11,10 @@ public class EquipStoryAction : SimpleStoryAction {
 
 		if (playerEquipment) {
 			PlayerManager.SpawnedCharacterInfo spawnedchar = GlobalFarmManagers.instance.playerManager.GetCurrentActiveCharacter();
-			// This expects an active character to exist when playerEquipment is set.
-			equipment = spawnedchar.characterObject.GetComponentInChildren<CharacterEquip>();
+			// Uses the active character's equipment when one exists.
+			if (spawnedchar != null) {
+				equipment = spawnedchar.characterObject.GetComponentInChildren<CharacterEquip>();
+			}
 		}
 
 		if (equipment == null) {

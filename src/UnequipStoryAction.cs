@@ -20,7 +20,10 @@ public class UnequipStoryAction : SimpleStoryAction
     if (playerEquipment)
     {
       var info = GlobalFarmManagers.instance.playerManager.GetCurrentActiveCharacter();
-      equipment = info.characterObject.GetComponentInChildren<CharacterEquip>();
+      if (info != null)
+      {
+        equipment = info.characterObject.GetComponentInChildren<CharacterEquip>();
+      }
     }
 
     if (equipment == null)
