@@ -89,9 +89,9 @@ public abstract class GUIObject : GUIBehaviour {
             return this != null && gameObject != null && gameObject.activeSelf && !isHiding;
         }
         set {
-            // Acts only when the wanted state differs from activeSelf, so an object that is still
-            // hiding stays active and setting true is ignored.
-            if (value ^ gameObject.activeSelf) {
+            // Acts only when the wanted state differs from isShown, so setting true on an object
+            // that is still hiding shows it again.
+            if (value ^ isShown) {
                 if (value) Show();
                 else Hide();
             }
@@ -172,11 +172,17 @@ public abstract class GUIObject : GUIBehaviour {
         if (isHiding) {
             gameObject.SetActive(false);
             isHiding = false;
+            OnHidden();
         }
 
         if (isShowing) {
-            // Restores with world position even when localAnimations is set.
-            transform.position = defaultPosition;
+            // Restores in the same space that defaultPosition is stored in.
+            if (localAnimations) {
+                transform.localPosition = defaultPosition;
+            }
+            else {
+                transform.position = defaultPosition;
+            }
             transform.localScale = defaultScale;
             isShowing = false;
         }
@@ -315,7 +321,7 @@ public abstract class GUIObject : GUIBehaviour {
             // Scales the time by what is left to grow, e.g. 0.4 s at 25% of the default scale
             // leaves 0.3 s. Reads only the x axis and needs a nonzero defaultScale.x.
             duration *= 1 - startScale.x / defaultScale.x;
-            startPos = transform.position;
+            startPos = localAnimations ? transform.localPosition : transform.position;
         }
 
         // Any running rotation is finished first so a new spin does not stack on a half-done one.
@@ -362,7 +368,7 @@ public abstract class GUIObject : GUIBehaviour {
             startScale = transform.localScale;
             // Hides in proportion to the current size, e.g. at 50% scale a 0.4 s hide takes 0.2 s.
             duration *= startScale.x / defaultScale.x;
-            startPos = transform.position;
+            startPos = localAnimations ? transform.localPosition : transform.position;
         }
         
         guiAnimation.Finish(GUIAnimation.AnimationCategory.Rotation);
