@@ -87,7 +87,7 @@ public class GUIScreenNew : MonoBehaviour {
 		// Enabling the object in the editor or by code opens the screen, runs its open events
 		// without animation, and forces them.
 		if (!isOpen) {
-			SetOpen(true, true, true);
+			SetOpen(true, false, true);
 		}
 	}
 
