@@ -43,13 +43,16 @@ public class GUIWindow : GUIObject {
     static GUIWindowStack OpenWindowsStackTop = null;
 
 	public static void CloseAllWindows() {
-        // Pops every entry even if hiding a window removes it too, so the loop always ends with an
-        // empty stack.
+        // Pops the top entry only if hiding its window did not already remove it, so the loop always
+        // ends with an empty stack.
         while (OpenWindowsStackTop != null) {
+            var currentWindow = OpenWindowsStackTop;
             if (OpenWindowsStackTop.window != null) {
                 OpenWindowsStackTop.window.Hide();
             }
-            OpenWindowsStackTop = OpenWindowsStackTop.previous;
+            if (ReferenceEquals(OpenWindowsStackTop, currentWindow)) {
+                OpenWindowsStackTop = OpenWindowsStackTop.previous;
+            }
         }
     }
 
