@@ -333,9 +333,8 @@ public abstract class ListGUI : SwipeControl
 
         for (int i = 0; i < items.Count; i++)
         {
-            // Only the first match is removed. A null entry in the list makes items[i].tag throw
-            // here.
-            if (tag.Equals(items[i].tag))
+            // Only the first match is removed. Null entries in the list are skipped.
+            if (items[i] != null && tag.Equals(items[i].tag))
             {
                 this.RemoveItemAt(i);
                 return true;
@@ -398,8 +397,8 @@ public abstract class ListGUI : SwipeControl
         
         // Direction is flipped by negating the comparison. List.Sort is not stable, so items that
         // compare equal may change order; the default CompareTo returns 0 for every pair. Null
-        // entries are passed to the comparer as x, which throws.
-        items.Sort(delegate (ListItem x, ListItem y) { return x.CompareTo(y) * (this.sortAscending ? 1 : -1); });
+        // entries sort after all others.
+        items.Sort(delegate (ListItem x, ListItem y) { if (x == null || y == null) return (x == null ? 1 : 0) - (y == null ? 1 : 0); return x.CompareTo(y) * (this.sortAscending ? 1 : -1); });
         OnItemsUpdated();
     }
 
