@@ -184,6 +184,10 @@ internal class LocalizedUIText : LocalizedTextBehaviour
 			bool flag = false;
 			while (MeasureLineWidth(text3, fontSize, settingsForMeasurement) > maxWidth && !flag)
 			{
+				if (text3.Length <= 1)
+				{
+					flag = true;
+				}
 				for (int num2 = text3.Length - 1; num2 > 0; num2--)
 				{
 					if (char.IsWhiteSpace(text3[num2]))
