@@ -39,8 +39,8 @@ public class MaterialStoryAction : SimpleStoryAction {
 	}
 	
 	public override void DeinitializeAction (bool reset=false) {
-		// Restores the material saved at initialize, using the same range checks as execute.
-		if (renderer != null && material != null && materialIndex >= 0 && materialIndex < renderer.sharedMaterials.Length) {
+		// If resetAtDeinitialize is set, restores the material saved at initialize, using the same range checks as execute.
+		if (resetAtDeinitialize && renderer != null && material != null && materialIndex >= 0 && materialIndex < renderer.sharedMaterials.Length) {
 			Material[] materials = renderer.sharedMaterials;
 			materials[materialIndex] = initMaterial;
 			renderer.sharedMaterials = materials;

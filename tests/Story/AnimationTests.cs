@@ -81,6 +81,7 @@ namespace Tests.Story
 				look.renderer = hide;
 				look.materialIndex = 1;
 				look.material = spots;
+				look.resetAtDeinitialize = true;
 
 				lamp = s.Actor("Lamp");
 				gate = s.Actor("Gate").AddComponent<BoxCollider>();
