@@ -98,7 +98,7 @@ public class MenuEventReceiver : MonoBehaviour
         }
         
         //Disable the toy animations on last toy
-        if (currentToyIndex != -1)
+        if (currentToyIndex != -1 && currentToyIndex != toyIndex)
         {
             ResetPlayerAnimations(toys[currentToyIndex]);
 
