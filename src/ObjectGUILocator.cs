@@ -321,7 +321,10 @@ public class ObjectGUILocator : MonoBehaviour
     }
     private IEnumerator WaitTime()
     {
-        yield return new WaitForSeconds(disableGUIObject.animationTime);
+        if (disableGUIObject != null)
+        {
+            yield return new WaitForSeconds(disableGUIObject.animationTime);
+        }
         guiCamera = null;
         mainCamera = null;
         Destroy(this.gameObject);

@@ -88,6 +88,17 @@ namespace Tests.Gui
 		}
 
 		[Fact]
+		public void MarkerWithoutAGuiObjectIsDestroyed()
+		{
+			ObjectGUILocator marker = null;
+			Scene(() => marker = Make<ObjectGUILocator>("Marker"));
+			marker.DestroyObject();
+			Step();
+			Assert.True(marker == null);
+			NoExceptions();
+		}
+
+		[Fact]
 		public void TextChecksGiveTheirMessagesAndEmailsAreChecked()
 		{
 			var tooShort = Assert.Throws<InputException>(() => InputUtility.VerifyText("name", "ab", 3, 10, TextSpec.Letters, TextSpec.None));
