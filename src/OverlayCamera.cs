@@ -6,7 +6,7 @@ public class OverlayCamera : MonoBehaviour
     private Camera _camera;
 
     static OverlayCamera instance = null;
-    public static bool isEnabled => instance != null ? instance.enabled : false;
+    public static bool isEnabled => instance != null ? instance._camera.enabled : false;
 
     /// <summary>
     /// Reference count: the camera stays on until every Enable has a matching Disable.
@@ -29,6 +29,10 @@ public class OverlayCamera : MonoBehaviour
             Debug.LogError("Another instance of overlay camera already exists!", this);
         }
         instance = this;
+        if (enableVotes > 0)
+        {
+            _camera.enabled = true;
+        }
     }
 
     void OnDisable()
@@ -50,8 +54,8 @@ public class OverlayCamera : MonoBehaviour
 
     public static void Enable()
     {
-        // The vote counts even with no instance, but nothing turns an instance on when it appears
-        // later.
+        // The vote counts even with no instance; an instance that appears later applies it in
+        // OnEnable.
         enableVotes += 1;
 
         if (instance != null)
