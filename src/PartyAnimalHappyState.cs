@@ -73,6 +73,14 @@ public class PartyAnimalHappyState : PartyAnimalState
             this.animalPathFinder.SetAsInactive();
         }
 
+        if (this.animalAnimator != null && lastBoolAnim != null)
+        {
+            this.animalAnimator.SetBool(lastBoolAnim.paramName, false);
+        }
+        this.lastBoolAnim = null;
+        this.isPerformingAnim = false;
+        this.isLookingAround = false;
+
         base.OnExitState();
     }
 
