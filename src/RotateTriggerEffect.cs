@@ -36,7 +36,7 @@ public class RotateTriggerEffect : TriggerBehaviour
 
         // Maps the sine into 0..1. At activeTime 0 this is 0.5, so activation starts from the
         // midpoint angle, not RotateMin.
-        float rotateTime = (Mathf.Sin(activeTime * frequency) + 1.0f) * 0.5f;
+        float rotateTime = isActive ? (Mathf.Sin(activeTime * frequency) + 1.0f) * 0.5f : 0.0f;
 
         // Lerps Euler angles component-wise, so the path follows the angle numbers, not the
         // shortest rotation.

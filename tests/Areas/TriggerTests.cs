@@ -138,7 +138,7 @@ namespace Tests.Areas
 		}
 
 		[Fact]
-		public void RotateEffectSwingsBetweenItsAnglesWhileEnteredAndRestsAtTheMiddle()
+		public void RotateEffectSwingsBetweenItsAnglesWhileEnteredAndRestsAtItsMin()
 		{
 			var flag = Make<RotateTriggerEffect>("Flag");
 			flag.RotateMin = new Vector3(0f, -40f, 0f);
@@ -148,7 +148,7 @@ namespace Tests.Areas
 			float Yaw() { return Mathf.DeltaAngle(0f, flag.transform.eulerAngles.y); }
 			EngineHost.Step();
 			Assert.False(hidden.gameObject.activeSelf);
-			Assert.Equal(0f, Yaw(), 3);
+			Assert.Equal(-40f, Yaw(), 3);
 
 			flag.OnEnter();
 			EngineHost.StepSeconds(0.5f);
@@ -157,7 +157,7 @@ namespace Tests.Areas
 			Assert.Equal(-40f, Yaw(), 0);
 			flag.OnExit();
 			EngineHost.Step();
-			Assert.Equal(0f, Yaw(), 3);
+			Assert.Equal(-40f, Yaw(), 3);
 		}
 	}
 }
