@@ -229,7 +229,7 @@ public class Shadow : MonoBehaviour
         // pivot, because the child is scaled by its parent.
         shadowObj.transform.localPosition = new Vector3(0, height / scaleY, 0);
         shadowObj.transform.localRotation = Quaternion.Euler(90, 0, 0);
-        shadowObj.transform.localScale = Vector3.zero;
+        shadowObj.transform.localScale = Vector3.one;
         Projector pr = shadowObj.GetComponent<Projector>();
 
         // 0.7 is the base radius when no supported collider is found; it is then scaled and padded
