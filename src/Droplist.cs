@@ -338,6 +338,8 @@ public class Droplist : GUIInputObject {
 	}
 
 	protected override void OnPressed (TouchEvent ev) {
+		if (!isEnabled)
+			return;
 		if (ev.tap) {
 			if (!ignoreFirstTouch) {
 				SelectCurrent ();

@@ -107,6 +107,8 @@ public class Slider : GUIInputObject
 
     protected override void UpdateInput()
     {
+        if (!mEnabled)
+            return;
         if (mDown)
         {
             Vector3 touchPos = guiCamera.ScreenToWorldPoint(Input.mousePosition);

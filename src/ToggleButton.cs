@@ -186,7 +186,7 @@ public class ToggleButton : GUIInputObject
 	protected override void OnPressed(TouchEvent ev)
 	{
 		// Acts on the tap only, as CheckBox and TextBox do; the BeginTouch before it is ignored.
-		if (ev.flag != TouchFlag.Tap)
+		if (!isEnabled || ev.flag != TouchFlag.Tap)
 		{
 			return;
 		}
