@@ -278,7 +278,7 @@ public class PartyActionArea : PlayerActionArea
 		if (overrideMusicVolume)
 		{
 			// Stores the volume from before entry so OnExitArea can restore it.
-			standardMusicVolume = SoundGroup.GetGroupVolume(MusicSoundGroup);
+			standardMusicVolume = SoundGroup.GetGroupUnscaledVolume(MusicSoundGroup);
 			SoundGroup.InterpolateSetGroupVolume(MusicSoundGroup, musicVolume, musicInterpolateTime);
 		}
 

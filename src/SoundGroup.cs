@@ -355,7 +355,7 @@ public class SoundGroup : MonoBehaviour {
 
     public static void InterpolateSetGroupVolume(string groupName, float groupVolume, float interpolateTime) {
         Group group = GetGroup(groupName);
-        GlobalFarmManagers.RunCoroutine(InterpolateGroupVolumeRoutine(group, group.Volume, groupVolume, interpolateTime));
+        GlobalFarmManagers.RunCoroutine(InterpolateGroupVolumeRoutine(group, group.UnscaledVolume, groupVolume, interpolateTime));
     }
 
     private static IEnumerator InterpolateGroupVolumeRoutine(Group group, float fromVolume, float toVolume, float time) {
@@ -423,6 +423,7 @@ public class SoundGroup : MonoBehaviour {
                     }
                 }
                 else {
+                    kv.Value.ModInterpolateIndex++;
                     kv.Value.SetVolumeMod(groupVolume);
                 }
             }
@@ -442,6 +443,7 @@ public class SoundGroup : MonoBehaviour {
                                     exclusiveOtherResetTime));
                 }
                 else {
+                    kv.Value.ModInterpolateIndex++;
                     kv.Value.SetVolumeMod(1f);
                 }
             }
@@ -631,6 +633,7 @@ public class SoundGroup : MonoBehaviour {
         if (maxExclusivePrio >= 0) {
             foreach (SoundGroup g in maxExclusiveSounds) {
                 g.isExclusive = true;
+                g.isWaitingExclusive = false;
                 exclusivePlayingCount++;
             }
             TempSetGroupVolumes(exclusiveOtherVolume, exclusivePrio);

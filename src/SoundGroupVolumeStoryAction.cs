@@ -33,7 +33,7 @@ public class SoundGroupVolumeStoryAction : SimpleStoryAction
 		{
 			// The volume is captured on each run, so a repeated run restores the volume that
 			// existed just before it.
-			resetVolume = SoundGroup.GetGroupVolume(groupName);
+			resetVolume = SoundGroup.GetGroupUnscaledVolume(groupName);
 		}
 		if (interpolateVolume)
 		{

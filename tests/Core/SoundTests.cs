@@ -137,6 +137,26 @@ namespace Tests.Core
 		}
 
 		[Fact]
+		public void ALowerExclusiveSoundThatTookOverUnducksTheOthersOnceItEnds()
+		{
+			SoundGroup.Reload("music:0.6:0\neffects:1.0:5\nnarrator:1.0:10\nexclusiveIdleTime:0.5\nexclusiveOtherVolume:0.25");
+			typeof(SoundGroup).GetField("hasLoadedSettings", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, true);
+			AudioSource music = null;
+			EngineHost.BuildScene(() =>
+			{
+				new GameObject("Jobs").AddComponent<TimedJobs>();
+				music = GroupMember("Music", "music");
+			});
+
+			GlobalCustomSound.Play2DClip(Clip("line", 0.5f), Vector3.zero, 1f, "narrator");
+			GlobalCustomSound.Play2DClip(Clip("splash", 1f), Vector3.zero, 1f, "effects");
+			EngineHost.StepSeconds(1.1f);
+			Assert.Null(OneShot("splash"));
+			EngineHost.StepSeconds(0.6f);
+			Assert.Equal(0.6f, music.volume, 4);
+		}
+
+		[Fact]
 		public void SoundCollectionPlaysItsClipsByNameLoadedAtOnceOrOnFirstPlay()
 		{
 			EngineHost.RegisterResource("Sounds/Letters/a", Clip("a", 0.7f));
