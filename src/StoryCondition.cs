@@ -173,18 +173,25 @@ public abstract class StoryCondition : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Ready means every awaited action is done, or only the first with waitForAnyAction, and every
+	/// Ready means every awaited action is done, or at least one with waitForAnyAction, and every
 	/// other awaited condition is met; the given condition is skipped so it does not block itself.
 	/// </summary>
 	static private bool IsActionReady(StoryAction action, StoryCondition exceptCondition)
 	{
+		bool anyDone = false;
 		for (int i = 0; i < action.waitForActions.Length; ++i)
 		{
-			if (!action.waitForActions[i].IsActionDone())
+			bool done = action.waitForActions[i].IsActionDone();
+			if (!done && !action.waitForAnyAction)
 				return false;
-			if (action.waitForAnyAction)
+			if (done && action.waitForAnyAction)
+			{
+				anyDone = true;
 				break;
+			}
 		}
+		if (action.waitForAnyAction && action.waitForActions.Length > 0 && !anyDone)
+			return false;
 
 		for (int i = 0; i < action.waitForConditions.Length; ++i)
 		{

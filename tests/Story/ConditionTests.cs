@@ -97,6 +97,28 @@ namespace Tests.Story
 		}
 
 		[Fact]
+		public void TheContinueButtonShowsForAnActionWaitingForAnyOfItsActionsOnceALaterOneIsDone()
+		{
+			IntStoryVariable after = null;
+			var a = BuildArea(1, s =>
+			{
+				var closed = s.Condition<VariableStoryCondition>(0);
+				closed.condition.variable = Var(s, "Gate");
+				closed.condition.compareValue = 1;
+				after = Var(s, "After");
+				var action = Counting(s, 0, after, s.Condition<ContinueStoryCondition>(0));
+				action.waitForActions = new StoryAction[] { Counting(s, 0, Var(s, "Never"), closed), Counting(s, 0, Var(s, "Done")) };
+				action.waitForAnyAction = true;
+			});
+			Enter(a);
+			EngineHost.Step(10);
+			Assert.Equal(1, areaControls.extraContinueCount);
+			areaControls.rightArrow.SimulateClick();
+			EngineHost.Step(3);
+			Assert.Equal(1, after.value);
+		}
+
+		[Fact]
 		public void ConditionsOnLogicStateAndFlagsGateTheirActions()
 		{
 			IntStoryVariable score = null, tobbins = null, sofia = null, before = null, notWhile = null, twoOfThree = null, tapped = null, keyed = null;
