@@ -16,7 +16,7 @@ public class StoryGroupAction : StoryAction
   /// Blocks unless aborting is allowed and the group is optional, in which case it still blocks
   /// once something inside has executed or until its first update after activation.
   /// </summary>
-  public override bool ActionBlocking { get { return !allowOptionalAbort && (!isOptional || anythingExecuting || ActionActive && !hasRunOneUpdate); } }
+  public override bool ActionBlocking { get { return !allowOptionalAbort || !isOptional || anythingExecuting || ActionActive && !hasRunOneUpdate; } }
   public bool IsAnythingExecuting { get { return anythingExecuting; } }
   public override Color SchemeColor { get { return new Color(1.0f, 0.11f, 0.57f); } }
 

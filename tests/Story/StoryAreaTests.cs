@@ -50,6 +50,25 @@ namespace Tests.Story
 		}
 
 		[Fact]
+		public void AGroupThatIsNotOptionalHoldsItsStageUntilItsActionsAreDone()
+		{
+			var a = BuildArea(1, s =>
+			{
+				var group = s.Action<StoryGroupAction>(0);
+				group.allowOptionalAbort = true;
+				var look = Scene.Child(group.gameObject, "Look").AddComponent<LookAtPointStoryAction>();
+				look.storyAgent = s.Actor("Fox");
+				look.activeTime = 1f;
+				group.groupStage.stageActions.Add(look);
+			});
+			Enter(a);
+			EngineHost.StepSeconds(0.5f);
+			Assert.False(a.area.AreaDone);
+			EngineHost.StepSeconds(1f);
+			Assert.True(a.area.AreaDone);
+		}
+
+		[Fact]
 		public void FinishingSavesProgressAndUnlocksTheLeastUnlockedRewardOnce()
 		{
 			Sprite wigIcon = MakeSprite();
