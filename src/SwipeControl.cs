@@ -82,9 +82,9 @@ public abstract class SwipeControl : GUIObject
             touchInSwipeSpace |= swipeCollisionRect.Contains(pos);
             if (touches[i].phase == TouchPhase.Began)
             {
-                // Active state is stored by touch slot, while start positions are stored by finger
-                // id.
-                touchesActive[i] = touchInSwipeSpace;
+                // Active state and start positions are both stored by finger id.
+                if (touches[i].fingerId < NumTouchesSupported)
+                    touchesActive[touches[i].fingerId] = touchInSwipeSpace;
                 if (touchInSwipeSpace)
                 {
                     int fingerId = touches[i].fingerId;
@@ -101,7 +101,7 @@ public abstract class SwipeControl : GUIObject
             // If we registered drag start and user hasn't lifted his finger yet..
             else if (touches[i].phase == TouchPhase.Ended || (registerSwipeEveryFrame && touches[i].phase == TouchPhase.Moved))
             {
-                if (touchesActive[i])
+                if (touches[i].fingerId < NumTouchesSupported && touchesActive[touches[i].fingerId])
                 {
                     if (touches[i].phase != TouchPhase.Ended)
                     {
