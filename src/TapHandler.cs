@@ -53,11 +53,14 @@ public abstract class TapHandler : MonoBehaviour
 		{
 			TapSequencer.instance.Add(this);
 		}
-		else
-		{
-			// A zero repeat rate makes this run every frame outside the sequencer.
-			InvokeRepeating("CheckTapsSelf", 0f, 0f);
-		}
+	}
+
+	/// <summary>
+	/// Outside the sequencer the handler checks every frame, after the sequencer has read the touch in Update.
+	/// </summary>
+	protected void LateUpdate()
+	{
+		CheckTapsSelf();
 	}
 
 	protected void OnDestroy()

@@ -86,6 +86,26 @@ namespace Tests.Gui
 		}
 
 		[Fact]
+		public void AHandlerOutsideTheSequencerTakesTapsEveryFrameAndAfterBeingSwitchedOff()
+		{
+			Camera camera = null;
+			TouchLog target = null;
+			Scene(() =>
+			{
+				TapSequencer.instance.ToString();
+				camera = GuiCamera();
+				camera.GetComponent<CameraTapControl>().useTapSequencer = false;
+				target = Target("Thing", Vector3.zero);
+			});
+			TapAt(Vector3.zero);
+			camera.gameObject.SetActive(false);
+			Step(2);
+			camera.gameObject.SetActive(true);
+			TapAt(Vector3.zero);
+			Assert.Equal(new[] { TouchFlag.BeginTouch, TouchFlag.Tap, TouchFlag.BeginTouch, TouchFlag.Tap }, target.flags);
+		}
+
+		[Fact]
 		public void CameraRayDragsDraggableObjectsAndCancelsWhenReleasedOff()
 		{
 			TouchLog target = null;

@@ -290,8 +290,8 @@ namespace UnityEngine
 					foreach (var inv in mb.m_invokes.ToArray())
 					{
 						if (Time.time < inv.time || !mb.m_invokes.Contains(inv)) continue;
-						if (inv.repeat < 0f) mb.m_invokes.Remove(inv);
-						else inv.time = inv.repeat > 0f ? inv.time + inv.repeat : Time.time + 1e-6f;
+						if (inv.repeat <= 0f) mb.m_invokes.Remove(inv);
+						else inv.time += inv.repeat;
 						var m = MessageCache.Find(mb.GetType(), inv.method, 0, null);
 						if (m == null) { Debug.LogError("Trying to Invoke method: " + mb.GetType().Name + "." + inv.method + " couldn't be called."); continue; }
 						try { m.Invoke(mb, null); }
