@@ -64,8 +64,8 @@ public static class TimeHelp {
 	}
 
 	/// <summary>
-	/// Time takes the low 17 bits and the date is shifted above them. A year offset of 8 or more
-	/// overflows past bit 31.
+	/// Time takes the low 17 bits and the date is shifted above them, leaving 6 year bits (26 to
+	/// 31); a year offset of 64 or more overflows past bit 31.
 	/// </summary>
 	public static int GetDateTimeAsInt (System.DateTime dateTime) {
 		int dtDate = ((dateTime.Year - 2013) << 9) | (dateTime.Month << 5) | dateTime.Day;
@@ -79,8 +79,8 @@ public static class TimeHelp {
 	public static System.DateTime GetDateFromInt (int date) {
 		int day = date & 31;
 		int month = (date >> 5) & 15;
-		// Only 4 year bits are read, so years from 2029 on wrap back around to 2013.
-		int year = ((date >> 9) & 15) + 2013;
+		// All bits from bit 9 up are read as the year offset.
+		int year = (date >> 9) + 2013;
 
 		return new System.DateTime( year, month, day, 0, 0, 0, System.DateTimeKind.Local );
 	}
@@ -89,7 +89,7 @@ public static class TimeHelp {
 	public static System.DateTime GetDateFromIntUTC (int date) {
 		int day = date & 31;
 		int month = (date >> 5) & 15;
-		int year = ((date >> 9) & 15) + 2013;
+		int year = (date >> 9) + 2013;
 
 		return new System.DateTime( year, month, day, 0, 0, 0, System.DateTimeKind.Utc );
 	}
@@ -115,7 +115,7 @@ public static class TimeHelp {
 
 		int day = date & 31;
 		int month = (date >> 5) & 15;
-		int year = ((date >> 9) & 15) + 2013;
+		int year = ((date >> 9) & 63) + 2013;
 
 		int seconds = time & 63;
 		int minutes = (time >> 6) & 63;
@@ -131,7 +131,7 @@ public static class TimeHelp {
 
 		int day = date & 31;
 		int month = (date >> 5) & 15;
-		int year = ((date >> 9) & 15) + 2013;
+		int year = ((date >> 9) & 63) + 2013;
 
 		int seconds = time & 63;
 		int minutes = (time >> 6) & 63;
