@@ -95,7 +95,7 @@ public class TimedJobs : MonoBehaviour {
             // Terminated entries are only marked, so a job can still fire in this frame's Update
             // if its time has already run out.
             for(int i=0; i < instance.entries.Count && limitCount > 0; i++) {
-                if(instance.entries[ i ].jobName == jobName) {
+                if(instance.entries[ i ].jobName == jobName && !instance.removeEntries.Contains( instance.entries[ i ] )) {
                     instance.removeEntries.Add( instance.entries[ i ] );
                     
                     --limitCount;
