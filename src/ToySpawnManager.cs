@@ -253,7 +253,9 @@ public class ToySpawnManager : RalvonexNFC
             else
             {
                 // poke it!
-                GameObject closest = SpawnedToys[type].GetClosest(RenvoVex.PlayerOwner.currentActivePlayer.transform.position);
+                RenvoVex.PlayerOwner owner = RenvoVex.PlayerOwner.currentActivePlayer;
+                Vector3 origin = owner != null ? owner.transform.position : Camera.main.transform.position;
+                GameObject closest = SpawnedToys[type].GetClosest(origin);
                 NFCToyBase toy = closest.GetComponent<NFCToyBase>();
 
                 if (toy == null)
