@@ -478,6 +478,7 @@ public static class Utility
         h /= 60f;
         int i = Convert.ToInt32(Mathf.Floor(h));
         float f = h - i;
+        i %= 6;
         float p = v * (1 - s);
         float q = v * (1 - s * f);
         float t = v * (1 - s * (1 - f));
