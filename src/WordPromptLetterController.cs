@@ -67,6 +67,7 @@ public class WordPromptLetterController : MonoBehaviour {
     // Use this for initialization
     void Start () {
         transform.localScale = originalScale;
+        desiredScale = originalScale;
         // Scale targets are derived from originalScale in Start, so changing the modifiers later
         // has no effect.
         highlightScale  = originalScale * highlightScaleModifier;
