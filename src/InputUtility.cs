@@ -208,35 +208,35 @@ public static class InputUtility
 	private static void LoadProfanityWords()
 	{
 		TextAsset textAsset = Resources.Load("profanityWords") as TextAsset;
-		string[] array = textAsset.text.Split(new char[2]
+		string[] lines = textAsset.text.Split(new char[2]
 		{
 			'\n',
 			'\r'
 		}, StringSplitOptions.RemoveEmptyEntries);
-		List<string> list = new List<string>();
-		List<string> list2 = new List<string>();
-		for (int i = 0; i < array.Length; i++)
+		List<string> fullWords = new List<string>();
+		List<string> partlyWords = new List<string>();
+		for (int i = 0; i < lines.Length; i++)
 		{
-			string text = array[i];
+			string word = lines[i];
 			// A line shorter than four characters or ending in a non-digit throws here, which
 			// aborts the static constructor.
-			int num = int.Parse(text.Substring(text.Length - 1));
-			text = text.Substring(1, text.Length - 4);
-			if (num == 0)
+			int listFlag = int.Parse(word.Substring(word.Length - 1));
+			word = word.Substring(1, word.Length - 4);
+			if (listFlag == 0)
 			{
-				list.Add(text);
+				fullWords.Add(word);
 			}
-			else if (num == 1)
+			else if (listFlag == 1)
 			{
-				list2.Add(text);
+				partlyWords.Add(word);
 			}
 			else
 			{
-				Debug.LogError("Invalid profanity flag: " + num);
+				Debug.LogError("Invalid profanity flag: " + listFlag);
 			}
 		}
-		profanityWordsFull = list.ToArray();
-		profanityWordsPartly = list2.ToArray();
+		profanityWordsFull = fullWords.ToArray();
+		profanityWordsPartly = partlyWords.ToArray();
 	}
 
 	public static bool ContainsProfanity(string text)
@@ -260,9 +260,9 @@ public static class InputUtility
 
 	private static bool ContainsProfanity(string text, bool full, ref int profanityCount)
 	{
-		List<ProfanityMatch> list = new List<ProfanityMatch>();
-		GetProfanityMatches(text, full, stopAtFirst: true, list, ref profanityCount);
-		return list.Count > 0;
+		List<ProfanityMatch> matches = new List<ProfanityMatch>();
+		GetProfanityMatches(text, full, stopAtFirst: true, matches, ref profanityCount);
+		return matches.Count > 0;
 	}
 
 	/// <summary>
@@ -271,40 +271,40 @@ public static class InputUtility
 	/// </summary>
 	public static string RemoveProfanity(string text, out int removedCount)
 	{
-		string[] array = text.Split(new char[1]
+		string[] words = text.Split(new char[1]
 		{
 			' '
 		}, StringSplitOptions.RemoveEmptyEntries);
 		removedCount = 0;
 		StringBuilder stringBuilder = new StringBuilder();
-		for (int i = 0; i < array.Length; i++)
+		for (int i = 0; i < words.Length; i++)
 		{
-			string text2 = array[i];
-			ProfanityMatch[] profanityMatches = GetProfanityMatches(text2, sorted: true);
+			string word = words[i];
+			ProfanityMatch[] profanityMatches = GetProfanityMatches(word, sorted: true);
 			removedCount += profanityMatches.Length;
 			if (profanityMatches.Length > 0)
 			{
 				// Removes matches from last to first so earlier start indices stay valid while the
 				// word shrinks.
-				for (int num = profanityMatches.Length - 1; num >= 0; num--)
+				for (int matchIndex = profanityMatches.Length - 1; matchIndex >= 0; matchIndex--)
 				{
 					try
 					{
-						text2 = text2.Remove(profanityMatches[num].startIndex, profanityMatches[num].length);
+						word = word.Remove(profanityMatches[matchIndex].startIndex, profanityMatches[matchIndex].length);
 					}
 					catch (Exception ex)
 					{
-						Debug.LogWarning($"Attempted to remove profanity word. Start:{profanityMatches[num].startIndex} RemLength:{profanityMatches[num].length} WordLength:{text2.Length}");
+						Debug.LogWarning($"Attempted to remove profanity word. Start:{profanityMatches[matchIndex].startIndex} RemLength:{profanityMatches[matchIndex].length} WordLength:{word.Length}");
 						Debug.LogException(ex);
 					}
 				}
-				if (text2.Length > 0)
+				if (word.Length > 0)
 				{
 					if (stringBuilder.Length > 0)
 					{
 						stringBuilder.Append(' ');
 					}
-					stringBuilder.Append(text2);
+					stringBuilder.Append(word);
 				}
 			}
 			else
@@ -313,7 +313,7 @@ public static class InputUtility
 				{
 					stringBuilder.Append(' ');
 				}
-				stringBuilder.Append(text2);
+				stringBuilder.Append(word);
 			}
 		}
 		return stringBuilder.ToString();
@@ -330,59 +330,59 @@ public static class InputUtility
 	/// </summary>
 	public static ProfanityMatch[] GetProfanityMatches(string text, bool sorted)
 	{
-		List<ProfanityMatch> list = new List<ProfanityMatch>();
+		List<ProfanityMatch> matches = new List<ProfanityMatch>();
 		int profanityCount = 0;
 		text = text.ToLower();
-		GetProfanityMatches(text, full: true, stopAtFirst: false, list, ref profanityCount);
-		GetProfanityMatches(text, full: false, stopAtFirst: false, list, ref profanityCount);
-		if (list.Count > 0)
+		GetProfanityMatches(text, full: true, stopAtFirst: false, matches, ref profanityCount);
+		GetProfanityMatches(text, full: false, stopAtFirst: false, matches, ref profanityCount);
+		if (matches.Count > 0)
 		{
 			if (sorted)
 			{
 				// Collects indices of matches to drop; in each overlapping pair the later one in
-				// the list is dropped, except when the later one covers the start or end of the
+				// the matches is dropped, except when the later one covers the start or end of the
 				// earlier one, in which case the earlier one goes.
-				List<int> list2 = new List<int>();
-				for (int i = 0; i < list.Count; i++)
+				List<int> droppedIndices = new List<int>();
+				for (int i = 0; i < matches.Count; i++)
 				{
 					// Matches already dropped take no further part.
-					if (list2.Contains(i))
+					if (droppedIndices.Contains(i))
 					{
 						continue;
 					}
-					for (int j = i + 1; j < list.Count; j++)
+					for (int j = i + 1; j < matches.Count; j++)
 					{
-						if (list2.Contains(j))
+						if (droppedIndices.Contains(j))
 						{
 							continue;
 						}
-						if ((list[j].startIndex >= list[i].startIndex && list[j].startIndex < list[i].endIndex) || (list[i].endIndex > list[j].startIndex && list[i].endIndex <= list[j].endIndex))
+						if ((matches[j].startIndex >= matches[i].startIndex && matches[j].startIndex < matches[i].endIndex) || (matches[i].endIndex > matches[j].startIndex && matches[i].endIndex <= matches[j].endIndex))
 						{
-							if (!list2.Contains(j))
+							if (!droppedIndices.Contains(j))
 							{
-								list2.Add(j);
+								droppedIndices.Add(j);
 							}
 						}
-						else if ((list[i].startIndex >= list[j].startIndex && list[i].startIndex < list[j].endIndex) || (list[j].endIndex > list[i].startIndex && list[j].endIndex <= list[i].endIndex))
+						else if ((matches[i].startIndex >= matches[j].startIndex && matches[i].startIndex < matches[j].endIndex) || (matches[j].endIndex > matches[i].startIndex && matches[j].endIndex <= matches[i].endIndex))
 						{
-							if (!list2.Contains(i))
+							if (!droppedIndices.Contains(i))
 							{
-								list2.Add(i);
+								droppedIndices.Add(i);
 							}
 							break;
 						}
 					}
 				}
 				// Removing from the highest index down keeps the lower indices valid.
-				list2.Sort();
-				for (int num = list2.Count - 1; num >= 0; num--)
+				droppedIndices.Sort();
+				for (int k = droppedIndices.Count - 1; k >= 0; k--)
 				{
-					list.RemoveAt(list2[num]);
+					matches.RemoveAt(droppedIndices[k]);
 				}
-				list2.Clear();
-				list.Sort((ProfanityMatch x, ProfanityMatch y) => x.startIndex.CompareTo(y.startIndex));
+				droppedIndices.Clear();
+				matches.Sort((ProfanityMatch x, ProfanityMatch y) => x.startIndex.CompareTo(y.startIndex));
 			}
-			return list.ToArray();
+			return matches.ToArray();
 		}
 		return new ProfanityMatch[0];
 	}
@@ -395,27 +395,27 @@ public static class InputUtility
 	{
 		int length = text.Length;
 		// Reciprocal of the text length, used for the share of the text a partial word covers.
-		float num = 1f / (float)length;
-		string[] array = (full ? profanityWordsFull : profanityWordsPartly);
-		for (int i = 0; i < array.Length; i++)
+		float inverseLength = 1f / length;
+		string[] words = (full ? profanityWordsFull : profanityWordsPartly);
+		for (int i = 0; i < words.Length; i++)
 		{
-			int num2 = text.IndexOf(array[i]);
-			if (num2 == -1)
+			int startIndex = text.IndexOf(words[i]);
+			if (startIndex == -1)
 			{
 				continue;
 			}
-			int length2 = array[i].Length;
+			int wordLength = words[i].Length;
 			if (full)
 			{
-				matches.Add(new ProfanityMatch(ProfMatchTypes.Including, num2, num2 + length2, array[i]));
+				matches.Add(new ProfanityMatch(ProfMatchTypes.Including, startIndex, startIndex + wordLength, words[i]));
 				if (stopAtFirst)
 				{
 					break;
 				}
 			}
-			else if ((float)length2 * num > 0.8f)
+			else if (wordLength * inverseLength > 0.8f)
 			{
-				matches.Add(new ProfanityMatch(ProfMatchTypes.MostOfTheWord, num2, num2 + length2, array[i]));
+				matches.Add(new ProfanityMatch(ProfMatchTypes.MostOfTheWord, startIndex, startIndex + wordLength, words[i]));
 				if (stopAtFirst)
 				{
 					break;
@@ -423,7 +423,7 @@ public static class InputUtility
 			}
 			else if (++profanityCount > 1)
 			{
-				matches.Add(new ProfanityMatch(ProfMatchTypes.MoreThanOne, num2, num2 + length2, array[i]));
+				matches.Add(new ProfanityMatch(ProfMatchTypes.MoreThanOne, startIndex, startIndex + wordLength, words[i]));
 				if (stopAtFirst)
 				{
 					break;
@@ -473,36 +473,36 @@ public static class InputUtility
 	/// </summary>
 	private static string GetTextSpecString(TextSpec spec)
 	{
-		List<string> list = new List<string>();
+		List<string> descriptions = new List<string>();
 		if ((spec & TextSpec.Letters) != 0)
 		{
 			if ((spec & TextSpec.UnicodeLetters) != 0)
 			{
-				list.Add("letters");
+				descriptions.Add("letters");
 			}
 			else
 			{
-				list.Add("letters between a-z and A-Z");
+				descriptions.Add("letters between a-z and A-Z");
 			}
 		}
 		if ((spec & TextSpec.Numbers) != 0)
 		{
-			list.Add("numbers between 0-9");
+			descriptions.Add("numbers between 0-9");
 		}
 		if ((spec & TextSpec.Space) != 0)
 		{
-			list.Add("spaces");
+			descriptions.Add("spaces");
 		}
-		if (list.Count == 0)
+		if (descriptions.Count == 0)
 		{
 			return null;
 		}
 		StringBuilder stringBuilder = new StringBuilder();
-		for (int i = 0; i < list.Count; i++)
+		for (int i = 0; i < descriptions.Count; i++)
 		{
 			if (i > 0)
 			{
-				if (i == list.Count - 1)
+				if (i == descriptions.Count - 1)
 				{
 					stringBuilder.Append(" and ");
 				}
@@ -511,7 +511,7 @@ public static class InputUtility
 					stringBuilder.Append(", ");
 				}
 			}
-			stringBuilder.Append(list[i]);
+			stringBuilder.Append(descriptions[i]);
 		}
 		return stringBuilder.ToString();
 	}
