@@ -165,56 +165,56 @@ internal class LocalizedUIText : LocalizedTextBehaviour
 		// Puts the glyphs into the font texture before measuring so widths are correct.
 		uiText.font.RequestCharactersInTexture(text, fontSize, uiText.fontStyle);
 		string[] source = text.Split(NewLineSeparators, StringSplitOptions.None);
-		List<string> list = new List<string>(source);
-		for (int i = 0; i < list.Count; i++)
+		List<string> lines = new List<string>(source);
+		for (int i = 0; i < lines.Count; i++)
 		{
-			string text2 = list[i];
-			int length = text2.Length;
-			if (length > 0 && text2[length - 1] == '\r')
+			string line = lines[i];
+			int length = line.Length;
+			if (length > 0 && line[length - 1] == '\r')
 			{
-				list[i] = text2.Remove(length - 1);
+				lines[i] = line.Remove(length - 1);
 			}
 		}
 		TextGenerationSettings settingsForMeasurement = GetSettingsForMeasurement(fontSize);
 		StringBuilder stringBuilder = new StringBuilder(text.Length);
-		for (int j = 0; j < list.Count; j++)
+		for (int j = 0; j < lines.Count; j++)
 		{
-			string text3 = list[j];
-			int num = 0;
-			bool flag = false;
-			while (MeasureLineWidth(text3, fontSize, settingsForMeasurement) > maxWidth && !flag)
+			string fitted = lines[j];
+			int breakIndex = 0;
+			bool noBreakLeft = false;
+			while (MeasureLineWidth(fitted, fontSize, settingsForMeasurement) > maxWidth && !noBreakLeft)
 			{
-				if (text3.Length <= 1)
+				if (fitted.Length <= 1)
 				{
-					flag = true;
+					noBreakLeft = true;
 				}
-				for (int num2 = text3.Length - 1; num2 > 0; num2--)
+				for (int index = fitted.Length - 1; index > 0; index--)
 				{
-					if (char.IsWhiteSpace(text3[num2]))
+					if (char.IsWhiteSpace(fitted[index]))
 					{
-						text3 = text3.Substring(0, num2);
-						num = num2;
+						fitted = fitted.Substring(0, index);
+						breakIndex = index;
 						break;
 					}
-					if (num2 == 1)
+					if (index == 1)
 					{
-						flag = true;
+						noBreakLeft = true;
 					}
 				}
 			}
-			if (num != 0)
+			if (breakIndex != 0)
 			{
-				string value = text3.Substring(0, num);
-				stringBuilder.Append(value);
+				string wrapped = fitted.Substring(0, breakIndex);
+				stringBuilder.Append(wrapped);
 				stringBuilder.Append('\n');
-				string item = list[j].Substring(num, list[j].Length - num);
+				string remainder = lines[j].Substring(breakIndex, lines[j].Length - breakIndex);
 				// The remainder is inserted as the next line so it is measured and wrapped in
 				// turn.
-				list.Insert(j + 1, item);
+				lines.Insert(j + 1, remainder);
 			}
 			else
 			{
-				stringBuilder.Append(text3);
+				stringBuilder.Append(fitted);
 				stringBuilder.Append('\n');
 			}
 		}
