@@ -30,51 +30,51 @@ public class IAPAboutStoryTime : MonoBehaviour
     private void OnClickEducationButton(Button.Event ev)
     {
         // Index of the visible panel; exactly one panel is expected to be active, else this is -1.
-        int num = System.Array.FindIndex<GameObject>(this.aboutContents, (GameObject e) => e.activeSelf == true);
-        int num2;
-        // If ev.data does not parse, num2 stays 0, so clicking the first tab is treated as already
+        int shownIndex = System.Array.FindIndex<GameObject>(this.aboutContents, (GameObject e) => e.activeSelf == true);
+        int clickedIndex;
+        // If ev.data does not parse, clickedIndex stays 0, so clicking the first tab is treated as already
         // showing tab 0.
-        int.TryParse(ev.data, out num2);
+        int.TryParse(ev.data, out clickedIndex);
         // Clicking the tab that is already shown does nothing, which keeps each title's z offset
         // at one unit.
-        if (num2 == num)
+        if (clickedIndex == shownIndex)
         {
             return;
         }
         // Hide and move back the current tab before bringing the new one forward, so only one
         // title sits in front.
         this.HideContent();
-        this.MoveBackTitle(num);
+        this.MoveBackTitle(shownIndex);
         this.MoveFrontTitle(0);
         this.aboutContents[0].SetActive(true);
     }
 
     private void OnClickHowToPlayButton(Button.Event ev)
     {
-        int num = System.Array.FindIndex<GameObject>(this.aboutContents, (GameObject e) => e.activeSelf == true);
-        int num2;
-        int.TryParse(ev.data, out num2);
-        if (num2 == num)
+        int shownIndex = System.Array.FindIndex<GameObject>(this.aboutContents, (GameObject e) => e.activeSelf == true);
+        int clickedIndex;
+        int.TryParse(ev.data, out clickedIndex);
+        if (clickedIndex == shownIndex)
         {
             return;
         }
         this.HideContent();
-        this.MoveBackTitle(num);
+        this.MoveBackTitle(shownIndex);
         this.MoveFrontTitle(1);
         this.aboutContents[1].SetActive(true);
     }
 
     private void OnClickLearningTipsButton(Button.Event ev)
     {
-        int num = System.Array.FindIndex<GameObject>(this.aboutContents, (GameObject e) => e.activeSelf == true);
-        int num2;
-        int.TryParse(ev.data, out num2);
-        if (num2 == num)
+        int shownIndex = System.Array.FindIndex<GameObject>(this.aboutContents, (GameObject e) => e.activeSelf == true);
+        int clickedIndex;
+        int.TryParse(ev.data, out clickedIndex);
+        if (clickedIndex == shownIndex)
         {
             return;
         }
         this.HideContent();
-        this.MoveBackTitle(num);
+        this.MoveBackTitle(shownIndex);
         this.MoveFrontTitle(2);
         this.aboutContents[2].SetActive(true);
     }
@@ -112,20 +112,20 @@ public class IAPAboutStoryTime : MonoBehaviour
     /// </summary>
     private void OnArrowUp(Button.Event ev)
     {
-        int num;
-        int.TryParse(ev.data, out num);
-        Vector3 position = this.aboutText[num].position;
+        int textIndex;
+        int.TryParse(ev.data, out textIndex);
+        Vector3 position = this.aboutText[textIndex].position;
         position.y -= 50f;
-        this.MoveText(num, position);
+        this.MoveText(textIndex, position);
     }
 
     private void OnArrowDown(Button.Event ev)
     {
-        int num;
-        int.TryParse(ev.data, out num);
-        Vector3 position = this.aboutText[num].position;
+        int textIndex;
+        int.TryParse(ev.data, out textIndex);
+        Vector3 position = this.aboutText[textIndex].position;
         position.y += 50f;
-        this.MoveText(num, position);
+        this.MoveText(textIndex, position);
     }
 
     /// <summary>
