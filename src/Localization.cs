@@ -76,28 +76,27 @@ public class Localization
 		/// </summary>
 		public void LoadLocalizationDefinition(string definition)
 		{
-			string[] array = definition.Split(StringDelimiter);
-			for (int i = 0; i < array.Length; i++)
+			string[] lines = definition.Split(StringDelimiter);
+			for (int i = 0; i < lines.Length; i++)
 			{
-				string value = array[i];
-				string[] array2 = value.Split(LocalizationDelimiter);
-				if (array2.Length <= 1)
+				string[] fields = lines[i].Split(LocalizationDelimiter);
+				if (fields.Length <= 1)
 				{
 					continue;
 				}
 				if (i == 0)
 				{
-					LanguageCode = array2[0];
-					LanguageName = array2[1];
+					LanguageCode = fields[0];
+					LanguageName = fields[1];
 				}
 				// The first entry for an id wins; later duplicates are logged and ignored.
-				if (!localizedStrings.ContainsKey(array2[0]))
+				if (!localizedStrings.ContainsKey(fields[0]))
 				{
-					localizedStrings.Add(array2[0], array2[1].Trim());
+					localizedStrings.Add(fields[0], fields[1].Trim());
 				}
 				else
 				{
-					Debug.LogWarning(string.Format("[{0}]: Duplicate localization entry: '{1}' ... Ignoring.", languageID, array2[0]));
+					Debug.LogWarning(string.Format("[{0}]: Duplicate localization entry: '{1}' ... Ignoring.", languageID, fields[0]));
 				}
 			}
 		}
