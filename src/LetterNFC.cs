@@ -35,15 +35,15 @@ public class LetterNFC : RalvonexNFC
                         return;
                     }
 
-                    string text = toyType.ToString();
-                    if (text.Contains(LetterPrefix))
+                    string toyName = toyType.ToString();
+                    if (toyName.Contains(LetterPrefix))
                     {
                         // The first character after the prefix is the letter, e.g. LETTER_B gives
                         // 'B'.
-                        string text2 = text.Substring(LetterPrefix.Length);
-                        if (text2.Length > 0)
+                        string letterName = toyName.Substring(LetterPrefix.Length);
+                        if (letterName.Length > 0)
                         {
-                            letter = text2[0];
+                            letter = letterName[0];
                         }
                     }
                     break;
@@ -77,26 +77,26 @@ public class LetterNFC : RalvonexNFC
         }
         else if (currentArea is PartyActionArea)
         {
-            PartyActionArea component = currentArea.GetComponent<PartyActionArea>();
-            char letter2 = '!';
-            string text3 = toyType.ToString();
-            if (toyType != Toys.ToyType.None && text3.Contains(LetterPrefix))
+            PartyActionArea partyArea = currentArea.GetComponent<PartyActionArea>();
+            char letter = '!';
+            string toyName = toyType.ToString();
+            if (toyType != Toys.ToyType.None && toyName.Contains(LetterPrefix))
             {
-                string text4 = text3.Substring(LetterPrefix.Length);
-                if (text4.Length > 0)
+                string letterName = toyName.Substring(LetterPrefix.Length);
+                if (letterName.Length > 0)
                 {
                     // The ALL disc works as a joker in party areas.
-                    if (text4 == "ALL")
+                    if (letterName == "ALL")
                     {
-                        component.JokerDiskScanned();
+                        partyArea.JokerDiskScanned();
                         return;
                     }
-                    letter2 = text4[0];
+                    letter = letterName[0];
                 }
             }
 
             // Called even with '!' so the area can respond to non-letter discs.
-            component.LetterScanned(letter2);
+            partyArea.LetterScanned(letter);
         }
         else if (currentArea is StoryActionArea && !currentArea.IsBusy)
         {
@@ -105,20 +105,20 @@ public class LetterNFC : RalvonexNFC
                 return;
             }
 
-            AreaControlsGUIController instance = AreaControlsGUIController.instance;
+            AreaControlsGUIController areaControls = AreaControlsGUIController.instance;
             // Continuing the story takes priority over triggering an action button.
-            if (instance != null && (instance.rightArrowAvailable || instance.extraContinueCount > 0))
+            if (areaControls != null && (areaControls.rightArrowAvailable || areaControls.extraContinueCount > 0))
             {
-                instance.rightArrow.SimulateClick();
+                areaControls.rightArrow.SimulateClick();
                 return;
             }
 
             bool isAnyActive = WordPromptStoryAction.IsAnyActive;
-            FarmGUIController instance2 = FarmGUIController.instance;
-            ChoicesHudGUIController choicesHudGUIController = (instance2 != null) ? instance2.ChoicesHud : null;
-            bool flag = choicesHudGUIController != null && choicesHudGUIController.choicesWindow.isOpen;
+            FarmGUIController farmGui = FarmGUIController.instance;
+            ChoicesHudGUIController choicesHudGUIController = (farmGui != null) ? farmGui.ChoicesHud : null;
+            bool isChoicesOpen = choicesHudGUIController != null && choicesHudGUIController.choicesWindow.isOpen;
             // Action buttons are not fired while a word prompt or choices window is open.
-            if (isAnyActive || flag)
+            if (isAnyActive || isChoicesOpen)
             {
                 return;
             }
