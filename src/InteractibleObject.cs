@@ -85,8 +85,7 @@ public class InteractibleObject : MonoBehaviour
 
 	public virtual bool OnPlayerInteraction(GameObject playerObject, Vector3 interactPos)
 	{
-		bool flag = interactionText != null && interactionText.Length > 0;
-		if (flag)
+		if (interactionText != null && interactionText.Length > 0)
 		{
 			NotificationController.Notification.DisplayNotification(interactionIcon, Localization.LT(interactionText));
 		}
@@ -106,10 +105,10 @@ public class InteractibleObject : MonoBehaviour
 		}
 		if (!isInteractionFaked && !string.IsNullOrEmpty(analyticEventName))
 		{
-			Analytics.AnalyticsEventData val = Analytics.AnalyticsAPI.GetEvent();
-			val.Add("object", gameObject.name);
-			val.Add("event", analyticEventName);
-			Analytics.AnalyticsAPI.SendEvent("Interaction", val);
+			Analytics.AnalyticsEventData eventData = Analytics.AnalyticsAPI.GetEvent();
+			eventData.Add("object", gameObject.name);
+			eventData.Add("event", analyticEventName);
+			Analytics.AnalyticsAPI.SendEvent("Interaction", eventData);
 		}
 		return true;
 	}
@@ -133,10 +132,9 @@ public class InteractibleObject : MonoBehaviour
 
 	private void SetMaterial(Material material)
 	{
-		Renderer[] array = interactionRenderers;
-		foreach (Renderer val in array)
+		foreach (Renderer interactionRenderer in interactionRenderers)
 		{
-			val.sharedMaterial = material;
+			interactionRenderer.sharedMaterial = material;
 		}
 	}
 
@@ -187,21 +185,20 @@ public class JetController : MonoBehaviour
 
 	public void SetForwardEnginesState(bool state)
 	{
-		ParticleSystem[] array = forwardParticleSystem;
-		foreach (ParticleSystem val in array)
+		foreach (ParticleSystem particles in forwardParticleSystem)
 		{
 			// Particle objects may start disabled; they are enabled before Play or Stop.
-			if (!val.gameObject.activeSelf)
+			if (!particles.gameObject.activeSelf)
 			{
-				val.gameObject.SetActive(true);
+				particles.gameObject.SetActive(true);
 			}
 			if (state)
 			{
-				val.Play();
+				particles.Play();
 			}
 			else
 			{
-				val.Stop();
+				particles.Stop();
 			}
 		}
 		// Engine sound plays on both start and stop.
@@ -213,20 +210,19 @@ public class JetController : MonoBehaviour
 
 	public void SetHoverEnginesState(bool state)
 	{
-		ParticleSystem[] array = hoverParticleSystem;
-		foreach (ParticleSystem val in array)
+		foreach (ParticleSystem particles in hoverParticleSystem)
 		{
-			if (!val.gameObject.activeSelf)
+			if (!particles.gameObject.activeSelf)
 			{
-				val.gameObject.SetActive(true);
+				particles.gameObject.SetActive(true);
 			}
 			if (state)
 			{
-				val.Play();
+				particles.Play();
 			}
 			else
 			{
-				val.Stop();
+				particles.Stop();
 			}
 		}
 		if (hoverSound != null)
