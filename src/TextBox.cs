@@ -105,8 +105,7 @@ public class TextBox : GUIInputObject
 			// The usable width is the background mesh width in local units times its x scale,
 			// minus 16 so text stays inside the border; for a width of 2 scaled by 100 that gives
 			// 184.
-			float num2 = bounds.size.x * background.transform.localScale.x;
-			maxVisualLength = num2 - 16f;
+			maxVisualLength = bounds.size.x * background.transform.localScale.x - 16f;
 		}
 		else
 		{
@@ -177,7 +176,7 @@ public class TextBox : GUIInputObject
 	{
 		// Compared before truncation, so text over the limit that matches after cutting still
 		// raises TextUpdate.
-		bool flag = txt != mText;
+		bool changed = txt != mText;
 		if (txt.Length > maxInputLength)
 		{
 			txt = txt.Substring(0, maxInputLength);
@@ -198,7 +197,7 @@ public class TextBox : GUIInputObject
 			text = TextUtility.CropText(mesh.font, text, inputCaret + 1, maxVisualLength);
 			mesh.text = text;
 		}
-		if (flag)
+		if (changed)
 		{
 			RaiseEvent(new Event(this, EventPhase.TextUpdate));
 		}
