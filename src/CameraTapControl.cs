@@ -61,7 +61,7 @@ public class CameraTapControl : TapHandler
 		get
 		{
 			// By default, cameras drawn later, with higher depth, are asked first.
-			return overridePriority ? ((float)newPriority) : ((camera == null) ? 0f : camera.depth);
+			return overridePriority ? newPriority : ((camera == null) ? 0f : camera.depth);
 		}
 	}
 
@@ -101,8 +101,8 @@ public class CameraTapControl : TapHandler
 				{
 					// Dragging begins once the finger moves more than tapDistanceLimit pixels from
 					// where it landed, and then continues whatever the distance.
-					bool flag = (lastMousePosition - touch.position).magnitude > touchBehaviour.tapDistanceLimit;
-					if (dragStarted || flag)
+					bool movedPastTapLimit = (lastMousePosition - touch.position).magnitude > touchBehaviour.tapDistanceLimit;
+					if (dragStarted || movedPastTapLimit)
 					{
 						Ray ray = camera.ScreenPointToRay(touch.position);
 						TouchFlag flags = dragStarted ? TouchFlag.Drag : TouchFlag.BeginDrag;
@@ -173,14 +173,14 @@ public class CameraTapControl : TapHandler
 		foreach (RaycastHit item in list)
 		{
 			TouchBehaviour touchBehaviour = TouchBehaviour.Get(item.collider);
-			MeshRenderer component2 = item.collider.gameObject.GetComponent<MeshRenderer>();
+			MeshRenderer meshRenderer = item.collider.gameObject.GetComponent<MeshRenderer>();
 			// Pixel-accurate mode skips hits where the texture alpha at the hit point is at or
 			// below alphaLimit and tries the next one behind.
-			if (allowPixelPerfect && component2 != null && component2.material != null && component2.material.mainTexture != null && component2.material.mainTexture.GetType() == typeof(Texture2D))
+			if (allowPixelPerfect && meshRenderer != null && meshRenderer.material != null && meshRenderer.material.mainTexture != null && meshRenderer.material.mainTexture.GetType() == typeof(Texture2D))
 			{
 				try
 				{
-					Texture2D texture2D = component2.material.mainTexture as Texture2D;
+					Texture2D texture2D = meshRenderer.material.mainTexture as Texture2D;
 					Vector2 textureCoord = item.textureCoord;
 					if (texture2D.GetPixelBilinear(textureCoord.x, textureCoord.y).a > touchBehaviour.alphaLimit)
 					{
