@@ -32,12 +32,12 @@ public class ClickSplashInteractable : InteractibleObject {
 	// For nemies floating to the surface
 	void OnTriggerEnter(Collider collider) {
 		if (!despawning) {
-			bool flag = aliveTimer >= 0.3f;
+			bool splash = aliveTimer >= 0.3f;
 			if (collider.CompareTag("Nemie")) {
 				Nemie nemie = collider.GetComponent<Nemie>();
-				flag = nemie.IsBouncing;
+				splash = nemie.IsBouncing;
 			}
-			if (flag)
+			if (splash)
 				PerformSplash();
 		}
 	}

@@ -76,8 +76,8 @@ public class TapSequencer : MonoBehaviour
 
 	private void Update()
 	{
-		bool flag = EventSystem.current != null && EventSystem.current.IsPointerOverGameObject();
-		if (!flag)
+		bool pointerOverUI = EventSystem.current != null && EventSystem.current.IsPointerOverGameObject();
+		if (!pointerOverUI)
 		{
 			touch.down = Input.GetMouseButton(0);
 			touch.first = Input.GetMouseButtonDown(0);
