@@ -19,32 +19,32 @@ public class TextOutline : MonoBehaviour
 		childTexts = new TextMesh[8];
 		for (int i = 0; i < 8; i++)
 		{
-			GameObject gameObject = new GameObject(base.gameObject.name + "_outline" + i, typeof(TextMesh));
-			gameObject.layer = base.gameObject.layer;
-			gameObject.transform.parent = base.transform;
-			gameObject.transform.localScale = Vector3.one;
-			gameObject.transform.localRotation = Quaternion.identity;
+			GameObject outline = new GameObject(base.gameObject.name + "_outline" + i, typeof(TextMesh));
+			outline.layer = base.gameObject.layer;
+			outline.transform.parent = base.transform;
+			outline.transform.localScale = Vector3.one;
+			outline.transform.localRotation = Quaternion.identity;
 			// Dividing by the parent's x scale keeps the outline width in parent-space units
 			// whatever the text's own scale.
-			gameObject.transform.localPosition = GetOffset(i) * outlineWidth / base.transform.localScale.x;
-			TextMesh component = gameObject.GetComponent<TextMesh>();
-			childTexts[i] = component;
-			component.alignment = textMesh.alignment;
-			component.anchor = textMesh.anchor;
-			component.characterSize = textMesh.characterSize;
-			component.font = textMesh.font;
-			component.fontSize = textMesh.fontSize;
-			component.fontStyle = textMesh.fontStyle;
-			component.richText = textMesh.richText;
-			component.tabSize = textMesh.tabSize;
-			component.lineSpacing = textMesh.lineSpacing;
+			outline.transform.localPosition = GetOffset(i) * outlineWidth / base.transform.localScale.x;
+			TextMesh outlineText = outline.GetComponent<TextMesh>();
+			childTexts[i] = outlineText;
+			outlineText.alignment = textMesh.alignment;
+			outlineText.anchor = textMesh.anchor;
+			outlineText.characterSize = textMesh.characterSize;
+			outlineText.font = textMesh.font;
+			outlineText.fontSize = textMesh.fontSize;
+			outlineText.fontStyle = textMesh.fontStyle;
+			outlineText.richText = textMesh.richText;
+			outlineText.tabSize = textMesh.tabSize;
+			outlineText.lineSpacing = textMesh.lineSpacing;
 			// A larger offsetZ pushes the copies behind the main text.
-			component.offsetZ = textMesh.offsetZ + 1f;
-			component.color = outlineColor;
-			MeshRenderer component2 = gameObject.GetComponent<MeshRenderer>();
-			component2.material = meshRenderer.material;
-			component2.shadowCastingMode = ShadowCastingMode.Off;
-			component2.receiveShadows = false;
+			outlineText.offsetZ = textMesh.offsetZ + 1f;
+			outlineText.color = outlineColor;
+			MeshRenderer outlineRenderer = outline.GetComponent<MeshRenderer>();
+			outlineRenderer.material = meshRenderer.material;
+			outlineRenderer.shadowCastingMode = ShadowCastingMode.Off;
+			outlineRenderer.receiveShadows = false;
 		}
 		OnTextUpdated(textMesh.text);
 	}
