@@ -105,12 +105,12 @@ public class InteractableActivateCondition : InteractableTrigger
 		waitTimer = busyTime;
 		if (!string.IsNullOrEmpty(animatorInteractTrigger))
 		{
-			if ((UnityEngine.Object)animator == (UnityEngine.Object)null)
+			if (animator == null)
 			{
 				// Fallback for when the Animator lives on a child rather than on this object.
 				animator = GetComponentInChildren<Animator>();
 			}
-			if ((UnityEngine.Object)animator != (UnityEngine.Object)null)
+			if (animator != null)
 			{
 				animator.SetTrigger(animatorInteractTrigger);
 			}

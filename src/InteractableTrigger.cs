@@ -25,21 +25,21 @@ public class InteractableTrigger : InteractibleObject
 
 	public override bool OnPlayerInteraction(GameObject playerObject, Vector3 interactPos)
 	{
-		bool flag = true;
+		bool allTriggersDone = true;
 		for (int i = 0; i < triggers.Length; i++)
 		{
-			if ((UnityEngine.Object)triggers[i] != (UnityEngine.Object)null && !triggers[i].IsTriggerDone())
+			if (triggers[i] != null && !triggers[i].IsTriggerDone())
 			{
-				flag = false;
+				allTriggersDone = false;
 				break;
 			}
 		}
 		// All-or-nothing: one unfinished trigger blocks the whole set.
-		if (flag)
+		if (allTriggersDone)
 		{
 			for (int j = 0; j < triggers.Length; j++)
 			{
-				if ((UnityEngine.Object)triggers[j] != (UnityEngine.Object)null)
+				if (triggers[j] != null)
 				{
 					triggers[j].Trigger();
 				}
