@@ -142,8 +142,7 @@ public class FarmMenu : MonoBehaviour
     {
         Toys.ToyType toyType = 0;
         
-        GameObject go = obj;
-        FarmPlayer farmPlayer = go.GetComponent<FarmPlayer>();
+        FarmPlayer farmPlayer = obj.GetComponent<FarmPlayer>();
         
         if (farmPlayer != null) //If the character was scanned in
         {
