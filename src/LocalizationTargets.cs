@@ -128,7 +128,7 @@ internal class LocalizedUIText : LocalizedTextBehaviour
 		else
 		{
 			// Estimate used when the generator produces no lines.
-			result = (float)fontSize * uiText.lineSpacing;
+			result = fontSize * uiText.lineSpacing;
 		}
 		return result;
 	}

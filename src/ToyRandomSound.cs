@@ -27,7 +27,7 @@ public class ToyRandomSound : MonoBehaviour {
 	private void PlayClip () {
 		if (this.clips.Length > 0 && this.GetComponent<AudioSource>() != null) {
 			// The integer Random.Range excludes the upper bound, so every index is valid.
-			AudioClip clip = this.clips[ (int) Random.Range( 0, this.clips.Length ) ];
+			AudioClip clip = this.clips[ Random.Range( 0, this.clips.Length ) ];
 
 			if (clip != null) {
 				this.GetComponent<AudioSource>().clip = clip;

@@ -332,7 +332,7 @@ public static class Utility
     {
         // Note: this will be broken slightly with certain inputs
         // Max 32-bit value * 2.3283064e-10f =~ 0.999999f (the max value before wrap around)
-        return (float)RandomUInt() * 2.3283064e-10f;
+        return RandomUInt() * 2.3283064e-10f;
     }
 
     public static float RandomFloat(float max)
