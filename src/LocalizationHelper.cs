@@ -9,7 +9,7 @@ public static class LocalizationHelper
 
 	public const string DefaultLanguageCode = "en";
 
-	private static string currentLanguageCode = "en";
+	private static string currentLanguageCode = DefaultLanguageCode;
 
 	public static string CurrentLanguage => currentLanguageCode;
 
@@ -20,7 +20,7 @@ public static class LocalizationHelper
 			return PlayerPrefs.GetString(LanguagePrefKey).ToLower();
 		}
 		// LocationHelper returns upper-case codes or null; null falls back to English.
-		return LocationHelper.GetLanguageCode(Application.systemLanguage) ?? "en";
+		return LocationHelper.GetLanguageCode(Application.systemLanguage) ?? DefaultLanguageCode;
 	}
 
 	/// <summary>
@@ -31,7 +31,7 @@ public static class LocalizationHelper
 	{
 		if (languageCode == null || languageCode.Length == 0)
 		{
-			languageCode = "en";
+			languageCode = DefaultLanguageCode;
 		}
 		languageCode = languageCode.ToLower();
 		TextAsset textAsset = Resources.Load($"Localization/localization-{languageCode}") as TextAsset;

@@ -29,7 +29,7 @@ public class LocalizationLoader : MonoBehaviour
 		// A saved or system language without a file falls back to English.
 		if (!LocalizationHelper.SetLanguage(defaultLanguage))
 		{
-			LocalizationHelper.SetLanguage("en");
+			LocalizationHelper.SetLanguage(LocalizationHelper.DefaultLanguageCode);
 		}
 	}
 }
