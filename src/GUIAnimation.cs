@@ -8,7 +8,7 @@ using UnityEngine;
 /// Starting an animation stops the running and queued ones of its category where they are;
 /// queued animations start once nothing of their category is running.
 /// GUI space is the 1280x720 reference screen with its origin at the screen centre.
-/// (The enums GUIAnimSide, GUIAppearAnimation and TouchFlag are in DrameMex/GUIAnimation.cs.)
+/// (The enums GUIAnimSide, GUIAppearAnimation and TouchFlag are in Enums.cs.)
 /// </summary>
 public class GUIAnimation : MonoBehaviour
 {
