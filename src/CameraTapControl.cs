@@ -121,9 +121,9 @@ public class CameraTapControl : TapHandler
 			TouchBehaviour.Get(focusedCollider);
 			if (dragStarted)
 			{
-				Ray ray2 = camera.ScreenPointToRay(touch.position);
-				TouchEvent ev2 = new TouchEvent(TouchFlag.EndDrag, ray2.GetPoint(lastHitDepth), lastHitPosition);
-				focusedCollider.SendMessage("OnTouch", ev2, SendMessageOptions.DontRequireReceiver);
+				Ray ray = camera.ScreenPointToRay(touch.position);
+				TouchEvent ev = new TouchEvent(TouchFlag.EndDrag, ray.GetPoint(lastHitDepth), lastHitPosition);
+				focusedCollider.SendMessage("OnTouch", ev, SendMessageOptions.DontRequireReceiver);
 				dragStarted = false;
 			}
 			else
@@ -133,14 +133,14 @@ public class CameraTapControl : TapHandler
 				// Cancel; a hit is sent as Tap.
 				if (HitTest(ref focusedCollider))
 				{
-					TouchFlag flags2 = ((focusedCollider != collider) ? TouchFlag.Miss : TouchFlag.Tap);
-					TouchEvent ev3 = new TouchEvent(flags2, lastHitPosition);
-					collider.SendMessage("OnTouch", ev3, SendMessageOptions.DontRequireReceiver);
+					TouchFlag flags = ((focusedCollider != collider) ? TouchFlag.Miss : TouchFlag.Tap);
+					TouchEvent ev = new TouchEvent(flags, lastHitPosition);
+					collider.SendMessage("OnTouch", ev, SendMessageOptions.DontRequireReceiver);
 				}
 				else
 				{
-					TouchEvent ev4 = new TouchEvent(TouchFlag.Cancel, lastHitPosition);
-					collider.SendMessage("OnTouch", ev4, SendMessageOptions.DontRequireReceiver);
+					TouchEvent ev = new TouchEvent(TouchFlag.Cancel, lastHitPosition);
+					collider.SendMessage("OnTouch", ev, SendMessageOptions.DontRequireReceiver);
 				}
 			}
 			focusedCollider = null;

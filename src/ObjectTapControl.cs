@@ -49,13 +49,13 @@ public class ObjectTapControl : TapHandler
 			if (HitTest(ref focusedCollider))
 			{
 				TouchFlag flags = ((focusedCollider != collider) ? TouchFlag.Miss : TouchFlag.Tap);
-				TouchEvent ev2 = new TouchEvent(flags, lastHitPosition);
-				collider.SendMessage("OnTouch", ev2, SendMessageOptions.DontRequireReceiver);
+				TouchEvent ev = new TouchEvent(flags, lastHitPosition);
+				collider.SendMessage("OnTouch", ev, SendMessageOptions.DontRequireReceiver);
 			}
 			else
 			{
-				TouchEvent ev3 = new TouchEvent(TouchFlag.Cancel, lastHitPosition);
-				collider.SendMessage("OnTouch", ev3, SendMessageOptions.DontRequireReceiver);
+				TouchEvent ev = new TouchEvent(TouchFlag.Cancel, lastHitPosition);
+				collider.SendMessage("OnTouch", ev, SendMessageOptions.DontRequireReceiver);
 			}
 			focusedCollider = null;
 			return true;
