@@ -154,8 +154,8 @@ public class CameraTapControl : TapHandler
 	private bool HitTest(ref Collider focusedCollider)
 	{
 		bool result = false;
-		Camera component = GetComponent<Camera>();
-		Ray ray = component.ScreenPointToRay(touch.position);
+		Camera tapCamera = GetComponent<Camera>();
+		Ray ray = tapCamera.ScreenPointToRay(touch.position);
 		List<RaycastHit> list = new List<RaycastHit>();
 		if (focusedCollider != null)
 		{
