@@ -82,10 +82,10 @@ namespace Tests.Core
 			Assert.True(music.isPlaying);
 		}
 
-		[Fact]
-		public void ExclusiveSoundDucksTheOtherGroupsUntilTheIdleTimeAfterItEnds()
+		/// <summary>Loads the groups with a 0.5 s exclusive idle time and 0.25 ducking, and builds the music member.</summary>
+		static AudioSource DuckingMusic(string groups)
 		{
-			SoundGroup.Reload("global:1.0:0\nmusic:0.6:0\nnarrator:1.0:10\nexclusiveIdleTime:0.5\nexclusiveOtherVolume:0.25");
+			SoundGroup.Reload(groups + "\nexclusiveIdleTime:0.5\nexclusiveOtherVolume:0.25");
 			typeof(SoundGroup).GetField("hasLoadedSettings", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, true);
 			AudioSource music = null;
 			EngineHost.BuildScene(() =>
@@ -93,6 +93,13 @@ namespace Tests.Core
 				new GameObject("Jobs").AddComponent<TimedJobs>();
 				music = GroupMember("Music", "music");
 			});
+			return music;
+		}
+
+		[Fact]
+		public void ExclusiveSoundDucksTheOtherGroupsUntilTheIdleTimeAfterItEnds()
+		{
+			AudioSource music = DuckingMusic("global:1.0:0\nmusic:0.6:0\nnarrator:1.0:10");
 			music.Play();
 
 			GlobalCustomSound.Play2DClip(Clip("narration", 1f), Vector3.zero, 1f, "narrator");
@@ -117,14 +124,7 @@ namespace Tests.Core
 		[Fact]
 		public void NewNarrationBeforeTheIdleTimeKeepsTheOthersDucked()
 		{
-			SoundGroup.Reload("music:0.6:0\nnarrator:1.0:10\nexclusiveIdleTime:0.5\nexclusiveOtherVolume:0.25");
-			typeof(SoundGroup).GetField("hasLoadedSettings", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, true);
-			AudioSource music = null;
-			EngineHost.BuildScene(() =>
-			{
-				new GameObject("Jobs").AddComponent<TimedJobs>();
-				music = GroupMember("Music", "music");
-			});
+			AudioSource music = DuckingMusic("music:0.6:0\nnarrator:1.0:10");
 
 			GlobalCustomSound.Play2DClip(Clip("line1", 0.5f), Vector3.zero, 1f, "narrator");
 			EngineHost.StepSeconds(0.7f);
@@ -139,14 +139,7 @@ namespace Tests.Core
 		[Fact]
 		public void ALowerExclusiveSoundThatTookOverUnducksTheOthersOnceItEnds()
 		{
-			SoundGroup.Reload("music:0.6:0\neffects:1.0:5\nnarrator:1.0:10\nexclusiveIdleTime:0.5\nexclusiveOtherVolume:0.25");
-			typeof(SoundGroup).GetField("hasLoadedSettings", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, true);
-			AudioSource music = null;
-			EngineHost.BuildScene(() =>
-			{
-				new GameObject("Jobs").AddComponent<TimedJobs>();
-				music = GroupMember("Music", "music");
-			});
+			AudioSource music = DuckingMusic("music:0.6:0\neffects:1.0:5\nnarrator:1.0:10");
 
 			GlobalCustomSound.Play2DClip(Clip("line", 0.5f), Vector3.zero, 1f, "narrator");
 			GlobalCustomSound.Play2DClip(Clip("splash", 1f), Vector3.zero, 1f, "effects");
