@@ -178,20 +178,15 @@ public abstract class StoryCondition : MonoBehaviour
 	/// </summary>
 	static private bool IsActionReady(StoryAction action, StoryCondition exceptCondition)
 	{
-		bool anyDone = false;
 		for (int i = 0; i < action.waitForActions.Length; ++i)
 		{
 			bool done = action.waitForActions[i].IsActionDone();
-			if (!done && !action.waitForAnyAction)
+			// With waitForAnyAction only the last awaited action being undone means none is done.
+			if (!done && (!action.waitForAnyAction || i == action.waitForActions.Length - 1))
 				return false;
 			if (done && action.waitForAnyAction)
-			{
-				anyDone = true;
 				break;
-			}
 		}
-		if (action.waitForAnyAction && action.waitForActions.Length > 0 && !anyDone)
-			return false;
 
 		for (int i = 0; i < action.waitForConditions.Length; ++i)
 		{
