@@ -535,9 +535,9 @@ public class FarmCamera : MonoBehaviour
                 secondSmaller = temp;
             }
 
-            // Fraction toward the next node; equal distances give 0.5. Both zero distances divide
-            // by zero.
-            float t = (distances[smallerIndex] / (distances[smallerIndex] + distances[secondSmaller]));
+            // Fraction toward the next node; equal distances give 0.5, and a single node gives 0.
+            // Both zero distances divide by zero.
+            float t = (secondSmaller == smallerIndex) ? 0f : (distances[smallerIndex] / (distances[smallerIndex] + distances[secondSmaller]));
             int integerIndex = smallerIndex;
             float reference = (integerIndex) + t;
             InterpolatedTransform node = GetControlNode(reference);

@@ -82,7 +82,8 @@ namespace Tests.Gui
 		}
 
 		// The second-nearest node was only updated with a new nearest one: the camera sat halfway between the
-		// first two nodes, and at 0/0 when the target stood on the first node.
+		// first two nodes, and at 0/0 when the target stood on the first node. One node alone was blended
+		// halfway to a second.
 		[Fact]
 		public void RailCameraBlendsTheTwoNearestNodes()
 		{
@@ -94,6 +95,13 @@ namespace Tests.Gui
 			target.position = Vector3.zero;
 			Wait(1.5f);
 			Near(V(0f, 0f, 3f), rig.transform.position, 0.05f);
+
+			// A single node blended toward a second one that isn't there.
+			rig.CameraControlNodes = new[] { rig.CameraControlNodes[0] };
+			target.position = V(2f, 0f);
+			Wait(1.5f);
+			NoExceptions();
+			Near(V(2f, 0f, 3f), rig.transform.position, 0.05f);
 		}
 
 		[Fact]
