@@ -246,31 +246,31 @@ public class Button : GUIInputObject
 	/// All state objects are first switched off, then exactly one is switched back on.
 	/// </summary>
 	void StateChanged () {
-		if (!noNormalState) {
+		if (!noNormalState)
 			stateNormal.SetActive (false);
+		if (stateOn != null)
+			stateOn.SetActive (false);
+
+		if (stateInactive != null)
+			stateInactive.SetActive (false);
+
+		// With no inactive-state object, a disabled button still shows its normal or pressed
+		// look.
+		if (mEnabled || stateInactive == null) {
+			// Toggle button state based on whether the button is enabled and/or pressed
+			if (mDown && stateOn != null) {
+				stateOn.SetActive (true);
+			} else if (!noNormalState) {
+				stateNormal.SetActive (true);
+			}
+		} else {
+			// Toggle button state based on whether the button is enabled and/or pressed
+			if (!noNormalState)
+				stateNormal.SetActive (false);
 			if (stateOn != null)
 				stateOn.SetActive (false);
 
-			if (stateInactive != null)
-				stateInactive.SetActive (false);
-
-			// With no inactive-state object, a disabled button still shows its normal or pressed
-			// look.
-			if (mEnabled || stateInactive == null) {
-				// Toggle button state based on whether the button is enabled and/or pressed
-				if (mDown && stateOn != null) {
-					stateOn.SetActive (true);
-				} else if (!noNormalState) {
-					stateNormal.SetActive (true);
-				}
-			} else {
-				// Toggle button state based on whether the button is enabled and/or pressed
-				stateNormal.SetActive (false);
-				if (stateOn != null)
-					stateOn.SetActive (false);
-
-				stateInactive.SetActive (true);
-			}
+			stateInactive.SetActive (true);
 		}
 	}
 
@@ -289,6 +289,7 @@ public class Button : GUIInputObject
 			if (!guiAnimation.IsPlaying(GUIAnimation.AnimationTypes.ShakeTranslation)) {
 				guiAnimation.PlayShake (4, animationTime);
 			}
+			guiAnimation.QueueScale (awakeScale, 0.1f);
 			
 			return true;
 		default:

@@ -94,6 +94,35 @@ namespace Tests.Gui
 			NoExceptions();
 		}
 
+		// A button without a normal-state object never changed its look, and a shaking click left the hover
+		// scale behind.
+		[Fact]
+		public void ButtonWithoutANormalStateShowsItsLooksAndShakesBackToItsSize()
+		{
+			Button button = null;
+			Scene(() =>
+			{
+				GuiCamera();
+				button = Make<Button>("Shake", null, Vector3.zero);
+				button.noNormalState = true;
+				button.stateOn = Child("on", button.transform);
+				button.stateInactive = Child("inactive", button.transform);
+				button.clickEffect = Button.ButtonEffect.Shake;
+				button.touchEffect = Button.ButtonHoverEffect.ScaleDownAndUp;
+				Hittable(button);
+			});
+
+			EngineHost.Tap(Screen(Vector3.zero));
+			Step();
+			Assert.True(button.stateOn.activeSelf);
+			Wait(1f);
+			Assert.False(button.stateOn.activeSelf);
+			Assert.Equal(Vector3.one, button.transform.localScale);
+
+			button.enabled = false;
+			Assert.True(button.stateInactive.activeSelf);
+		}
+
 		static ToggleButton NewToggle(string name, Vector3 position, string group)
 		{
 			var toggle = Make<ToggleButton>(name, null, position);
