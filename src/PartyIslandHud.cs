@@ -164,13 +164,13 @@ public class PartyIslandHud : MonoBehaviour
 				
 				nemieChoicesBarVisible = false;
 				nemieSpawnBarVisible = false;
-				
-				// A temporary hide keeps the hidden flag clear so ShowLastActiveBar can restore
-				// the last bar.
-				if (!temporary)
-				{
-					nemieBarsHidden = true;
-				}
+			}
+			
+			// A temporary hide keeps the hidden flag clear so ShowLastActiveBar can restore the
+			// last bar; a full hide sets it even while the bars are already hidden.
+			if (!temporary)
+			{
+				nemieBarsHidden = true;
 			}
 		}
 	}

@@ -275,6 +275,22 @@ namespace Tests.Areas
 			Assert.IsType<PartyAnimalHappyState>(goat.CurrentState);
 		}
 
+		// Feeding's full hide, made while the map had the bars hidden for a while, did not stick: the
+		// choices bar came back when the map closed.
+		[Fact]
+		public void FeedingThatStartsBehindTheMapKeepsTheBarsHiddenWhenItCloses()
+		{
+			var p = PartyIsland.Build(1);
+			var goat = PromptedGoat(p);
+			p.farm.mapGui.Show();
+			EngineHost.Step(2);
+			PartyIsland.Scan(Toy.LETTER_ALL);
+			Assert.True(EngineHost.StepUntil(() => goat.CurrentState is PartyAnimalFeedingState, 10f));
+			p.farm.mapGui.Hide();
+			EngineHost.StepSeconds(1f);
+			Assert.False(p.farm.choicesBar.isShown || p.farm.spawnBar.isShown);
+		}
+
 		[Fact]
 		public void LeavingDuringFeedingLetsTheGoatEatOnWithoutThePlayer()
 		{
