@@ -31,8 +31,8 @@ public class PartyAnimalPromptState : PartyAnimalState
 	{
 		base.OnEnterState ();
 		
-		// With no player there is nothing to walk over; the distance check in OnUpdateState still
-		// reads CurrentPlayer.
+		// With no player there is nothing to walk over; OnUpdateState waits for one before it
+		// checks the distance.
 		if (CurrentPlayer != null)
 		{
 			Vector3 moveDest = GetPlayerMoveDestination();
@@ -99,7 +99,7 @@ public class PartyAnimalPromptState : PartyAnimalState
 				animal.SetState (nextStateID);
 			}
 		}
-		else
+		else if (IsPlayerHere)
 		{
 			float dist = Vector3.Distance (animal.transform.position, CurrentPlayer.transform.position);
 			// Uses twice the stand-off distance as slack, so the player need not reach the exact

@@ -193,6 +193,20 @@ namespace Tests.Areas
 			Assert.True(EngineHost.StepUntil(() => goat.CurrentState is PartyAnimalFeedingState, 10f));
 		}
 
+		// The prompt read the player's position every frame while no player had come.
+		[Fact]
+		public void GoatPromptedBeforeThePlayerArrivesWaitsForThePlayer()
+		{
+			var p = PartyIsland.Build(1);
+			p.party.PrepareArea();
+			var goat = p.Goats.Single();
+			EngineHost.Step();
+			goat.SetState("Prompt", true);
+			EngineHost.Step(3);
+			NoExceptions();
+			Assert.IsType<PartyAnimalPromptState>(goat.CurrentState);
+		}
+
 		[Fact]
 		public void PromptNeverLeavesOutZAmongTheWrongChoices()
 		{
