@@ -93,11 +93,11 @@ public class ObjectTapControl : TapHandler
 				{
 					focusedCollider = item.collider;
 					lastHitPosition = item.point;
-					// A non-exclusive object is remembered but the search goes on; if no exclusive
-					// one follows, the result is false, though focusedCollider is already set.
+					result = true;
+					// After a non-exclusive object the search goes on, and a farther hit takes the
+					// touch from it.
 					if (touchBehaviour.touchExclusive)
 					{
-						result = true;
 						break;
 					}
 				}

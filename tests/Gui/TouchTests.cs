@@ -150,7 +150,7 @@ namespace Tests.Gui
 		}
 
 		[Fact]
-		public void ObjectTapsSkipThePlayerAndObjectsOutOfRange()
+		public void ObjectTapsSkipThePlayerAndObjectsOutOfRangeAndLandOnNonExclusiveOnes()
 		{
 			TouchLog player = null, near = null, far = null;
 			Scene(() =>
@@ -166,6 +166,11 @@ namespace Tests.Gui
 			Assert.Empty(player.flags);
 			Assert.Empty(near.flags);
 			Assert.Equal(new[] { TouchFlag.BeginTouch, TouchFlag.Tap }, far.flags);
+
+			// A non-exclusive object had its touch held without a begin and cancelled on release.
+			far.GetComponent<ObjectTouchBehaviour>().touchExclusive = false;
+			TapAt(Vector3.zero);
+			Assert.Equal(new[] { TouchFlag.BeginTouch, TouchFlag.Tap, TouchFlag.BeginTouch, TouchFlag.Tap }, far.flags);
 		}
 
 		[Fact]
