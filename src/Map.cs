@@ -494,6 +494,14 @@ public class Map : MonoBehaviour
             }
         }
 
+        // With no area to fall back to, the teleport ends here and the screen fades back in.
+        if (teleportArea == null)
+        {
+            ScreenFade.FadeIn(fadeTime);
+            isTeleporting = false;
+            yield break;
+        }
+
         // nextArea enters the area after the target when there is one.
         if (nextArea && teleportArea.NextArea != null)
         {

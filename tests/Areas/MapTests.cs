@@ -97,6 +97,12 @@ namespace Tests.Areas
 			Assert.IsType<FarmPlayerIdle>(farm.player.stateMachine.state);
 			Assert.True(EngineHost.StepUntil(() => !fade.enabled && !ScreenFade.IsBusy, 2f));
 			NoExceptions();
+
+			// An area that isn't loaded, with no scene manager and no area to fall back to, ends the teleport.
+			meadow.LeaveArea();
+			Assert.True(farm.map.TeleportNoCheck(farm.map.areas[3]));
+			Assert.True(EngineHost.StepUntil(() => !farm.map.IsTeleporting && !fade.enabled && !ScreenFade.IsBusy, 3f));
+			NoExceptions();
 		}
 
 		[Fact]
