@@ -245,7 +245,10 @@ public abstract class ListGUI : SwipeControl
         if (index < 0 || index >= this.items.Count)
             throw new ArgumentOutOfRangeException("index", index, "The index is out of range of this list.");
 
+        ListItem selected = SelectedItem;
         this.items.RemoveAt(index);
+        // The selection follows its item, and ends with it.
+        this.selectedIndex = (selected != null) ? this.items.IndexOf(selected) : -1;
 
         if (this.isInitialized)
         {
@@ -278,7 +281,9 @@ public abstract class ListGUI : SwipeControl
         if (count == 0)
             return;
 
+        ListItem selected = SelectedItem;
         this.items.RemoveRange(index, count);
+        this.selectedIndex = (selected != null) ? this.items.IndexOf(selected) : -1;
 
         if (this.isInitialized)
         {
@@ -300,8 +305,10 @@ public abstract class ListGUI : SwipeControl
     /// </returns>
     public bool RemoveItem(ListItem item)
     {
+        ListItem selected = SelectedItem;
         if (this.items.Remove(item))
         {
+            this.selectedIndex = (selected != null) ? this.items.IndexOf(selected) : -1;
             if (this.isInitialized)
             {
                 if (this.sorted)
@@ -352,6 +359,7 @@ public abstract class ListGUI : SwipeControl
         // The redraw runs before the page is reset; it already clamps the page to 1 for an empty
         // list.
         this.items.Clear();
+        this.selectedIndex = -1;
 
         if (isInitialized)
             OnItemsUpdated();
@@ -398,7 +406,9 @@ public abstract class ListGUI : SwipeControl
         // Direction is flipped by negating the comparison. List.Sort is not stable, so items that
         // compare equal may change order; the default CompareTo returns 0 for every pair. Null
         // entries sort after all others.
+        ListItem selected = SelectedItem;
         items.Sort(delegate (ListItem x, ListItem y) { if (x == null || y == null) return (x == null ? 1 : 0) - (y == null ? 1 : 0); return x.CompareTo(y) * (this.sortAscending ? 1 : -1); });
+        this.selectedIndex = (selected != null) ? this.items.IndexOf(selected) : -1;
         OnItemsUpdated();
     }
 

@@ -80,6 +80,14 @@ namespace Tests.Gui
 			Tap(slots[3]);
 			Assert.True(list.SelectedIndex == 3 && clicked == 3 && itemClicks == 1);
 			Assert.True(slots[3].Find("selected").gameObject.activeSelf && !slots[0].Find("selected").gameObject.activeSelf);
+
+			// The selection stays with its item when an item before it goes, and ends with the items.
+			var chosen = list.SelectedItem;
+			list.RemoveItemAt(1);
+			Assert.Same(chosen, list.SelectedItem);
+			Assert.True(slots[2].Find("selected").gameObject.activeSelf && !slots[3].Find("selected").gameObject.activeSelf);
+			list.ClearItems();
+			Assert.Equal(-1, list.SelectedIndex);
 			NoExceptions();
 		}
 
