@@ -134,8 +134,9 @@ public class Droplist : GUIInputObject {
 	}
 	
 	public void ClearList () {
-		// The selected index is left as it was, so a new fill should set the selection again.
+		// Nothing stays selected, so a new fill should set the selection again.
 		items.Clear ();
+		_selectedIndex = -1;
 	}
 	
 	public void AddItem (string text) {
@@ -155,13 +156,17 @@ public class Droplist : GUIInputObject {
 			throw new System.ArgumentOutOfRangeException ("index", "The index is out of range.");
 		}
 		
+		ListItem selected = (_selectedIndex != -1) ? items[_selectedIndex] : null;
 		items.RemoveAt (index);
+		// The selection follows its item, and ends with it.
+		_selectedIndex = items.IndexOf (selected);
 	}
 	
 	public void Sort () {
-		// Sorting changes item order but not the selected index, so the selection can point to
-		// another item afterwards.
+		// The selection follows its item to its new place.
+		ListItem selected = (_selectedIndex != -1) ? items[_selectedIndex] : null;
 		items.Sort ((x, y) => x.text.CompareTo (y.text));
+		_selectedIndex = items.IndexOf (selected);
 	}
 	
 	public bool SelectByText (string text) {

@@ -343,6 +343,14 @@ namespace Tests.Gui
 			// A drag on the open list moves the selection one item per 30 units.
 			DragGui(day.transform.position, day.transform.position + V(0f, 65f), 6);
 			Assert.Equal(6, day.selectedDay);
+
+			// The selection follows its item through a sort and a removal, and a cleared list has none.
+			year.Sort();
+			year.RemoveItemAt(0);
+			Assert.Equal(2024, year.selectedYear);
+			month.ClearList();
+			month.AddItem("May");
+			Assert.Null(month.selectedText);
 			NoExceptions();
 		}
 	}
